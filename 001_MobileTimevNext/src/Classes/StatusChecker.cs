@@ -1,0 +1,100 @@
+using MobileTime_vNext.ViewModels;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xamarin.Forms;
+
+using MobileTime_vNext.Services;
+using MobileTime_vNext.Views;
+using MobileTime_vNext.Models;
+using Xamarin.Auth;
+using MobileTime_vNext;
+
+namespace MobileTime_vNext.Classes
+{
+    /// <summary>
+    /// Polls the server for the worker's punch-in status and raises static events that views
+    /// subscribe to.
+    /// </summary>
+    public class StatusChecker : BaseViewModel
+    {
+        private int invokeCount;
+        private int maxCount;
+
+        /// <summary>
+        /// Static events are raised with a null sender, so handlers must not rely on it.
+        /// </summary>
+        public static event EventHandler UserStatusUpdated;
+        public static event EventHandler PunchedInSinceChanged;
+        public static event EventHandler ContactRefreshed;
+        public static event EventHandler WeeklyHoursWorkedChanged;
+
+        public StatusChecker(int count)
+        {
+            invokeCount = 0;
+            maxCount = count;
+        }
+
+        /// <summary>
+        /// Shaped as a timer callback taking a state object; invokeCount and maxCount are set here
+        /// but not read in this class.
+        /// </summary>
+        public void CheckStatus(object stateInfo)
+        {
+            // SyncTime is the next-due marker; a sync runs only once the elapsed time since it
+            // reaches Settings.SyncTime milliseconds.
+            TimeSpan duration = DateTime.Now.Subtract(SyncTime);
+            if (duration.TotalMilliseconds >= Settings.SyncTime)
+            {
+                try
+                {
+                    SyncCurrentStatus();
+                }
+                catch (Exception) { StatusChecker.SyncTime = StatusChecker.SyncTime.AddMinutes(15); }
+            }
+        }
+        /// <summary>
+        /// Async void, so exceptions after the first await do not reach the try in CheckStatus.
+        /// </summary>
+        public async static void SyncCurrentStatus()
+        {
+            ILoggingStore fLog;
+            fLog = DependencyService.Get<ILoggingStore>();
+
+            List<UserStatus> status = await DependencyService.Get<IUserStatusStore<UserStatus>>().GetPunchinStatusAsync(Settings.AuthToken, Settings.MobileLongitude, Settings.MobileLatitude);
+            // Only the first returned status is used, and the local copy is refreshed only when
+            // WorkStatus differs, so changes to other fields alone are not picked up.
+            if (status != null && status.Count > 0 && App.UserStatus.WorkStatus != status[0].WorkStatus) // Check if it different from what the last refresh said
+            {
+                App.UserStatus.CellPhone = status[0].CellPhone;
+                App.UserStatus.Customer = status[0].Customer;
+                App.UserStatus.Division = status[0].Division;
+                App.UserStatus.Extension = status[0].Extension;
+                App.UserStatus.Name = status[0].Name;
+                App.UserStatus.PunchedInMinutes = status[0].PunchedInMinutes;
+                App.UserStatus.StatusDateTime = status[0].StatusDateTime;
+                App.UserStatus.TaskDescription = status[0].TaskDescription;
+                App.UserStatus.TaskID = status[0].TaskID;
+                App.UserStatus.TaskPunchInDateTime = status[0].TaskPunchInDateTime;
+                App.UserStatus.WeeklyHoursWorked = status[0].WeeklyHoursWorked;
+                App.UserStatus.WorkStatus = status[0].WorkStatus;
+
+                // The notification and UserStatusUpdated fire only on a change into Available,
+                // never on a change into Unavailable.
+                if (App.UserStatus.WorkStatus == (int)Status.Available)
+                {
+                    await DependencyService.Get<INotificationManager>().ScheduleNotification(NotificationCenterHandler.NotificationTitle, NotificationCenterHandler.NotificationMessage, NotificationCenterHandler.NotificationID);
+                    StatusChecker.UserStatusUpdated?.Invoke(null, EventArgs.Empty);
+                }
+
+                // Raised on every detected status change, whichever direction.
+                StatusChecker.PunchedInSinceChanged?.Invoke(null, EventArgs.Empty);
+                StatusChecker.SyncTime = StatusChecker.SyncTime.AddMinutes(Settings.SyncFrequency);
+            }
+
+            // This runs on every call, so after a detected change SyncTime advances by twice
+            // SyncFrequency, e.g. 10 minutes when the frequency is 5.
+            StatusChecker.SyncTime = StatusChecker.SyncTime.AddMinutes(Settings.SyncFrequency);
+        }
+    }
+}

@@ -1,0 +1,134 @@
+using MobileTime_vNext.Models;
+using MobileTime_vNext.Resx;
+using MobileTime_vNext.ViewModels;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Net.Http;
+using System.Xml;
+using Xamarin.Forms;
+
+namespace MobileTime_vNext.Services
+{
+    /// <summary>
+    /// Service client for adding expenses and their receipt images; every call posts form fields to
+    /// the web service and reads a single XML reply.
+    /// </summary>
+    public class ExpenseStore : BaseViewModel, IExpenseStore<Expense>
+    {
+        /// <summary>
+        /// Set per platform in the constructor but never read in this class.
+        /// </summary>
+        string Logger;
+        public ExpenseStore()
+        {
+            
+                if (Device.RuntimePlatform == Device.Android)
+                {
+                    Logger = "MobileTime_vNext_Android";
+                }
+
+                else if (Device.RuntimePlatform == Device.iOS)
+                {
+                    Logger = "MobileTime_vNext_iOS";
+                }
+                else
+                {
+                    Logger = "MobileTime_vNext_WP";
+                }
+            
+        }
+
+        /// <summary>
+        /// Returns the new expense id parsed from the reply text. Network, XML and parse failures
+        /// are not caught here, so they reach the caller.
+        /// </summary>
+        public async Task<long> Add(string PWDToken,
+                              long TaskID, 
+                              string VendorName, 
+                              string VendorInvoiceNbr, 
+                              double ReceiptAmt, 
+                              double Gallons, int Mileage, int Expensetype)
+        {
+
+            var timetaskUrl = App.MobileTimeSvc + "AddExpense"; //Local
+
+            HttpClient myClient = null;
+
+            var parameters = new Dictionary<string, string>();
+
+            myClient = new HttpClient();
+
+            parameters.Add("authtoken", PWDToken);
+            parameters.Add("taskid", TaskID.ToString());
+            parameters.Add("vendorname", VendorName);
+            parameters.Add("vendorInvoiceNbr", VendorInvoiceNbr);
+            // Doubles are formatted with the current culture, so a comma decimal separator reaches
+            // the service as "12,5" rather than "12.5".
+            parameters.Add("receiptamt", ReceiptAmt.ToString());
+            parameters.Add("gallons", Gallons.ToString());
+            parameters.Add("mileage", Mileage.ToString());
+            parameters.Add("expensetype", Expensetype.ToString());
+
+            var formContent = new FormUrlEncodedContent(parameters);
+            var postResponse = await myClient.PostAsync(timetaskUrl, formContent);
+
+            var postResult = await postResponse.Content.ReadAsStringAsync();
+
+            //*** Load XML ***
+            XmlDocument doc = new XmlDocument();
+            // No resolver, so external entities and DTDs in the reply are never fetched.
+            doc.XmlResolver = null;
+            var arg_content = postResult;
+            // ReadAsStringAsync yields an empty string rather than null for an empty body, and
+            // LoadXml then throws on it.
+            if (arg_content != null)
+                doc.LoadXml(arg_content);
+
+            // InnerText joins all text in the document, so the reply must hold one bare value or
+            // an error text.
+            string svcMsg = doc.InnerText;
+            //*** Return Error Message ***
+            if (svcMsg.Contains("error"))
+                throw new System.Exception(svcMsg);
+            else
+                return Convert.ToInt64(svcMsg);
+        }
+
+        /// <summary>
+        /// Posts the image as Base64 in a form field; a null array makes Convert.ToBase64String
+        /// throw before any request is sent.
+        /// </summary>
+        public async Task<bool> AddExpenseImage(string PWDToken, long ExpenseID, byte[] ExpenseImage)
+        {
+
+            var timetaskUrl = App.MobileTimeSvc + "AddExpenseImage"; //Local
+
+            HttpClient myClient = null;
+
+            var parameters = new Dictionary<string, string>();
+
+            myClient = new HttpClient();
+
+            parameters.Add("authtoken", PWDToken);
+            parameters.Add("expenseID", ExpenseID.ToString());
+            parameters.Add("expenseimage", Convert.ToBase64String(ExpenseImage));
+
+            var formContent = new FormUrlEncodedContent(parameters);
+            var postResponse = await myClient.PostAsync(timetaskUrl, formContent);
+
+            var postResult = await postResponse.Content.ReadAsStringAsync();
+			XmlDocument doc = new XmlDocument();
+			doc.XmlResolver = null;
+			var arg_content = postResult;
+			if (arg_content != null)
+				doc.LoadXml(arg_content);
+			//*** Load Values from XML ***
+			string svcMsg = doc.InnerText;
+			// The reply must read "True" or "False" (any case); anything else throws
+			// FormatException to the caller.
+			return Convert.ToBoolean(svcMsg);
+        }
+    }
+}

@@ -1,0 +1,172 @@
+using MobileTime_vNext.Models;
+using MobileTime_vNext.Resx;
+using MobileTime_vNext.ViewModels;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Data;
+using System.Threading.Tasks;
+using System.Net.Http;
+using System.Xml;
+using Xamarin.Forms;
+
+namespace MobileTime_vNext.Services
+{
+    /// <summary>
+    /// Service client for batch approvals and customer search; failures are reported through
+    /// Messages and turned into false or an empty list.
+    /// </summary>
+    public class JobStore : BaseViewModel, IJobStore<Job>
+    {
+      string Logger;
+		public JobStore ()
+		{
+			
+				if (Device.RuntimePlatform == Device.Android)
+				{
+					Logger = "MobileTime_vNext_Android";
+				}
+
+				else if (Device.RuntimePlatform == Device.iOS)
+				{
+					Logger = "MobileTime_vNext_iOS";
+				}
+				else
+				{
+					Logger = "MobileTime_vNext_WP";
+				}
+			
+		}
+        /// <summary>
+        /// Returns false both when the service says false and on any exception, so callers cannot
+        /// tell the two apart.
+        /// </summary>
+        public async Task<bool> AddBatchApproval(string AuthToken, string Customer, double Lng, double Lat)
+        {
+            try
+            {
+                HttpClient myClient = null;
+
+                var timeappUrl = App.MobileTimeSvc + "AddBatchApproval";
+
+                var parameters = new Dictionary<string, string>();
+                myClient = new HttpClient();
+
+                parameters.Add("authtoken", AuthToken);
+                // The customer argument is sent under the field name "projectName".
+                parameters.Add("projectName", Customer);
+                // Coordinates use the current culture's decimal separator.
+                parameters.Add("lng", Lng.ToString());
+                parameters.Add("lat", Lat.ToString());
+                
+                var formContent = new FormUrlEncodedContent(parameters);
+                var postResponse = await myClient.PostAsync(timeappUrl, formContent);
+
+                var postResult = await postResponse.Content.ReadAsStringAsync();
+				XmlDocument doc = new XmlDocument();
+				doc.XmlResolver = null;
+				var arg_content = postResult;
+				if (arg_content != null)
+					doc.LoadXml(arg_content);
+
+				//*** Load Values from XML ***
+				string svcMsg = doc.InnerText;
+				//*** Return Error Message ***
+				if (svcMsg.Contains("error"))
+					throw new System.Exception(svcMsg);
+				else
+					return Convert.ToBoolean(svcMsg);
+            }
+            catch (Exception ex)
+            {
+                // Stores the message for the UI before logging it.
+                Messages.Instance.ErrorMessage = ex.Message;
+                Messages.Instance.WriteDebugMessage("AddBatchApproval", ex.Message);
+                return false;
+            }
+        }
+
+		/// <summary>
+		/// Returns an empty list on any failure, never null.
+		/// </summary>
+		public async Task<List<Job>> GetCustomerListAsync(string AuthCode, string Customer, string ProjectID, string Description)
+		{
+            try
+            {
+				var timetaskUrl = App.MobileTimeSvc + "GetCustomerSearch"; //Local
+
+				HttpClient myClient = null;
+
+				var parameters = new Dictionary<string, string>();
+
+				myClient = new HttpClient();
+
+				parameters.Add("authtoken", AuthCode);
+				parameters.Add("customer", Customer);
+				parameters.Add("projectid", ProjectID);
+				parameters.Add("name", Description);
+
+
+				var formContent = new FormUrlEncodedContent(parameters);
+				var postResponse = await myClient.PostAsync(timetaskUrl, formContent);
+
+
+
+
+
+				var postResult = await postResponse.Content.ReadAsStringAsync();
+				//*** Load XML ***
+
+                var myDataSet = new DataSet();
+
+                // DataSet.ReadXml infers tables from the reply; a reply with no row elements
+                // leaves Tables empty, and Tables[0] then throws rather than returning null.
+                var xmlReader = System.Xml.XmlReader.Create(new System.IO.StringReader(postResult));
+
+                myDataSet.ReadXml(xmlReader);
+
+                var custList = new List<Job>();
+
+                if (myDataSet.Tables[0] != null)
+                {
+
+                    // Only the first inferred table is read; each row must carry every named
+                    // column, or the indexer throws and the whole result becomes empty.
+                    foreach (DataRow newrow in myDataSet.Tables[0].Rows)
+                    {
+
+                        var newCust = new Job()
+                        {
+                            ADDRESS1 = newrow["Address_1"].ToString(),
+                            ADDRESS2 = newrow["Address_2"].ToString(),
+                            ADDRESS3 = newrow["Address_3"].ToString(),
+                            ADDRESS4 = newrow["Address_4"].ToString(),
+                            CITY = newrow["City"].ToString(),
+                            STATE = newrow["State"].ToString(),
+                            ADD_BY = newrow["ADD_BY"].ToString(),
+                            ADD_DATE = newrow["ADD_DATE"].ToString(),
+                            Name = newrow["Cust_Name"].ToString(),
+                            CUSTOMER = newrow["customer"].ToString(),
+                            EMAIL = newrow["email"].ToString(),
+                            NOTES = newrow["notes"].ToString(),
+                            ZIP = newrow["Zip"].ToString(),
+                            CUST_KEY = Convert.ToInt32(newrow["cust_key"])
+
+                        };
+
+                        custList.Add(newCust);
+                    }
+                }
+
+                return custList;
+            }
+            catch (Exception ex)
+			{
+				Messages.Instance.ErrorMessage = ex.Message;
+				Messages.Instance.WriteDebugMessage("GetCustomerListAsync", ex.Message);
+                return new List<Job>();
+			}
+		}
+        
+    }
+}

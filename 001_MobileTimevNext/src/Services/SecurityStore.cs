@@ -1,0 +1,133 @@
+using MobileTime_vNext.Models;
+using MobileTime_vNext.Resx;
+using MobileTime_vNext.ViewModels;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Net.Http;
+using System.Xml;
+using Xamarin.Forms;
+
+namespace MobileTime_vNext.Services
+{
+    /// <summary>
+    /// Service client for sign-in and the last-login check.
+    /// </summary>
+    public class SecurityStore : BaseViewModel, ISecurityStore
+    {
+        string Logger;
+        public SecurityStore()
+        {
+            // Independent ifs; on platforms other than these three Logger stays null.
+            if (Device.RuntimePlatform == Device.Android)
+            {
+                Logger = "MobileTime_vNext_Android";
+            }
+            if (Device.RuntimePlatform == Device.iOS)
+            {
+                Logger = "MobileTime_vNext_iOS";
+            }
+            if (Device.RuntimePlatform == Device.UWP)
+            {
+                Logger = "MobileTime_vNext_UWP";
+            }
+        }
+
+		/// <summary>
+		/// Returns null on any failure, including an error reply.
+		/// </summary>
+		public async Task<DateTime?> CheckLastLog(string AuthToken)
+		{
+			try {
+				HttpClient myClient = null;
+
+				var addClaim = App.MobileTimeSvc + "CheckLastLog";
+
+				var parameters = new Dictionary<string, string>();
+
+				myClient = new HttpClient();
+
+				parameters.Add("authtoken", AuthToken);
+
+
+				var formContent = new FormUrlEncodedContent(parameters);
+				var postResponse = await myClient.PostAsync(addClaim, formContent);
+
+				var postResult = await postResponse.Content.ReadAsStringAsync();
+				//*** Load XML ***
+				XmlDocument doc = new XmlDocument();
+				doc.XmlResolver = null;
+				var arg_content  = postResult;
+				if (arg_content != null)
+					doc.LoadXml(arg_content);
+
+				//*** Load Values from XML ***
+				string svcMsg = doc.InnerText;
+				//*** Return Error Message ***
+				if (svcMsg.Contains("error"))
+					throw new System.Exception(svcMsg);
+				else
+					return Convert.ToDateTime(svcMsg);
+			}
+			catch (Exception ex)
+			{
+				Messages.Instance.ErrorMessage = ex.Message;
+				Messages.Instance.WriteDebugMessage("CheckLastLog", ex.Message);
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// Returns the reply text as the sign-in result, or null when the call fails or the reply
+		/// contains "error".
+		/// </summary>
+		public async Task<string> Login(string UserName, string Password)
+        {
+			try
+			{
+				HttpClient myClient = null;
+
+				//Read addr from properties
+				var loginUrl = App.MobileTimeSvc + "Login";
+
+				var parameters = new Dictionary<string, string>();
+
+				myClient = new HttpClient();
+
+				parameters.Add("username", UserName);
+				parameters.Add("password", Password);
+
+				var formContent = new FormUrlEncodedContent(parameters);
+				var postResponse = await myClient.PostAsync(loginUrl, formContent);
+
+
+				var postResult = await postResponse.Content.ReadAsStringAsync();
+
+				//*** Load XML ***
+				XmlDocument doc = new XmlDocument();
+				doc.XmlResolver = null;
+				var arg_content = postResult;
+				if (arg_content != null)
+					doc.LoadXml(arg_content);
+
+				//*** Load Values from XML ***
+				string svcMsg = doc.InnerText;
+				//*** Return Error Message ***
+				if (svcMsg.Contains("error"))
+					throw new System.Exception(svcMsg);
+				else
+					return Convert.ToString(svcMsg);
+			}
+			catch(Exception ex)
+			{
+				//*** Return Error Message ***
+				Messages.Instance.ErrorMessage = ex.Message;
+				Messages.Instance.WriteDebugMessage("Login", ex.Message);
+				return null;
+			}
+
+
+        }
+    }
+}

@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Net.Http;
+using System.Threading.Tasks;
+using MobileTime_vNext.Models;
+using MobileTime_vNext.Security;
+using MobileTime_vNext.ViewModels;
+using Newtonsoft.Json;
+using Xamarin.Forms;
+
+using System.Xml;
+
+namespace MobileTime_vNext.Services
+{
+    /// <summary>
+    /// Client for vendor registration and for the location-based vendor search.
+    /// </summary>
+    public class VendorStore : BaseViewModel, IVendorStore<Vendor>
+    {
+        private string Logger;
+
+        /// <summary>
+        /// Registers a vendor and returns its new ID. It returns -1 when the service rejects it and
+        /// -99999 when there is no response or a 404, so callers can tell the two failures apart.
+        /// </summary>
+        public async Task<long> AddVendorAsync(string AuthToken, string Name, double Longitude, double Latitude)
+        {
+            string requestUrl = MobileTime_vNext.Constants.RestUrl + "/GetMobileTimeData/" + "/RegisterVendor";
+
+            HttpClient httpClient = new HttpClient();
+
+            httpClient.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
+            httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", AuthToken);
+
+            // The coordinates use the device's current culture when formatted, so a comma decimal
+            // separator may reach the service.
+            var values = new Dictionary<string, string>
+                            {
+                                { "Name", Name },
+                                { "Latitude", Latitude.ToString() }, //we have to pass as string as the REST service will not accept numbers as part of HTMLcontent
+                                { "Longitude", Longitude.ToString() }
+                            };
+
+            var content = new FormUrlEncodedContent(values);
+            var task = httpClient.PostAsync(requestUrl, content);
+            var response = await task;
+
+            XmlDocument doc = new XmlDocument();
+            doc.XmlResolver = null;
+
+            if ((response != null) && (response.StatusCode) != System.Net.HttpStatusCode.NotFound)
+            {
+                var T = await response.Content.ReadAsStringAsync();
+                doc.LoadXml(T);
+
+                if (doc.GetElementsByTagName("string")[0].InnerText != "-1")
+                {
+                    // The ID is parsed as a double first, so a reply like "42.0" still converts;
+                    // the fraction is truncated.
+                    return (Int64)Convert.ToDouble(doc.GetElementsByTagName("string")[0].InnerText);
+                }
+                else
+                {
+                    return -1;
+                }
+            }
+            else //Serious error, the service is not available!
+            {
+                return -99999;
+            }
+        }
+
+        /// <summary>
+        /// Searches vendors by name near the given point. The filter and coordinates are placed raw
+        /// into the URL path, so characters such as '/' or '?' change the route.
+        /// </summary>
+        public async Task<List<Vendor>> GetVendorsByNameAsync(string AuthToken, string filter, double Longitude, double Latitude)
+        {
+            string requestUrl = MobileTime_vNext.Constants.RestUrl + "/GetMobileTimeData/" + "/FilterVendorListByName/" + filter.ToString() + "/" + Longitude.ToString() + "/" + Latitude.ToString();
+
+            HttpClient httpClient = new HttpClient();
+
+            httpClient.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
+            httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", AuthToken);
+
+            var task = httpClient.GetAsync(requestUrl);
+            var response = await task;
+
+            List<Vendor> L = new List<Vendor>();
+
+            if ((response != null) && (response.StatusCode) != System.Net.HttpStatusCode.NotFound) //Valid HTTP response
+            {
+                if (response.StatusCode == System.Net.HttpStatusCode.OK)
+                {
+                    var content = await response.Content.ReadAsStringAsync();
+                    DataSet Dataset = JsonConvert.DeserializeObject<DataSet>(content);
+                    if (Dataset.Tables[0].Rows.Count > 0)
+                    {
+                        // Columns are read by position, in this order: ID, name, created,
+                        // modified, longitude, latitude and distance in miles. The direct casts
+                        // need exact types, for example Int64 and not Int32.
+                        foreach (DataRow R in Dataset.Tables[0].Rows)
+                        {
+                            Vendor vendor = new Vendor
+                            {
+                                IX_Vendor = (Int64)R.ItemArray.GetValue(0),
+                                Name = (String)R.ItemArray.GetValue(1),
+                                DateCreated = (DateTime)R.ItemArray.GetValue(2),
+                                DateModified = (DateTime)R.ItemArray.GetValue(3),
+                                Longitude = (double)R.ItemArray.GetValue(4),
+                                Latitude = (double)R.ItemArray.GetValue(5),
+                                MiFromCurrent = (double)R.ItemArray.GetValue(6)
+                            };
+                           
+                            L.Add(vendor);
+                        }
+                    }
+                    // Unlike the vehicle list, an empty result gives an empty list, and null only
+                    // on failure.
+                    return L;
+                }
+                else
+                {
+                    return null;
+                }
+            }
+            else //Serious error, the service is not available!
+            {
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,562 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Input;
+
+using Xamarin.Forms;
+using Plugin.Geolocator;
+using Plugin.Geolocator.Abstractions;
+
+using MobileTime_vNext.Views;
+
+using MobileTime_vNext.Models;
+
+namespace MobileTime_vNext.ViewModels
+{
+    /// <summary>
+    /// View model for the clock-in/clock-out screen. The mode comes from the dashboard's IsClockIn
+    /// flag. Start fields drive clock-in and end fields drive clock-out, and each save is accepted
+    /// only when its date falls on today.
+    /// </summary>
+    public class JobInViewModel : BaseViewModel
+    {
+        String Logger = "MLkpjI";
+
+        IPageService _PageService;
+
+        private DashboardViewModel _viewModel;
+        public EventHandler UserTaskChange;
+
+
+        private Customer _SelectedCustomer;
+        private Job _SelectedJob;
+
+        private String _JobName;
+        public String JobName
+        {
+            set { SetProperty(ref _JobName, value); }
+        }
+
+        private String _CustomerName;
+        public String CustomerName
+        {
+            set { SetProperty(ref _CustomerName, value); }
+        }
+
+        private DateTime _JobStartDate;
+        public DateTime JobStartDate
+        {
+            set { SetProperty(ref _JobStartDate, value); }
+        }
+
+        private TimeSpan _JobStartTime;
+        public TimeSpan JobStartTime
+        {
+            set { SetProperty(ref _JobStartTime, value); }
+        }
+
+        private DateTime _JobEndDate;
+        public DateTime JobEndDate
+        {
+            set { SetProperty(ref _JobEndDate, value); }
+        }
+
+        private TimeSpan _JobEndTime;
+        public TimeSpan JobEndTime
+        {
+            set { SetProperty(ref _JobEndTime, value); }
+        }
+
+        private String _JobWorkDone;
+        public String JobWorkDone
+        {
+            set { SetProperty(ref _JobWorkDone, value); }
+        }
+
+        private String _Materials;
+        public String Materials
+        {
+            set { SetProperty(ref _Materials, value); }
+        }
+
+        private String _Lunch;
+        public String Lunch
+        {
+            set { SetProperty(ref _Lunch, value); }
+        }
+
+        private Boolean _EnableExpenseAdd;
+        public Boolean EnableExpenseAdd
+        {
+            set { SetProperty(ref _EnableExpenseAdd, value); }
+        }
+
+        private Boolean isLoading;
+        public Boolean IsLoading
+        {
+            set { SetProperty(ref isLoading, value); }
+        }
+
+        private Boolean _AreButtonsEnabled;
+        public Boolean AreButtonsEnabled
+        {
+            set { SetProperty(ref _AreButtonsEnabled, value); }
+        }
+
+        private Boolean _UseCurrentPosition;
+        public Boolean UseCurrentPosition
+        {
+            set { SetProperty(ref _UseCurrentPosition, value); }
+        }
+
+        private Boolean _ShowClockOutControls;
+        public Boolean ShowClockOutControls
+        {
+            set { SetProperty(ref _ShowClockOutControls, value); }
+        }
+
+        private Boolean _ShowCurrentPositionControls;
+        public Boolean ShowCurrentPositionControls
+        {
+            set { SetProperty(ref _ShowCurrentPositionControls, value); }
+        }
+
+        private Boolean _EnableEdit;
+        public Boolean EnableEdit
+        {
+            set { SetProperty(ref _EnableEdit, value); }
+        }
+
+        private UserTask _editTask;
+
+        public ICommand CommandSaveJob;
+        public ICommand CommandCustomerSearchView;
+        public ICommand CommandJobSearchView;
+        public ICommand CommandJobExpense;
+        public ICommand CommandMaterialListView;
+
+        public JobInViewModel(DashboardViewModel viewModel, 
+            UserTask editTask, 
+            IPageService pageService)
+        {
+            Title = "Job In";
+
+            _viewModel = viewModel;
+
+            _PageService = pageService;
+
+            _editTask = editTask;
+
+            // A negative result sends the screen down the first-time path. That path offers the
+            // current-position controls and defaults UseCurrentPosition to true.
+            int daysFromLunch = App.IsPastTime(System.TimeSpan.FromDays(1));
+            ShowCurrentPositionControls = daysFromLunch < 0;
+
+            // First time logging In
+            if (daysFromLunch < 0 || _editTask != null)
+            {
+                UseCurrentPosition = true;
+
+                // When an existing task is being edited and already names a customer, the customer
+                // and job are preloaded. Position use then depends on how far the device is from
+                // that job's stored coordinates.
+                if (_editTask != null && _editTask.CustomerId > 0)
+                {
+                    UseCurrentPosition = false;
+
+                    SelectedCustomer = App.Database.GetCustomer(_editTask.CustomerId);
+
+                    Job currentJob = App.Database.GetJob(_editTask.JobId);
+
+                    SelectedJob = currentJob;
+
+                    // This assumes the task's JobId resolves to a job. A null from GetJob would
+                    // throw when its coordinates are read.
+                    double distance = App.GetDistance(currentJob.Latitude, currentJob.Longitude);
+
+                    // Position is used only when the device is at least 1 unit away from the job,
+                    // for example 1.0 or more. Anything closer keeps the job's own location.
+                    UseCurrentPosition = distance >= 1;
+                }
+
+                JobStartDate = DateTime.UtcNow.Date;
+            }
+            else
+            {
+                JobStartDate = DateTime.UtcNow.Date;
+            }
+
+            // Customer and job stay editable only for a new entry, or for an edited task that has
+            // neither a customer nor a job yet.
+            EnableEdit = editTask == null 
+                || (editTask.CustomerId == null 
+                && editTask.JobId == null);
+
+            JobName = "";
+
+            // Commands are created before BindForm so they exist even if binding throws partway
+            // through.
+            CommandSaveJob = new Command(SaveJob);
+            CommandCustomerSearchView = new Command(CustomerSearchView);
+            CommandJobSearchView = new Command(JobSearchView);
+            CommandJobExpense = new Command(JobExpense);
+            CommandMaterialListView = new Command(MaterialListView);
+
+
+            BindForm();
+        }
+
+        /// <summary>
+        /// Fills the form from the open job, the current task and any task being edited. Later
+        /// blocks overwrite earlier ones, so an edited task's times win over the open job's times.
+        /// </summary>
+        public void BindForm()
+        {
+            UserTask task = App.Database.GetCurrentTask();
+
+            // logging In
+            Job current = App.Database.GetCurrentJob(true);
+
+            Boolean hasTask = current != null && task != null;
+
+            ShowClockOutControls = hasTask;
+
+            if (current != null || _editTask != null)
+            {
+
+                // This means we are logging in
+                if (current != null && current.EndTime == null) { 
+                    JobStartTime = current.StartTime.Value.TimeOfDay;
+                    JobStartDate = current.StartTime.Value;
+                }
+
+                // A closed job makes the next entry start where it ended, so consecutive entries
+                // do not overlap.
+                if (current != null && current.EndTime != null)
+                {
+                    JobStartTime = current.EndTime.Value.TimeOfDay;
+                    JobStartDate = current.EndTime.Value;
+                }
+
+                if (_editTask != null)
+                {
+                    // Both ClockIn and ClockOut must have values here, because .Value throws on a
+                    // null.
+                    JobStartTime = _editTask.ClockIn.Value.TimeOfDay;
+                    JobEndTime = _editTask.ClockOut.Value.TimeOfDay;
+
+                    JobStartDate = _editTask.ClockIn.Value;
+                    JobEndDate = _editTask.ClockOut.Value;
+
+                    task = _editTask;
+                }
+
+                // Details are loaded only while a current job exists. An edited task without a
+                // current job keeps only its times.
+                if (current != null && task != null) {
+
+                    Job job = App.Database.GetJob(task.JobId);
+
+                    // A customer chosen earlier, for example in the constructor, is not replaced.
+                    // A job with no customer looks up id 0.
+                    if (_SelectedCustomer == null)
+                    {
+                        this.SelectedCustomer = App.Database.GetCustomer(job.CustomerId ?? 0);
+                    }
+
+                    int duration = App.Database.GetTimeLinePercentage();
+
+                    IList<JobMaterial> jobMaterials = App.Database.GetJobMaterials(job.Id);
+
+                    if (jobMaterials.Count <= 0)
+                    {
+                        this.Materials = "";
+                    }
+                    else
+                    {
+                        // Material names are shown as a single comma-separated string, for example
+                        // "Pipe,Valve".
+                        this.Materials = string.Join(",", jobMaterials.Select(jm => jm.Name).ToList());
+                    }
+
+                    // Expenses can be added only once the timeline value reaches 55 or more.
+                    this.EnableExpenseAdd = duration >= 55;                    
+
+                    if (this._SelectedCustomer != null)
+                        this.CustomerName = this._SelectedCustomer.Name;
+
+                    this.JobName = job.JobName;
+                    this.SelectedJob = job;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Any customer change clears the job name, because the previously selected job may belong
+        /// to another customer.
+        /// </summary>
+        public Customer SelectedCustomer
+        {
+            set {
+
+                if (value == null)
+                {
+                    _SelectedCustomer = null;
+
+                    JobName = "";
+                    CustomerName = "";
+                }
+                else
+                {
+                    _SelectedCustomer = value;
+
+                    JobName = "";
+                    CustomerName = _SelectedCustomer.Name;
+                }
+            }
+        }
+
+        public Job SelectedJob
+        {
+            set
+            {
+
+                if (value == null)
+                {
+                    _SelectedJob = null;
+
+                    JobName = "";
+                }
+                else
+                {
+                    _SelectedJob = value;
+
+                    JobName = _SelectedJob.JobName;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Saves a clock-in or clock-out. Buttons are disabled first so a second tap cannot start a
+        /// parallel save. Every early exit that keeps the screen open turns them back on.
+        /// </summary>
+        private async void SaveJob()
+        {
+            UserTask userTask = App.Database.GetCurrentTask();
+
+            AreButtonsEnabled = false;
+            IsLoading = true;
+
+            Position location = new Position();
+
+            // If any permission is missing, the modal closes without saving.
+            int missingPermissions = await App.CheckPermissions();
+
+            if (missingPermissions > 0) {
+                IsLoading = false;
+                AreButtonsEnabled = false;
+
+                await _PageService.PopModalAsync();
+
+                return;
+            } else if (_UseCurrentPosition && _SelectedJob == null) {
+
+                this.Title = "Saving Job";
+
+                IGPSNotification notification = DependencyService.Get<IGPSNotification>();
+
+                notification.TurnOnNotification();
+
+                // The sync is expected to refresh the app's stored position. It gets 10 seconds
+                // before the stored coordinates are treated as unavailable.
+                Task syncRequest = App.DataManager.StartSync(true);
+
+                Task timeout = Task.Delay(TimeSpan.FromSeconds(10));
+
+                Task firstToFinish = await Task.WhenAny(syncRequest, timeout);
+
+                // The GPS notification is turned off whichever task finishes first.
+                notification.TurnOffNotification();
+
+                if (firstToFinish == timeout)
+                {
+                    // With the customer name "fakelocation", a timeout falls back to a direct
+                    // geolocator read, also limited to 10 seconds, instead of aborting.
+                    if (_CustomerName != "fakelocation")
+                    {
+                        await _PageService.DisplayAlert("Can't Find your Location", "Please check connectivity of GPS", "Ok");
+                    
+                        IsLoading = false;
+                        AreButtonsEnabled = true;
+
+                        return;
+                    }
+
+                    location = await CrossGeolocator.Current.GetPositionAsync(TimeSpan.FromSeconds(10));
+
+                } else {
+                    location.Latitude = App.Latitude;
+                    location.Longitude = App.Longitude;
+                }
+            }
+
+            try
+            {
+                int lunchMinutes = 0;
+
+                // Lunch is counted only for the exact string "Yes". Its length comes from the
+                // default duration, so "00:30" gives 30 minutes.
+                if (this._Lunch == "Yes")
+                {
+                    lunchMinutes = (int)TimeSpan.Parse(App.DefaultLaunchDuration).TotalMinutes;
+                }
+
+                if (_viewModel.IsClockIn)
+                {
+                    // This means you need to clock in
+                    DateTime startDateTime = new DateTime(_JobStartDate.Year, _JobStartDate.Month, _JobStartDate.Day, _JobStartTime.Hours, _JobStartTime.Minutes, _JobStartTime.Seconds);
+
+                    if (startDateTime.Date != DateTime.Today)
+                    {
+                        IsLoading = false;
+                        AreButtonsEnabled = true;
+
+                        await _PageService.DisplayAlert("Incorrect Clock in", "Please check Start Date/Time to clock in.", "Ok");
+
+                    } else if (_SelectedCustomer == null) {
+
+                        IsLoading = false;
+                        AreButtonsEnabled = true;
+
+                        await _PageService.DisplayAlert("Incorrect Clock in", "Please enter Customer/Location Title.", "Ok");
+
+                    } else { 
+                        await App.SaveJobIn(
+                            location.Latitude, 
+                            location.Longitude, 
+                            _SelectedCustomer, 
+                            _SelectedJob, 
+                            _JobStartTime,
+                            _JobStartDate, 
+                            _JobName,
+                            lunchMinutes,
+                            _UseCurrentPosition);
+
+                    // This sync runs only after SaveJobIn returns, so the new entry is included.
+                    await App.DataManager.StartSync(true);
+
+                    await _PageService.PopModalAsync();
+                    }
+                }
+                else
+                {
+                    DateTime endDateTime = new DateTime(_JobEndDate.Year, _JobEndDate.Month, _JobEndDate.Day, _JobEndTime.Hours, _JobEndTime.Minutes, _JobEndTime.Seconds);
+                    if (endDateTime.Date != DateTime.Today)
+                    {
+                        IsLoading = false;
+                        AreButtonsEnabled = true;
+
+                        await _PageService.DisplayAlert("Incorrect Clock Out", "Please check End Date/Time to clock out.", "Ok");
+
+                    }
+                    else
+                    {
+
+                        // Sync, the change event and navigation happen only when SaveJobOut
+                        // reports success.
+                        if (await App.SaveJobOut(
+                            location.Latitude,
+                            location.Longitude,
+                            _SelectedCustomer,
+                            userTask,
+                            _JobEndTime,
+                            _JobEndDate,
+                            _JobWorkDone,
+                            _Lunch,
+                            lunchMinutes,
+                            _UseCurrentPosition))
+                        {
+
+                            await App.DataManager.StartSync(true);
+
+                            UserTaskChange?.Invoke(this, null);
+
+                            await _PageService.PopNavigationAsync(new HomePage());
+                        }
+
+                        // This trace dereferences both selected customer and selected job. A null
+                        // in either lands in the catch below and shows an error even after a
+                        // successful save.
+                        Trace.WriteLine("End user task (SaveJobIn): Latitude: " + location.Latitude + ", Longitude: " + location.Longitude + ", CustomerId: " + _SelectedCustomer.Id + ", JobId: " + _SelectedJob.Id);
+
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                IsLoading = false;
+                AreButtonsEnabled = true;
+
+                await _PageService.DisplayAlert("Saving Job Error", e.Message, "Ok");
+
+                Debug.WriteLine("Error saving job. " + e.Message);
+            }
+            finally {
+                // Loading always clears. Buttons re-enable only on the paths that set them.
+                this.IsLoading = false;
+            }
+        }
+
+
+        private async void CustomerSearchView()
+        {
+            await _PageService.PushNavigationAsync(new CustomerSearchView(_SelectedCustomer));
+        }
+
+        /// <summary>
+        /// A job search needs a customer, because the list is scoped to that customer.
+        /// </summary>
+        private async void JobSearchView()
+        {
+            if (_SelectedCustomer == null)
+            {
+                await _PageService.DisplayAlert("Alert", "Please select Customer/Location Title", "OK");
+                return;
+            }
+
+            await _PageService.PushNavigationAsync(new JobsSearchView(_SelectedCustomer));
+        }
+
+        private async void JobExpense()
+        {
+            await _PageService.PushNavigationAsync(new JobExpenseView(_SelectedJob));
+        }
+
+        private async void MaterialListView()
+        {
+            await _PageService.PushNavigationAsync(new MaterialListView(_SelectedJob));
+        }
+        /// <summary>
+        /// Sets the field directly and bypasses the SelectedCustomer setter, but repeats its effect
+        /// of clearing the job name.
+        /// </summary>
+        private void OnCustomerSaved(Object source, Customer customer)
+        {
+            _SelectedCustomer = customer;
+            JobName = "";
+            CustomerName = customer.Name;
+        }
+
+        private void OnJobSaved(Object source, Job job)
+        {
+            this.SelectedJob = job;
+        }
+
+        private void OnSortDateFiltersSaved(object source, EventArgs arg)
+        {
+        }
+    }
+
+}

@@ -1,0 +1,102 @@
+using MobileTime_vNext.Models;
+using MobileTime_vNext.Services;
+using MobileTime_vNext.ViewModels;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace MobileTime_vNext.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AssetDetailView : ContentPage
+    {
+        AssetDetailViewModel viewModel;
+
+        /// <summary>
+        /// Resolved from the dependency service on every access, not cached.
+        /// </summary>
+        IGeolocationService GeolocationService => DependencyService.Get<IGeolocationService>();
+
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public AssetDetailView(AssetDetailViewModel viewModel)
+        {
+            InitializeComponent();
+            BindingContext = this.viewModel = viewModel;
+        }
+
+        /// <summary>
+        /// Starts the geolocation service every time the page shows, after the view model has run
+        /// its own appearing logic.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        protected override void OnAppearing()
+        {
+            viewModel.OnAppearing();
+            GeolocationService.ConnectService();
+        }
+
+        public AssetDetailViewModel ViewModel
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+                viewModel = value;
+                BindingContext = value;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private async void Save_Clicked(object sender, EventArgs e)
+        {
+
+            // SaveCommand runs synchronously here, so IsSave is read straight after Execute
+            // returns. The page only pops when the view model marks the save as done.
+            if (viewModel.SaveCommand.CanExecute(null))
+            {
+                viewModel.SaveCommand.Execute(null);
+                if(viewModel.IsSave)
+                    await Navigation.PopAsync();
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void TxtDestinLocationName_Focused(object sender, FocusEventArgs e)
+        {
+            // Focusing the destination refreshes the vendor list and shows the view model's
+            // message when a popup is flagged.
+            if (viewModel.ShowPopup == true)
+            {
+                viewModel.UpdateVendors();
+                DisplayAlert(viewModel.Title, viewModel.Message, viewModel.Cancel);
+            }
+        }
+
+        /// <summary>
+        /// Clears the typed text first, then the selected vendor, so the text-changed filter runs
+        /// on an empty string.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void ResetLocation_Clicked(object sender, EventArgs e)
+        {
+            txtLocation.Text = "";
+            viewModel.UpdateVendor(null);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void TxtLocation_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            viewModel.FilterVendors(txtLocation.Text);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void SearchJob_Clicked(object sender, EventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void TxtJob_Focused(object sender, FocusEventArgs e)
+        {
+        }
+    }
+}

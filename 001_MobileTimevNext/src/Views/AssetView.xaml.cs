@@ -1,0 +1,71 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using MobileTime_vNext.ViewModels;
+
+namespace MobileTime_vNext.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AssetView : ContentPage
+    {
+        /// <summary>
+        /// Created in the constructor; the ViewModel setter can swap it and the binding context
+        /// together.
+        /// </summary>
+        AssetViewModel viewModel;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public AssetView()
+        {
+            InitializeComponent();
+            BindingContext = viewModel = new AssetViewModel();
+        }
+
+        /// <summary>
+        /// Fetches data again each time the page appears, not only on first load.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        protected override void OnAppearing()
+        {
+            viewModel.FetchData();
+        }
+
+        /// <summary>
+        /// Keeps the field and the binding context pointing at the same view model.
+        /// </summary>
+        public AssetViewModel ViewModel
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+                viewModel = value;
+                BindingContext = value;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void AssetList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void EditMenuItem_Clicked(object sender, EventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void PickerAssets_Focused(object sender, FocusEventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void PickerAssets_SelectedIndexChanged(object sender, EventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void AssetList_Refreshing(object sender, EventArgs e)
+        {
+        }
+    }
+}

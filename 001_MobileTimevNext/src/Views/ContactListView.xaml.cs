@@ -1,0 +1,81 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using MobileTime_vNext.ViewModels;
+
+using Plugin.Connectivity;
+using Xamarin.Forms.PlatformConfiguration;
+
+namespace MobileTime_vNext.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ContactListView : ContentPage
+    {
+        /// <summary>
+        /// Owned by this page. The ViewModel setter replaces it along with the binding context.
+        /// </summary>
+        ContactViewModel viewModel;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public ContactListView()
+        {
+            InitializeComponent();
+            BindingContext = viewModel = new ContactViewModel();
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        protected override void OnAppearing()
+        {
+        }
+
+        /// <summary>
+        /// Keeps the field and the binding context in step.
+        /// </summary>
+        public ContactViewModel ViewModel
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+                viewModel = value;
+                BindingContext = value;
+            }
+        }
+
+        /// <summary>
+        /// Reads the entry's text instead of the event's new value. Each keystroke filters the list
+        /// again.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnContact_TextChanged(object sender, TextChangedEventArgs e)
+        {
+
+            viewModel.FilterList(txtContact.Text);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void ContactList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void Call_Clicked(object sender, EventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void Message_Clicked(object sender, EventArgs e)
+        {
+
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void Email_Clicked(object sender, EventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        protected void ListItems_Refreshing(object sender, EventArgs e)
+        {
+        }
+    }
+}

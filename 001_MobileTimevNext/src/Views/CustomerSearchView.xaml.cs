@@ -1,0 +1,67 @@
+using System;
+using MobileTime_vNext.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using MobileTime_vNext.Models;
+
+namespace MobileTime_vNext.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CustomerSearchView : ContentPage
+    {
+        /// <summary>
+        /// Comes from the caller, which also supplies the page service used for navigation and
+        /// alerts.
+        /// </summary>
+        CustomerSearchViewModel viewModel;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public CustomerSearchView(CustomerSearchViewModel _viewModel, IPageService pageService)
+        {
+            InitializeComponent();
+
+            BindingContext = this.viewModel = _viewModel;
+            // Must be set before the view model navigates or shows alerts.
+            viewModel.PageService = pageService;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        protected override void OnAppearing()
+        {
+        }
+
+        /// <summary>
+        /// The setter does not re-attach the page service, so a replacement view model needs its
+        /// own.
+        /// </summary>
+        public CustomerSearchViewModel ViewModel
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+                viewModel = value;
+                BindingContext = value;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void CustomerList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnCustomerSearch(object sender, TextChangedEventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnCancelClick(object sender, EventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnCustomerList_Refreshing(object sender, EventArgs e)
+        {
+        }
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using MobileTime_vNext.ViewModels;
+using Xamarin.Forms.Internals;
+using System.ComponentModel;
+using Xamarin.Forms.PlatformConfiguration;
+
+namespace MobileTime_vNext.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DashboardView : ContentPage, INotifyPropertyChanged
+    {
+        /// <summary>
+        /// Created in the constructor and bound at once, so dashboard bindings resolve on first
+        /// layout.
+        /// </summary>
+        DashboardViewModel viewModel;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public DashboardView()
+        {
+            InitializeComponent();
+
+            BindingContext = viewModel = new DashboardViewModel();
+        }
+
+        /// <summary>
+        /// Replaces both the field and the binding context together.
+        /// </summary>
+        public DashboardViewModel ViewModel
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+
+                viewModel = value;
+                BindingContext = value;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnJobListView_Clicked(object sender, EventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void UserStatus_Clicked(object sender, EventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void JobStatus_Clicked(object sender, EventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void MileageLog_Clicked(object sender, EventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void TaskSearch_Clicked(object sender, EventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void WriteLog_Clicked(object sender, EventArgs e)
+        {
+
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void CallStatus_Clicked(object sender, EventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnLogout_Clicked(object sender, EventArgs e)
+        {
+        }
+    }
+}

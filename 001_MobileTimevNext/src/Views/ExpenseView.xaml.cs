@@ -1,0 +1,355 @@
+using MobileTime_vNext.Services;
+using MobileTime_vNext.ViewModels;
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Plugin.Connectivity;
+
+namespace MobileTime_vNext.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ExpenseView : ContentPage
+    {
+        /// <summary>
+        /// Stays null when the page is built with the parameterless constructor, so the handlers
+        /// below need the other constructor.
+        /// </summary>
+        ExpenseViewModel viewModel;
+
+        IMediaPickerService mediaPicker => DependencyService.Get<IMediaPickerService>();
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public ExpenseView()
+        {
+            InitializeComponent();
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public ExpenseView(ExpenseViewModel viewModel)
+        {
+            InitializeComponent();
+            BindingContext = this.viewModel = viewModel;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        protected override void OnAppearing()
+        {
+
+            // Not awaited; the appearing logic that follows runs while string data may still be
+            // loading.
+            viewModel.FetchStringData();
+            viewModel.OnAppearing();
+            // With no photo the image is cleared. Fuel expenses show a fixed icon instead of the
+            // receipt file.
+            if (viewModel.Photo?.FileName == null)
+            {
+                Photo.Source = null;
+            }
+            else
+            {
+                Photo.Source = viewModel.ExpenseType?.ExpenseTypeName?.ToLower() == "fuel" ? "gps_icon_ai.png" : viewModel.Photo.FileName;
+            }
+            if (viewModel.ExpenseType != null)
+                gallonStack.IsVisible = viewModel.ExpenseType.IsFuel;
+
+            // A saved expense (ExpenseID above 0) keeps its photo, so both photo buttons are
+            // disabled.
+            if (viewModel.ExpenseID > 0)
+            {
+                TakePhotoButton.IsEnabled = false;
+                PickPhotoButton.IsEnabled = false;
+            }
+            else
+            {
+                TakePhotoButton.IsEnabled = true;
+                PickPhotoButton.IsEnabled = true;
+            }
+        }
+
+        public ExpenseViewModel ViewModel
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set
+            {
+                viewModel = value;
+                BindingContext = value;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        protected override void OnDisappearing()
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private async void OnTakePhoto_Clicked(object sender, EventArgs e)
+        {
+            viewModel.ValidateField();
+
+            // Zero stands in when the job has no coordinates; float.Parse throws on text that is
+            // not a number.
+            var jobLat = 0.0f;
+            var jobLng = 0.0f;
+
+            if (!string.IsNullOrEmpty(viewModel.Job?.JobLatitude))
+            {
+                jobLat = float.Parse(viewModel.Job.JobLatitude);
+            }
+            if (!string.IsNullOrEmpty(viewModel.Job?.JobLongitude))
+            {
+                jobLng = float.Parse(viewModel.Job.JobLongitude);
+            }
+            var photo = await mediaPicker.TakePhotoAsync();
+
+            // Falls back to the device's current location before checking for a photo, so the
+            // location is set even when the camera is cancelled.
+            if (string.IsNullOrEmpty(viewModel.Location))
+                viewModel.Location = viewModel.CurrentLocation.ToString();
+
+            if (photo == null)
+                return;
+
+            await PopPhoto(photo, jobLat, jobLng);
+        }
+
+        /// <summary>
+        /// Copies each picked photo into memory and hands it to the view model with the job
+        /// coordinates. Null entries are skipped. With several photos only the last remains in
+        /// viewModel.Photo.
+        /// </summary>
+        private async Task PopPhoto(PickPhotoResult[] photoResult, float latitude, float longitude)
+        {
+            foreach (var photo in photoResult)
+            {
+                if (photo != null)
+                {
+                    Stream stream = photo.GetStream();
+                    byte[] photoData;
+                    using (var memoryStream = new MemoryStream())
+                    {
+                        // Reads the whole stream into a byte array so the image can be resized and
+                        // stored apart from the picker's stream.
+                        await stream.CopyToAsync(memoryStream);
+                        photoData = memoryStream.ToArray();
+                    }
+
+
+                    viewModel.Photo = (new Models.Image
+                    {
+                        BitmapData = photoData,
+                        FileName = photo.FileName
+                    });
+
+                    // Resizing uses the job coordinates and punch-in location type, which the
+                    // image may be stamped with.
+                    viewModel.Photo.SetImageWithResize(photoData, latitude, longitude, viewModel.PunchInLocationType);
+                    Photo.Source = photo.FileName;
+                }
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private async void OnPickPhoto_Clicked(object sender, EventArgs e)
+        {
+            // Here, unlike the camera path, parse errors and picker failures are caught and shown
+            // as an alert.
+            try
+            {
+
+
+                viewModel.ValidateField();
+                var jobLat = 0.0f;
+                var jobLng = 0.0f;
+                var photo = await mediaPicker.PickPhotoAsync();
+                if (string.IsNullOrEmpty(viewModel.Location))
+                {
+
+                    viewModel.Location = viewModel.CurrentLocation.ToString();
+
+                }
+
+                if (!string.IsNullOrEmpty(viewModel.Job?.JobLatitude))
+                {
+                    jobLat = float.Parse(viewModel.Job.JobLatitude);
+                }
+                if (!string.IsNullOrEmpty(viewModel.Job?.JobLongitude))
+                {
+                    jobLng = float.Parse(viewModel.Job.JobLongitude);
+                }
+
+                if (photo != null)
+                {
+                    await PopPhoto(photo, jobLat, jobLng);
+                }
+                else
+                {
+                    // Cancelling the picker clears any earlier photo, leaving an image with no
+                    // data and no file name.
+                    viewModel.Photo = (new Models.Image()
+                    {
+                        BitmapData = null,
+                        FileName = null
+                    });
+                }
+
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Error", ex.Message, "OK");
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnVendor_Focused(object sender, EventArgs e)
+        {
+            // Mirrors the destination focus handler in the asset page: refreshes vendors, then
+            // shows the view model's message.
+            if (viewModel.ShowPopup == true)
+            {
+                viewModel.UpdateVendors();
+                DisplayAlert(viewModel.Title, viewModel.Message, viewModel.Cancel);
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnSave_Clicked(object sender, EventArgs e)
+        {
+            if (viewModel.SaveCommand.CanExecute(null))
+                viewModel.SaveCommand.Execute(null);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void Amount_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            // Empty text is ignored, so clearing the field keeps the last amount in the view
+            // model.
+            if (amount.Text != "" && amount.Text != null)
+            {
+                viewModel.Amount = amount.Text;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void Gallons_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (gallons.Text != "" && gallons.Text != null)
+            {
+                // Only whole numbers are taken. A value such as "3.5" fails to parse and the
+                // previous count remains.
+                if (int.TryParse(gallons.Text, out var gallonCount))
+                    viewModel.Gallons = gallonCount;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnExpenseType_Focused(object sender, FocusEventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnPickerExpenseType_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (viewModel.ExpenseType != null)
+            {
+                gallonStack.IsVisible = viewModel.ExpenseType.IsFuel;
+
+                // Only new expenses (ExpenseID 0) get their photo swapped to match the type.
+                if (viewModel.ExpenseID == 0)
+                    Photo.Source = viewModel.ExpenseType.IsFuel ? "gps_icon_ai.png" : null;
+            }
+
+            // Photos are enabled only for a chosen type that is not fuel. With no type, the null
+            // falls back to true and both buttons are disabled.
+            TakePhotoButton.IsEnabled = !(viewModel.ExpenseType?.IsFuel ?? true);
+            PickPhotoButton.IsEnabled = !(viewModel.ExpenseType?.IsFuel ?? true);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void TxtEndMiles_TextChanged(object sender, TextChangedEventArgs e)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private async void Job_Focused(object sender, FocusEventArgs e)
+        {
+            // The session flag picks job search over the account-code autocomplete popup.
+            if (ExpenseSession.Job)
+            {
+                await viewModel.FetchStringData();
+                viewModel.OpenSearchCommand.Execute(null);
+            }
+            else
+            {
+                PopupAutoComplete.IsVisible = true;
+                PopupAutoComplete.IsEnabled = true;
+                PopupAutoComplete.RefreshCommand.Execute(null);
+            }
+            // The vendor popup flag then overrides the popup shown above, so it can hide the
+            // autocomplete just opened.
+            if (viewModel.ShowVendorPopup == true)
+            {
+                PopupAutoComplete.IsVisible = viewModel.ShowVendorPopup;
+                PopupAutoComplete.IsEnabled = viewModel.ShowVendorPopup;
+
+            }
+            else
+            {
+                PopupAutoComplete.IsVisible = viewModel.ShowVendorPopup;
+                PopupAutoComplete.IsEnabled = viewModel.ShowVendorPopup;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void SearchJob_Clicked(object sender, EventArgs e)
+        {
+            if (ExpenseSession.Job)
+            {
+                viewModel.OpenSearchCommand.Execute(null);
+            }
+            else
+            {
+                PopupAutoComplete.IsVisible = true;
+                PopupAutoComplete.IsEnabled = true;
+                PopupAutoComplete.RefreshCommand.Execute(null);
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void RefreshJob_Clicked(object sender, EventArgs e)
+        {
+            // Refreshes the job list or the account codes, depending on the session flag. Neither
+            // refresh runs while offline.
+            if (ExpenseSession.Job)
+            {
+                if (!CrossConnectivity.Current.IsConnected)
+                {
+                    DisplayAlert("Network Connection", "Please check your internet connection", "OK");
+                }
+                else
+                {
+                    // Not awaited, so "Updated" shows before the refresh may have finished.
+                    viewModel.GetJobLists();
+
+                    DisplayAlert("Refresh Job List", "Updated", "OK");
+                }
+            }
+            else
+            {
+                if (!CrossConnectivity.Current.IsConnected)
+                {
+                    DisplayAlert("Network Connection", "Please check your internet connection", "OK");
+                }
+                else
+                {
+                    viewModel.GetAccountCode();
+
+                    DisplayAlert("Refresh Account Code", "Updated", "OK");
+                }
+
+            }
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using MobileTime_vNext.ViewModels;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace MobileTime_vNext.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class JobMaterialListView : ContentPage
+    {
+        public JobMaterialListView(JobMaterialListViewModel viewModel)
+        {
+
+        }
+
+        /// <summary>
+        /// Write-only: assigning sets the BindingContext that the material list bindings read from.
+        /// </summary>
+        public JobMaterialListViewModel ViewModel
+        {
+            set { this.BindingContext = value; }
+        }
+
+        private void ListItems_Refreshing(object sender, EventArgs e)
+        {
+
+        }
+    }
+}
