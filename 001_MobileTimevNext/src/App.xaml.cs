@@ -43,14 +43,14 @@ namespace MobileTime_vNext
         private static string _UserName;
         private static int _AppSource;
         public static int _PunchedInMinutes;
-        public static IDictionary<string, string> APPCLAIMS { set { _APPCLAIMS = value; } }
-        public static Dictionary<string, string> ClientIDs { set { _ClientIDs = value; } }
-        public static string AuthHeader { set { _AuthHeader = value; } }
-        public static Position CurrentPosition { set { _CurrentPosition = value; } }
-        public static string AuthToken { set { _AuthToken = value; } }
-        public static string UserName { set { _UserName = value; } }
-        public static int AppSource { set { _AppSource = value; } }
-        public static int PunchedInMinutes { set { _PunchedInMinutes = value; } }
+        public static IDictionary<string, string> APPCLAIMS { get { return _APPCLAIMS; } set { _APPCLAIMS = value; } }
+        public static Dictionary<string, string> ClientIDs { get { return _ClientIDs; } set { _ClientIDs = value; } }
+        public static string AuthHeader { get { return _AuthHeader; } set { _AuthHeader = value; } }
+        public static Position CurrentPosition { get { return _CurrentPosition; } set { _CurrentPosition = value; } }
+        public static string AuthToken { get { return _AuthToken; } set { _AuthToken = value; } }
+        public static string UserName { get { return _UserName; } set { _UserName = value; } }
+        public static int AppSource { get { return _AppSource; } set { _AppSource = value; } }
+        public static int PunchedInMinutes { get { return _PunchedInMinutes; } set { _PunchedInMinutes = value; } }
         private static int _CurrentStatus;
         private static Contact _LogedInContact;
         public static bool _ContactNeedsRefreshing;
@@ -61,16 +61,16 @@ namespace MobileTime_vNext
         private static DateTime? _StatusDateTime;
         private static bool _VerboseLogging;
         private static decimal _WeeklyHoursWorked;
-        public static int CurrentStatus { set { _CurrentStatus = value; } }
-        public static Contact LogedInContact { set { _LogedInContact = value; } }
-        public static bool ContactNeedsRefreshing { set { _ContactNeedsRefreshing = value; } }
-        public static int TaskID { set { _TaskID = value; } }
-        public static string TaskCustomer { set { _TaskCustomer = value; } }
-        public static string TaskDescription { set { _TaskDescription = value; } }
-        public static DateTime? TaskPunchInDateTime { set { _TaskPunchInDateTime = value; } }
-        public static DateTime? StatusDateTime { set { _StatusDateTime = value; } }
-        public static bool VerboseLogging { set { _VerboseLogging = value; } }
-        public static decimal WeeklyHoursWorked { set { _WeeklyHoursWorked = value; } }
+        public static int CurrentStatus { get { return _CurrentStatus; } set { _CurrentStatus = value; } }
+        public static Contact LogedInContact { get { return _LogedInContact; } set { _LogedInContact = value; } }
+        public static bool ContactNeedsRefreshing { get { return _ContactNeedsRefreshing; } set { _ContactNeedsRefreshing = value; } }
+        public static int TaskID { get { return _TaskID; } set { _TaskID = value; } }
+        public static string TaskCustomer { get { return _TaskCustomer; } set { _TaskCustomer = value; } }
+        public static string TaskDescription { get { return _TaskDescription; } set { _TaskDescription = value; } }
+        public static DateTime? TaskPunchInDateTime { get { return _TaskPunchInDateTime; } set { _TaskPunchInDateTime = value; } }
+        public static DateTime? StatusDateTime { get { return _StatusDateTime; } set { _StatusDateTime = value; } }
+        public static bool VerboseLogging { get { return _VerboseLogging; } set { _VerboseLogging = value; } }
+        public static decimal WeeklyHoursWorked { get { return _WeeklyHoursWorked; } set { _WeeklyHoursWorked = value; } }
         #endregion
 
         /// <summary>
@@ -81,6 +81,7 @@ namespace MobileTime_vNext
         public App()
         {
             InitializeComponent();
+            RegisterServices();
 
             bool isAuth = false;
             bool current = CrossConnectivity.Current.IsConnected;
@@ -126,13 +127,13 @@ namespace MobileTime_vNext
                     catch (Exception ex)
                     { }
                 }
-                MainPage = new LoginPage();
+                MainPage = new LoginView(new ViewModels.LoginViewModel(new ViewModels.PageService()));
             }
 
             // The timer is created with a one-second due time and a period of Timeout.Infinite, so
             // it fires once; every later run must be scheduled again through Change.
             t = new System.Threading.Timer(new TimerCallback(Tick),
-1000, 0, Timeout.Infinite);
+null, 1000, Timeout.Infinite);
             // create new session for each new app. session should live till app is closed.
             if (string.IsNullOrWhiteSpace(CommonVariables.SessionID))
                 CommonVariables.SessionID = Guid.NewGuid().ToString();
@@ -162,6 +163,7 @@ namespace MobileTime_vNext
         /// </summary>
         private void Location_PositionChanged(object sender, PositionEventArgs e)
         {
+            CurrentPosition = e.Position;
             if (CanSync())
             {
                 try

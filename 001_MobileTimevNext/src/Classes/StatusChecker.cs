@@ -29,6 +29,11 @@ namespace MobileTime_vNext.Classes
         public static event EventHandler ContactRefreshed;
         public static event EventHandler WeeklyHoursWorkedChanged;
 
+        /// <summary>
+        /// When the next sync is due; it starts at the app's start.
+        /// </summary>
+        public static DateTime SyncTime = DateTime.Now;
+
         public StatusChecker(int count)
         {
             invokeCount = 0;

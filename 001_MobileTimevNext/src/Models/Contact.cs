@@ -4,14 +4,14 @@ using Xamarin.Forms;
 namespace MobileTime_vNext.Models
 {
     /// <summary>
-    /// A chat contact. The properties are setters only, so the UI cannot read them back through
-    /// these members.
+    /// A chat contact.
     /// </summary>
     public class Contact
     {
         private string _Name;
         public string Name
         {
+            get { return _Name; }
             set { _Name = value; }
         }
 
@@ -19,6 +19,7 @@ namespace MobileTime_vNext.Models
         private string _PIN;
         public string PIN
         {
+            get { return _PIN; }
             set { _PIN = value; }
         }
 
@@ -29,72 +30,84 @@ namespace MobileTime_vNext.Models
         private DateTime? _DateCreated;
         public DateTime? DateCreated
         {
+            get { return _DateCreated; }
             set { _DateCreated = value; }
         }
 
         private DateTime? _DateModified;
         public DateTime? DateModified
         {
+            get { return _DateModified; }
             set { _DateModified = value; }
         }
 
         private string _Address;
         public string Address
         {
+            get { return _Address; }
             set { _Address = value; }
         }
 
         private string _City;
         public string City
         {
+            get { return _City; }
             set { _City = value; }
         }
 
         private string _State;
         public string State
         {
+            get { return _State; }
             set { _State = value; }
         }
 
         private string _Zip;
         public string Zip
         {
+            get { return _Zip; }
             set { _Zip = value; }
         }
 
         private string _Company;
         public string Company
         {
+            get { return _Company; }
             set { _Company = value; }
         }
 
         private string _Verified;
         public string Verified
         {
+            get { return _Verified; }
             set { _Verified = value; }
         }
 
         private string _Relation;
         public string Relation
         {
+            get { return _Relation; }
             set { _Relation = value; }
         }
 
         private string _PhoneNumber;
         public string PhoneNumber
         {
+            get { return _PhoneNumber; }
             set { _PhoneNumber = value; }
         }
 
         private string _Status;
         public string Status
         {
+            get { return _Status; }
             set { _Status = value; }
         }
 
         private string _Email;
         public string Email
         {
+            get { return _Email; }
             set { _Email = value; }
         }
 
@@ -105,12 +118,14 @@ namespace MobileTime_vNext.Models
         private DateTime? _StatusChangeTime;
         public DateTime? StatusChangeTime
         {
+            get { return _StatusChangeTime; }
             set { _StatusChangeTime = value; }
         }
 
         private string _TimeZone;
         public string TimeZone
         {
+            get { return _TimeZone; }
             set { _TimeZone = value; }
         }
 
@@ -120,6 +135,7 @@ namespace MobileTime_vNext.Models
         private FileImageSource _ContactAvailabilityImage;
         public FileImageSource ContactAvailabilityImage
         {
+            get { return _ContactAvailabilityImage; }
             set { _ContactAvailabilityImage = value; }
         }
     }

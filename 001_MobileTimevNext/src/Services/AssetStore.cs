@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Runtime.Serialization.Json;
 using System.Threading.Tasks;
-using MobileTime_vNext.Helpers;
 using MobileTime_vNext.Models;
 using MobileTime_vNext.ViewModels;
 using Newtonsoft.Json;
@@ -19,7 +18,7 @@ namespace MobileTime_vNext.Services
         /// <summary>
         /// Always an empty list, whatever the token or asset type.
         /// </summary>
-        public async Task<List<Asset>> GetAssets(string PWDToken, string AssetType = null)
+        public async Task<List<Asset>> ReturnAssets(string PWDToken, string AssetType = null)
         {
         #region DatabaseMock
         List<Asset> Assets = new List<Asset>();
@@ -27,7 +26,7 @@ namespace MobileTime_vNext.Services
         return Assets;
         }
 
-        public async Task<List<AssetType>> GetAssetTypes(string PWDToken)
+        public async Task<List<AssetType>> ReturnAssetTypes(string PWDToken)
         {
            #region DatabaseMock
             List<AssetType> AssetTypes = new List<AssetType>();
@@ -38,7 +37,7 @@ namespace MobileTime_vNext.Services
         /// <summary>
         /// Zero or null arguments mean not set; the result is always true.
         /// </summary>
-        public async Task<bool> UpdateAsset(string PWDToken,long ID=0 ,long CustomerID =0, string Location= null ,long JobID = 0)
+        public async Task<bool> UpdateAssetLocation(string PWDToken,long ID=0 ,long CustomerID =0, string Location= null ,long JobID = 0)
         {
             #region MockDatabase
             return true;

@@ -1,4 +1,3 @@
-using MobileTime_vNext.Helpers;
 using MobileTime_vNext.Models;
 using MobileTime_vNext.ViewModels;
 using System;
@@ -20,7 +19,7 @@ namespace MobileTime_vNext.Services
         /// <summary>
         /// Odometer and VehicleID are strings, so no number check happens here.
         /// </summary>
-        public async Task<long> ClockIn(string AuthToken, DateTime? ActionDateTime, string TaskID, string customerName, string TaskDescription, string Odometer, string VehicleID)
+        public async Task<long> PunchInTaskAsync(string AuthToken, DateTime? ActionDateTime, string TaskID, string customerName, string TaskDescription, string Odometer, string VehicleID)
         {
 
 
@@ -33,7 +32,7 @@ namespace MobileTime_vNext.Services
         /// <summary>
         /// PunchinSource defaults to "iPhone" when a caller leaves it out, whatever the device.
         /// </summary>
-        public async Task<long> ClockInScheduled(string AuthToken, DateTime? ActionDateTime, string PunchinSource = "iPhone", string LaborCode = null, string Late = null, string NeedsApproval = null, string ShiftStart = null, string ShiftEnd = null)
+        public async Task<long> PunchInTimeAsync(string AuthToken, DateTime? ActionDateTime, string PunchinSource = "iPhone", string LaborCode = null, string Late = null, string NeedsApproval = null, string ShiftStart = null, string ShiftEnd = null)
         {
 
 
@@ -47,7 +46,7 @@ namespace MobileTime_vNext.Services
         /// <summary>
         /// TimeID picks the record to close; StartTime and EndTime may be null.
         /// </summary>
-        public async Task<long> ClockOut(string AuthToken, string TimeID, DateTime? StartTime, DateTime? EndTime, string WorkDone, string Rate, string Completed, string Odometer, string VehicleID, string Materials, string Lunch)
+        public async Task<long> PunchOutTaskAsync(string AuthToken, string TimeID, DateTime? StartTime, DateTime? EndTime, string WorkDone, string Rate, string Completed, string Odometer, string VehicleID, string Materials, string Lunch)
         {
 
             #region DatabaseMock
@@ -58,7 +57,7 @@ namespace MobileTime_vNext.Services
         /// <summary>
         /// Mirrors ClockInScheduled, with Early in place of Late.
         /// </summary>
-        public async Task<long> ClockOutScheduled(string AuthToken, DateTime? ActionDateTime, string PunchinSource = "iPhone", string Early = null, string NeedsApproval = null, string ShiftStart = null, string ShiftEnd = null)
+        public async Task<long> PunchOutTimeAsync(string AuthToken, DateTime? ActionDateTime, string PunchinSource = "iPhone", string Early = null, string NeedsApproval = null, string ShiftStart = null, string ShiftEnd = null)
         {
 
 
@@ -67,5 +66,9 @@ namespace MobileTime_vNext.Services
             #endregion
 
         }
-    }
+            public long PunchOutTime(string AuthToken, DateTime? ActionDateTime, string PunchinSource, string Early, string NeedsApproval, string ShiftStart, string ShiftEnd) => PunchOutTimeAsync(AuthToken, ActionDateTime, PunchinSource, Early, NeedsApproval, ShiftStart, ShiftEnd).Result;
+        public long PunchInTime(string AuthToken, DateTime? ActionDateTime, string PunchinSource, string LaborCode, string Late, string NeedsApproval, string ShiftStart, string ShiftEnd) => PunchInTimeAsync(AuthToken, ActionDateTime, PunchinSource, LaborCode, Late, NeedsApproval, ShiftStart, ShiftEnd).Result;
+        public long PunchOutTask(string AuthToken, string TimeID, DateTime? StartTime, DateTime? EndTime, string WorkDone, string Rate, string Completed, string Odometer, string VehicleID) => PunchOutTaskAsync(AuthToken, TimeID, StartTime, EndTime, WorkDone, Rate, Completed, Odometer, VehicleID, null, null).Result;
+        public long PunchInTask(string AuthToken, DateTime? ActionDateTime, string TaskID, string customerName, string TaskDescription, string Odometer, string VehicleID) => PunchInTaskAsync(AuthToken, ActionDateTime, TaskID, customerName, TaskDescription, Odometer, VehicleID).Result;
+}
 }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using MobileTime_vNext.ViewModels;
 using System.Threading.Tasks;
 using MobileTime_vNext.Models;
-using MobileTime_vNext.Helpers;
 using System.Net.Http;
 
 namespace MobileTime_vNext.Services
@@ -14,7 +13,7 @@ namespace MobileTime_vNext.Services
         /// <summary>
         /// Always an empty list; the name and coordinates are not used.
         /// </summary>
-        public async Task<List<Customer>> List(string AuthCode,string Name, double Lng, double Lat)
+        public async Task<List<Customer>> GetCustomersAsync(string AuthCode,string Name, double Lng, double Lat)
         {
            
             #region DatabaseMock
@@ -23,7 +22,10 @@ namespace MobileTime_vNext.Services
           
             return Customers;
         }
-    }
+            public List<Customer> GetCustomers(string AuthCode, string Name) => GetCustomersAsync(AuthCode, Name).Result;
+        public Task<List<Customer>> GetCustomersAsync(string AuthCode, string Name) => GetCustomersAsync(AuthCode, Name, 0, 0);
+        public List<Customer> GetCustomers(string AuthCode, string Name, double Lng, double Lat) => GetCustomersAsync(AuthCode, Name, Lng, Lat).Result;
+}
 
 
 }

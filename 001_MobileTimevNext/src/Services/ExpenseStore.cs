@@ -1,5 +1,4 @@
 using MobileTime_vNext.Models;
-using MobileTime_vNext.Resx;
 using MobileTime_vNext.ViewModels;
 using System;
 using System.Collections.Generic;
@@ -44,7 +43,7 @@ namespace MobileTime_vNext.Services
         /// Returns the new expense id parsed from the reply text. Network, XML and parse failures
         /// are not caught here, so they reach the caller.
         /// </summary>
-        public async Task<long> Add(string PWDToken,
+        public async Task<long> CreateExpense(string PWDToken,
                               long TaskID, 
                               string VendorName, 
                               string VendorInvoiceNbr, 
@@ -100,7 +99,7 @@ namespace MobileTime_vNext.Services
         /// Posts the image as Base64 in a form field; a null array makes Convert.ToBase64String
         /// throw before any request is sent.
         /// </summary>
-        public async Task<bool> AddExpenseImage(string PWDToken, long ExpenseID, byte[] ExpenseImage)
+        public async Task<bool> UploadExpenseImage(string PWDToken, byte[] ExpenseImage, long ExpenseID)
         {
 
             var timetaskUrl = App.MobileTimeSvc + "AddExpenseImage"; //Local
@@ -130,5 +129,6 @@ namespace MobileTime_vNext.Services
 			// FormatException to the caller.
 			return Convert.ToBoolean(svcMsg);
         }
-    }
+            public Task<long> DeleteExpense(string PWDToken, long ExpenseID) => throw new NotImplementedException("issue 9");
+}
 }

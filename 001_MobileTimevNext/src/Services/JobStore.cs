@@ -1,5 +1,4 @@
 using MobileTime_vNext.Models;
-using MobileTime_vNext.Resx;
 using MobileTime_vNext.ViewModels;
 using System;
 using System.Collections.Generic;
@@ -41,7 +40,7 @@ namespace MobileTime_vNext.Services
         /// Returns false both when the service says false and on any exception, so callers cannot
         /// tell the two apart.
         /// </summary>
-        public async Task<bool> AddBatchApproval(string AuthToken, string Customer, double Lng, double Lat)
+        public async Task<bool> CreateLocationAsync(string AuthToken, string Customer, double Lng, double Lat)
         {
             try
             {
@@ -89,7 +88,7 @@ namespace MobileTime_vNext.Services
 		/// <summary>
 		/// Returns an empty list on any failure, never null.
 		/// </summary>
-		public async Task<List<Job>> GetCustomerListAsync(string AuthCode, string Customer, string ProjectID, string Description)
+		public async Task<List<Job>> GetJobsAsync(string AuthCode, string Customer, string ProjectID, string Description)
 		{
             try
             {
@@ -168,5 +167,7 @@ namespace MobileTime_vNext.Services
 			}
 		}
         
-    }
+            public List<Job> GetJobs(string AuthCode, string Customer, string ProjectID, string Description) => GetJobsAsync(AuthCode, Customer, ProjectID, Description).Result;
+        public bool CreateLocation(string AuthToken, string Customer, double Lng, double Lat) => CreateLocationAsync(AuthToken, Customer, Lng, Lat).Result;
+}
 }

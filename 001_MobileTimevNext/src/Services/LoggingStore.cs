@@ -1,4 +1,5 @@
-using MobileTime_vNext.Resx;
+using System;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 
 namespace MobileTime_vNext.Services
@@ -15,5 +16,7 @@ namespace MobileTime_vNext.Services
         public void WriteTrace(string Level,string Logger,string Message)
         {
         }
-    }
+            public Task WriteErrorAsync(string Level, string Logger, string Message, string StackTrace) => throw new NotImplementedException("issue 4");
+        public Task WriteTraceAsync(string Level, string Logger, string Message) => throw new NotImplementedException("issue 4");
+}
 }

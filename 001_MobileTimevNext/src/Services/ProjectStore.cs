@@ -1,5 +1,4 @@
 using MobileTime_vNext.Models;
-using MobileTime_vNext.Resx;
 using MobileTime_vNext.ViewModels;
 using System;
 using System.Collections.Generic;
@@ -41,7 +40,7 @@ namespace MobileTime_vNext.Services
         /// Returns the new project id, or 0 on any failure, including a service error text; the
         /// exception is not reported.
         /// </summary>
-        public async Task<long> Add(string AuthToken, string CustomerName, string Description)
+        public async Task<long> CreateProjectAsync(string AuthToken, string CustomerName, string Description)
         {
 			try
 			{

@@ -23,9 +23,9 @@ namespace MobileTime_vNext.Services
         /// The endpoint path and ordering both come from Constants.GetRalnoDorWithOrderString for
         /// the given contact.
         /// </summary>
-        public async Task<List<Contact>> GetContactsAsync(Contact contact)
+        public async Task<List<Contact>> GetPhoneBook(Contact contact)
         {
-            string requestUrl = MobileTime_vNext.Constants.RestUrl + "/GetMobileTimeData/" + "/" + Constants.GetRalnoDorWithOrderString(contact);
+            string requestUrl = App.RALNODORSERVERPATH + "/GetMobileTimeData/" + "/" + Constants.GetRalnoDorWithOrderString(contact);
 
             HttpClient httpClient = new HttpClient();
 
@@ -85,12 +85,12 @@ namespace MobileTime_vNext.Services
         }
 
         /// <summary>
-        /// Builds the same request as GetContactsAsync; the filter is carried only in the contact
+        /// Builds the same request as GetPhoneBook; the filter is carried only in the contact
         /// passed to the URL builder.
         /// </summary>
-        public async Task<List<Contact>> GetContactsWithFilterAsync(Contact contact)
+        public async Task<List<Contact>> GetSubscriber(Contact contact)
         {
-            string requestUrl = MobileTime_vNext.Constants.RestUrl + "/GetMobileTimeData/" + "/" + Constants.GetRalnoDorWithOrderString(contact);
+            string requestUrl = App.RALNODORSERVERPATH + "/GetMobileTimeData/" + "/" + Constants.GetRalnoDorWithOrderString(contact);
 
             HttpClient httpClient = new HttpClient();
 
@@ -144,6 +144,50 @@ namespace MobileTime_vNext.Services
             {
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Sends the contact's details and returns the contact as the service now holds it, or
+        /// null when the service does not answer with it.
+        /// </summary>
+        public async Task<Contact> UpdateSubscriber(Contact contact)
+        {
+            string requestUrl = App.RALNODORSERVERPATH + "/GetMobileTimeData/" + "/UpdateSubscriber";
+
+            HttpClient httpClient = new HttpClient();
+
+            httpClient.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
+            httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", MobileTime_vNext.Constants.AuthToken);
+
+            var values = new Dictionary<string, string>
+                            {
+                                { "PIN", contact.PIN },
+                                { "Name", contact.Name },
+                                { "PhoneNumber", contact.PhoneNumber },
+                                { "Status", contact.Status },
+                                { "Email", contact.Email },
+                                { "TimeZone", contact.TimeZone }
+                            };
+
+            var response = await httpClient.PostAsync(requestUrl, new FormUrlEncodedContent(values));
+            if (response.StatusCode != System.Net.HttpStatusCode.OK)
+                return null;
+
+            DataSet Dataset = JsonConvert.DeserializeObject<DataSet>(await response.Content.ReadAsStringAsync());
+            if (Dataset.Tables.Count == 0 || Dataset.Tables[0].Rows.Count == 0)
+                return null;
+            DataRow R = Dataset.Tables[0].Rows[0];
+            return new Contact
+            {
+                PIN = (String)R.ItemArray.GetValue(0),
+                Name = (String)R.ItemArray.GetValue(1),
+                PhoneNumber = (String)R.ItemArray.GetValue(2),
+                Status = (String)R.ItemArray.GetValue(3),
+                Email = (String)R.ItemArray.GetValue(4),
+                StatusChangeTime = (DateTime)R.ItemArray.GetValue(5),
+                TimeZone = (String)R.ItemArray.GetValue(6),
+                ContactAvailabilityImage = ((String)R.ItemArray.GetValue(7) == "green") ? (FileImageSource)Xamarin.Forms.FileImageSource.FromFile("greenDot.png") : (FileImageSource)Xamarin.Forms.FileImageSource.FromFile("redDot.png"),
+            };
         }
     }
 }

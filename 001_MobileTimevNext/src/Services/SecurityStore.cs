@@ -1,5 +1,4 @@
 using MobileTime_vNext.Models;
-using MobileTime_vNext.Resx;
 using MobileTime_vNext.ViewModels;
 using System;
 using System.Collections.Generic;
@@ -8,6 +7,7 @@ using System.Threading.Tasks;
 using System.Net.Http;
 using System.Xml;
 using Xamarin.Forms;
+using Newtonsoft.Json;
 
 namespace MobileTime_vNext.Services
 {
@@ -37,7 +37,7 @@ namespace MobileTime_vNext.Services
 		/// <summary>
 		/// Returns null on any failure, including an error reply.
 		/// </summary>
-		public async Task<DateTime?> CheckLastLog(string AuthToken)
+		public async Task<DateTime?> GetPunchinTimeResultAsync(string AuthToken)
 		{
 			try {
 				HttpClient myClient = null;
@@ -82,7 +82,7 @@ namespace MobileTime_vNext.Services
 		/// Returns the reply text as the sign-in result, or null when the call fails or the reply
 		/// contains "error".
 		/// </summary>
-		public async Task<string> Login(string UserName, string Password)
+		public async Task<string> GetTokenAsync(string UserName, string Password)
         {
 			try
 			{
@@ -129,5 +129,39 @@ namespace MobileTime_vNext.Services
 
 
         }
-    }
+            public string GetToken(string UserName, string Password) => GetTokenAsync(UserName, Password).Result;
+
+        /// <summary>
+        /// Credentials live in the app's properties under ProviderName, as a JSON dictionary.
+        /// </summary>
+        public int SaveCredentials(string UserName, string ProviderName, IDictionary<string, string> Data)
+        {
+            var all = new Dictionary<string, string>(Data) { ["UserName"] = UserName };
+            Application.Current.Properties[ProviderName] = JsonConvert.SerializeObject(all);
+            Application.Current.SavePropertiesAsync().Wait();
+            return 1;
+        }
+
+        public int AddOrUpdateCredential(string UserName, string ProviderName, string key, string value)
+        {
+            var all = GetCredentials(ProviderName);
+            all[key] = value;
+            return SaveCredentials(UserName, ProviderName, all);
+        }
+
+        public int ClearCredentials(string ProviderName)
+        {
+            if (!Application.Current.Properties.Remove(ProviderName))
+                return 0;
+            Application.Current.SavePropertiesAsync().Wait();
+            return 1;
+        }
+
+        public IDictionary<string, string> GetCredentials(string ProviderName)
+        {
+            return Application.Current.Properties.TryGetValue(ProviderName, out object json)
+                ? JsonConvert.DeserializeObject<Dictionary<string, string>>((string)json)
+                : new Dictionary<string, string>();
+        }
+}
 }

@@ -1,5 +1,4 @@
 using MobileTime_vNext.Models;
-using MobileTime_vNext.Resx;
 using MobileTime_vNext.ViewModels;
 using System;
 using System.Collections.Generic;
@@ -36,7 +35,7 @@ namespace MobileTime_vNext.Services
         /// <summary>
         /// Returns the text of a root element named Token, or null on any failure.
         /// </summary>
-        public async Task<string> Auth(string UserName, string GUID,string Location)
+        public async Task<string> GetAuthHeader(string UserName, string GUID,string Location)
         {
 			try
 			{
@@ -77,7 +76,7 @@ namespace MobileTime_vNext.Services
         /// The Token element holds a JSON array of ClaimItem, which is mapped to UserClaim with
         /// Token copied into Claim.
         /// </summary>
-        public async Task<List<UserClaim>> GetAppClaimsAsync(string application)
+        public async Task<List<UserClaim>> GetUserClaims(string application)
         {
 
 			try
@@ -117,7 +116,7 @@ namespace MobileTime_vNext.Services
 					// method returns null.
 					foreach (ClaimItem item in Newtonsoft.Json.JsonConvert.DeserializeObject<List<ClaimItem>>(svcMsg))
 					{
-						list.Add(new UserClaim() { Description = item.Description, Claim = item.Token });
+						list.Add(new UserClaim() { Type = item.Description, Value = item.Token });
 					}
 
 					return list;

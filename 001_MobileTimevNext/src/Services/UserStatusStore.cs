@@ -1,5 +1,4 @@
 using MobileTime_vNext.Models;
-using MobileTime_vNext.Resx;
 using MobileTime_vNext.ViewModels;
 using System;
 using System.Collections.Generic;
@@ -38,7 +37,7 @@ namespace MobileTime_vNext.Services
         /// <summary>
         /// Returns null on any failure, including a single bad row.
         /// </summary>
-        public async Task<List<UserStatus>> GetUserStatusAsync(string AuthToken,double Lng,double Lat)
+        public async Task<List<UserStatus>> GetPunchinStatusAsync(string AuthToken,double Lng,double Lat)
         {
             
 			try {
@@ -84,14 +83,18 @@ namespace MobileTime_vNext.Services
 					{
 						var newtask = new UserStatus()
 						{
-							CUST_Name = newrow["CUst_Name"].ToString(),
-							TimeCardID = Convert.ToInt32(newrow["TimeCardID"]),
-							TimeBegin = Convert.ToDateTime(newrow["TimeBegin"]),
-							TimeEnd = Convert.ToDateTime(newrow["TimeEnd"]),
-							VACCATHOLDAY = newrow["VAC_CAT_HOLDAY"].ToString(),
-							CUST_KEY = Convert.ToInt32(newrow["cust_key"]),
-							Total = Convert.ToDouble(newrow["TotalHrs"]),
-							GooglePlaces = Convert.ToInt32(newrow["GooglePlaces"])
+							Customer = newrow["CUst_Name"].ToString(),
+							Name = newrow["Name"].ToString(),
+							Extension = newrow["Extension"].ToString(),
+							CellPhone = newrow["CellPhone"].ToString(),
+							Division = newrow["Division"].ToString(),
+							WorkStatus = Convert.ToInt32(newrow["WorkStatus"]),
+							StatusDateTime = Convert.ToDateTime(newrow["StatusDateTime"]),
+							TaskID = Convert.ToInt32(newrow["TaskID"]),
+							TaskDescription = newrow["TaskDescription"].ToString(),
+							TaskPunchInDateTime = Convert.ToDateTime(newrow["TimeBegin"]),
+							PunchedInMinutes = Convert.ToInt32(newrow["PunchedInMinutes"]),
+							WeeklyHoursWorked = Convert.ToDecimal(newrow["WeeklyHoursWorked"])
 
 						};
 
@@ -107,5 +110,7 @@ namespace MobileTime_vNext.Services
 			}
         }
 
-    }
+            public List<UserStatus> GetPunchinStatus(string AuthToken, double Lng, double Lat) => GetPunchinStatusAsync(AuthToken, Lng, Lat).Result;
+        public Task<List<UserStatus>> GetPunchinStatusAsyncTest(string AuthToken, double Lng, double Lat) => GetPunchinStatusAsync(AuthToken, Lng, Lat);
+}
 }

@@ -1,5 +1,4 @@
 using MobileTime_vNext.Models;
-using MobileTime_vNext.Resx;
 using MobileTime_vNext.ViewModels;
 using System;
 using System.Collections.Generic;
@@ -39,7 +38,7 @@ namespace MobileTime_vNext.Services
         /// Returns the new task id, or 0 on any failure; the id is parsed as Int32 though the
         /// project id is long.
         /// </summary>
-        public async Task<int> AddUserTask(string AuthToken, 
+        public async Task<int> CreateTaskAsync(string AuthToken, 
                                             long ProjectID, 
                                             string Description)
         {
@@ -85,7 +84,7 @@ namespace MobileTime_vNext.Services
         /// <summary>
         /// Returns false on failure or on a false reply; failures are reported through Messages.
         /// </summary>
-        public async Task<bool> AddUserTaskStatus(string AuthToken, 
+        public async Task<bool> DeleteTasksAsync(string AuthToken, 
                                                   int ID)
         {
 			try
@@ -135,7 +134,7 @@ namespace MobileTime_vNext.Services
         /// <summary>
         /// Reads every table in the reply and returns null on any failure.
         /// </summary>
-        public async Task<List<Material>> GetTaskMaterialsAsync(string AuthToken, int TaskID)
+        public async Task<List<Material>> GetMaterialsByTaskAsync(string AuthToken, int TaskID)
         {
 			try
 			{
@@ -217,7 +216,7 @@ namespace MobileTime_vNext.Services
         /// <summary>
         /// Returns null on any failure; the date is sent in the device's short date format.
         /// </summary>
-        public async Task<List<UserTask>> GetUserTasksAsync(string AuthToken, DateTime SearchDate)
+        public async Task<List<UserTask>> SearchTasksAsync(string AuthToken, DateTime SearchDate)
         {
 			try
 			{

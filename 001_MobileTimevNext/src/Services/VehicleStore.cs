@@ -26,7 +26,7 @@ namespace MobileTime_vNext.Services
         /// no row, a non-OK status or a missing response, so it cannot be told apart from a true
         /// zero reading.
         /// </summary>
-        public async Task<int> GetOdometerAsync(string AuthToken, int ID)
+        public async Task<int> GetVehicleMileageAsync(string AuthToken, int ID)
         {
             // The doubled slash between the two path segments is sent as written, so the route has
             // to accept it.
@@ -77,7 +77,7 @@ namespace MobileTime_vNext.Services
         /// Returns null, not an empty list, when no vehicles are available or the call fails.
         /// Callers must check for null before iterating.
         /// </summary>
-        public async Task<List<Vehicle>> GetAvailableVehicles(string AuthToken)
+        public async Task<List<Vehicle>> GetVehiclesAsync(string AuthToken)
         {
             string requestUrl = MobileTime_vNext.Constants.RestUrl + "/GetMobileTimeData/" + "/GetAvailableVehicles";
 
@@ -136,7 +136,7 @@ namespace MobileTime_vNext.Services
         /// Posts the return as form fields, with odometer, location and reimbursement passed
         /// through as given. The reply is parsed as XML, unlike the JSON GET calls.
         /// </summary>
-        public async Task<bool> ReturnVehicle(string AuthToken, int ID, string Odometer, string Location, string Reimburse)
+        public async Task<bool> SaveVehicleMileageAsync(string AuthToken, int ID, string Odometer, string Location, string Reimburse)
         {
             string requestUrl = MobileTime_vNext.Constants.RestUrl + "/GetMobileTimeData/" + "/ReturnVehicle";
 
@@ -189,7 +189,7 @@ namespace MobileTime_vNext.Services
         /// Checks out a vehicle against the task currently stored in app properties. The task ID is
         /// 0 when none is set.
         /// </summary>
-        public async Task<bool> SaveCurrentVehicle(string AuthToken, int VehicleID, string StartingOdometer, string EndingOdometer, string Location)
+        public async Task<bool> SaveVehicleMileagev2Async(string AuthToken, int VehicleID, string StartingOdometer, string EndingOdometer, string Location)
         {
 
             string requestUrl = MobileTime_vNext.Constants.RestUrl + "/GetMobileTimeData/" + "/RentVehicle";
@@ -236,5 +236,8 @@ namespace MobileTime_vNext.Services
             }
 
         }
-    }
+            public List<Vehicle> GetVehicles(string AuthToken) => GetVehiclesAsync(AuthToken).Result;
+        public int GetVehicleMileage(string AuthToken, int ID) => GetVehicleMileageAsync(AuthToken, ID).Result;
+        public bool SaveVehicleMileage(string AuthToken, int ID, string Odometer, string Location, string Reimburse) => SaveVehicleMileageAsync(AuthToken, ID, Odometer, Location, Reimburse).Result;
+}
 }

@@ -24,7 +24,7 @@ namespace MobileTime_vNext.Services
         /// Registers a vendor and returns its new ID. It returns -1 when the service rejects it and
         /// -99999 when there is no response or a 404, so callers can tell the two failures apart.
         /// </summary>
-        public async Task<long> AddVendorAsync(string AuthToken, string Name, double Longitude, double Latitude)
+        public async Task<long> CreateVendor(string AuthToken, string Name, double Longitude, double Latitude)
         {
             string requestUrl = MobileTime_vNext.Constants.RestUrl + "/GetMobileTimeData/" + "/RegisterVendor";
 
@@ -75,7 +75,7 @@ namespace MobileTime_vNext.Services
         /// Searches vendors by name near the given point. The filter and coordinates are placed raw
         /// into the URL path, so characters such as '/' or '?' change the route.
         /// </summary>
-        public async Task<List<Vendor>> GetVendorsByNameAsync(string AuthToken, string filter, double Longitude, double Latitude)
+        public async Task<List<Vendor>> GetVendors(string AuthToken, string filter, double Longitude, double Latitude)
         {
             string requestUrl = MobileTime_vNext.Constants.RestUrl + "/GetMobileTimeData/" + "/FilterVendorListByName/" + filter.ToString() + "/" + Longitude.ToString() + "/" + Latitude.ToString();
 

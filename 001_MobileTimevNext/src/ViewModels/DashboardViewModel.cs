@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using System.Windows.Input;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
-using DejaVu;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 using MobileTime_vNext.Models;

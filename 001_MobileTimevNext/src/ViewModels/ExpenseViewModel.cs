@@ -1,4 +1,3 @@
-using MobileTime_vNext.Helpers;
 using MobileTime_vNext.Models;
 using MobileTime_vNext.Services;
 using MobileTime_vNext.Views;

@@ -22,5 +22,11 @@ namespace MobileTime_vNext.ViewModels
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         Task DisplayAlert(string title, string message, string ok);
+
+        Page CurrentPage { get; }
+        Task PushNavigationAsync(Page page);
+        Task PopNavigationAsync(Page page);
+        Task<bool> DisplayQuestion(string title, string message);
+        Page GetTopModal();
     }
 }

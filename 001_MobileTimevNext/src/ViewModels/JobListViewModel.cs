@@ -1,4 +1,3 @@
-using MobileTime_vNext.Connectivity;
 using MobileTime_vNext.Views;
 using System;
 using System.Collections.Generic;
@@ -8,9 +7,7 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using MobileTime_vNext.Models;
 using System.Linq;
-using Models;
 using Application = Xamarin.Forms.Application;
-using MTDeviceModels;
 
 namespace MobileTime_vNext.ViewModels
 {

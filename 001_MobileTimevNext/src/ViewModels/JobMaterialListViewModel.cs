@@ -1,4 +1,3 @@
-using MobileTime_vNext.Connectivity;
 using MobileTime_vNext.Models;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using MobileTime_vNext.Interfaces;
 using MobileTime_vNext.Models;
 using MobileTime_vNext.Services;
 using Newtonsoft.Json;

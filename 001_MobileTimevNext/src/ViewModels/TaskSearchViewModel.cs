@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using MobileTime_vNext.enums;
-using MobileTime_vNext.IO;
 using MobileTime_vNext.Models;
 using Xamarin.Forms;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Input;
-using MobileTime_vNext.Helpers;
 using MobileTime_vNext.Services;
-using MobileTime_vNext.View;
 using MobileTime_vNext.Models;
 using Xamarin.Forms;
 using Newtonsoft.Json;

@@ -1,0 +1,13 @@
+namespace MobileTime_vNext.Common
+{
+    /// <summary>
+    /// Values shared by the whole run of the app.
+    /// </summary>
+    public static class CommonVariables
+    {
+        /// <summary>
+        /// One id per app run; App creates it at start and keeps it across sign-outs.
+        /// </summary>
+        public static string SessionID;
+    }
+}
