@@ -137,8 +137,26 @@ namespace MobileTime_vNext
         }
 
         /// <summary>
+        /// Keeps the session the sign-in page gave, so the next start signs in by itself, and
+        /// shows the main page.
+        /// </summary>
+        public static async Task Navigation(string token, string user = null)
+        {
+            user = user ?? UID;
+            await SignedIn(token, user, await Tokens.GetAuthHeader(user, APPGUID, USERLOCATION));
+            Device.BeginInvokeOnMainThread(() => Current.MainPage = new NavigationPage(new MainPage()));
+        }
+
+        /// <summary>
         /// Signs out: clears the stored credentials and the session, and shows the login page.
         /// </summary>
+        public static void SignOut()
+        {
+            Security.ClearCredentials(APPNAME);
+            ResetGlobalVariables();
+            ShowLogin();
+        }
+
         public static void ShowLogin()
         {
             Current.MainPage = new LoginView(new LoginViewModel(new PageService()));

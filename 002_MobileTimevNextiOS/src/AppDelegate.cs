@@ -10,6 +10,26 @@ namespace MobileTime_vNext.iOS
     [Register("AppDelegate")]
     public class AppDelegate : Xamarin.Forms.Platform.iOS.FormsApplicationDelegate
     {
+        /// <summary>
+        /// Starts Forms, registers this platform's services and loads the app.
+        /// </summary>
+        public override bool FinishedLaunching(UIApplication app, NSDictionary options)
+        {
+            Forms.Init();
+            DependencyService.Register<INotificationManager, iOS.Classes.NotificationManager>();
+            DependencyService.Register<IAssemblyResourceReader, iOS.Classes.AssemblyResourceReader>();
+            LoadApplication(new App());
+            return base.FinishedLaunching(app, options);
+        }
+
+        /// <summary>
+        /// The sign-in browser's redirect comes back here.
+        /// </summary>
+        public override bool OpenUrl(UIApplication app, NSUrl url, NSDictionary options)
+        {
+            AuthenticationState.Authenticator?.OnPageLoading(new System.Uri(url.AbsoluteString));
+            return true;
+        }
     }
 
 }

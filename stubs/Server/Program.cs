@@ -1,2 +1,2 @@
-var app = WebApplication.CreateBuilder(args).Build();
-app.Run();
+// Stand-in for the app's web services (see ServerHost).
+MobileTime.Server.ServerHost.Build(args).Run();

@@ -11,6 +11,11 @@ namespace MobileTime_vNext.Classes
     /// </summary>
     public class OAuth2AuthenticatorADFS : OAuth2Authenticator
     {
+        public OAuth2AuthenticatorADFS(string clientId, string scope, Uri authorizeUrl, Uri redirectUrl)
+            : base(clientId, scope, authorizeUrl, redirectUrl)
+        {
+        }
+
         public override void OnPageLoading(Uri url)
         {
             base.OnPageLoading(url);

@@ -1,6 +1,10 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using MobileTime_vNext.Classes;
 using MobileTime_vNext.Data;
+using MobileTime_vNext.Models;
+using Plugin.Permissions;
+using Plugin.Permissions.Abstractions;
 using Plugin.Connectivity;
 using Xamarin.Forms;
 
@@ -12,6 +16,17 @@ namespace MobileTime_vNext.ViewModels
         /// The local database (the dashboard's data manager).
         /// </summary>
         protected AppDatabase _DBMgr => App.Database;
+
+        /// <summary>
+        /// The sign-in library's helpers: settings and checks, the authenticator, the app's
+        /// registration, the user data access, the signed-in user and the permissions.
+        /// </summary>
+        protected static ClientLibrary _CL => ClientLibrary.Current;
+        protected static UserAuthenticator _UA { get; } = new UserAuthenticator();
+        protected static AppLogin _AL { get; } = new AppLogin();
+        protected static UserDataAccess _UserDA { get; } = new UserDataAccess();
+        protected User _User { get; } = new User();
+        protected static IPermissions _PS => CrossPermissions.Current;
 
         /// <summary>
         /// Navigation of the page on screen.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Net.Http;
 using System.Threading.Tasks;
 using MobileTime_vNext.Models;
 using Xamarin.Forms;
@@ -30,6 +31,10 @@ namespace MobileTime_vNext.ViewModels
                 OnPropertyChanged(nameof(IsNotEmptyData));
                 if (string.IsNullOrEmpty(filter))
                     await App.Database.SaveContactsAsync(list);
+            }
+            catch (HttpRequestException)
+            {
+                CannotConnect();
             }
             catch (Exception ex)
             {

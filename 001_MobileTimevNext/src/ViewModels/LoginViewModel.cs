@@ -54,7 +54,7 @@ namespace MobileTime_vNext.ViewModels
             else
             {
                 var locationPermission = await _PS.RequestPermissionsAsync(Permission.Location);
-                if (locationPermission == PermissionStatus.Granted)
+                if (locationPermission[Permission.Location] == PermissionStatus.Granted)
                 {
                     location.PositionChanged += Location_PositionChanged;
                     _CL.SetLocationPermission(_CL.True);
@@ -123,6 +123,7 @@ namespace MobileTime_vNext.ViewModels
                 // stays empty unless position events were subscribed elsewhere.
                 var isLocationCheckEnabled = false;
                 if (isLocationCheckEnabled) await CheckLocationPermissions();
+                IsLoadingTrans(true);
 
                     //Call Auth for external authentication
                     if (!_CL.ValidateBoolean(_CL.User.UserEnvironment.FunctionSetting.General.DisableNativeAuthentication)) await AuthExternal();
@@ -164,6 +165,10 @@ namespace MobileTime_vNext.ViewModels
                 if (SecretKey != null && _CL.ValidateBoolean(SecretKey.IsBuild)) authenticated = true;
 
                 Debug.WriteLine(string.Format("{0} IsAuthenticated->[{1}] ", Logger, authenticated));
+            }
+            else
+            {
+                AuthFailed?.Invoke(this, EventArgs.Empty);
             }
         }
 

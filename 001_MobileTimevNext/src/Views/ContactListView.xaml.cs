@@ -20,12 +20,13 @@ namespace MobileTime_vNext.Views
         public ContactListView()
         {
             InitializeComponent();
-            BindingContext = viewModel = new ContactViewModel();
+            BindingContext = viewModel = new ContactViewModel(new PageService());
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void OnAppearing()
         {
+            viewModel.FilterList(txtContact.Text);
         }
 
         /// <summary>
@@ -55,27 +56,31 @@ namespace MobileTime_vNext.Views
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ContactList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
+            viewModel.OnSelectContactCommand.Execute(e.SelectedItem);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Call_Clicked(object sender, EventArgs e)
         {
+            viewModel.OnCallCommand.Execute(null);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Message_Clicked(object sender, EventArgs e)
         {
-
+            viewModel.OnMessageCommand.Execute(null);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Email_Clicked(object sender, EventArgs e)
         {
+            viewModel.OnEmailCommand.Execute(null);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected void ListItems_Refreshing(object sender, EventArgs e)
         {
+            viewModel.OnRefershCommnd.Execute(null);
         }
     }
 }

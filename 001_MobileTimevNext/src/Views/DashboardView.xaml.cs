@@ -5,6 +5,8 @@ using MobileTime_vNext.ViewModels;
 using Xamarin.Forms.Internals;
 using System.ComponentModel;
 using Xamarin.Forms.PlatformConfiguration;
+using System.Threading.Tasks;
+using MobileTime_vNext.Services;
 
 namespace MobileTime_vNext.Views
 {
@@ -17,13 +19,24 @@ namespace MobileTime_vNext.Views
         /// </summary>
         DashboardViewModel viewModel;
 
+        /// <summary>
+        /// The dashboard last created; its view model sends the debug log through it.
+        /// </summary>
+        public static DashboardView _self;
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DashboardView()
         {
             InitializeComponent();
 
-            BindingContext = viewModel = new DashboardViewModel();
+            BindingContext = viewModel = new DashboardViewModel(new PageService());
+            _self = this;
         }
+
+        /// <summary>
+        /// Sends the debug log (DM) to the server's trace log.
+        /// </summary>
+        public Task SendDebugLoggs() => DependencyService.Get<ILoggingStore>().WriteTraceAsync("Debug", "DM", DM.Text);
 
         /// <summary>
         /// Replaces both the field and the binding context together.
@@ -42,42 +55,52 @@ namespace MobileTime_vNext.Views
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnJobListView_Clicked(object sender, EventArgs e)
         {
+            viewModel.CommandViewJobList.Execute(null);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void UserStatus_Clicked(object sender, EventArgs e)
         {
+            viewModel.CommandUserStatusChange.Execute(null);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void JobStatus_Clicked(object sender, EventArgs e)
         {
+            viewModel.CommandViewJobInView.Execute(null);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void MileageLog_Clicked(object sender, EventArgs e)
         {
+            viewModel.CommandViewVehicelMileage.Execute(null);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void TaskSearch_Clicked(object sender, EventArgs e)
         {
+            viewModel.CommandViewTaskSearch.Execute(null);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void WriteLog_Clicked(object sender, EventArgs e)
         {
+            viewModel.CommandWriteLoggs.Execute(null);
 
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void CallStatus_Clicked(object sender, EventArgs e)
         {
+            viewModel.OnCallStatusCommand.Execute(null);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnLogout_Clicked(object sender, EventArgs e)
         {
+            DependencyService.Get<ISecurityStore>().ClearCredentials(App.APPNAME);
+            App.ResetGlobalVariables();
+            App.ShowLogin();
         }
     }
 }

@@ -10,10 +10,13 @@ namespace MobileTime_vNext.Views
     {
         public LoginView(LoginViewModel viewModel)
         {
+            InitializeComponent();
+            ViewModel = viewModel;
+            viewModel.AuthFailed += (sender, e) => OnAuthenticationCompleted(false, null);
         }
         private void OnTapGestureRecognizerTapped(object sender, EventArgs args)
         {
-
+            ((LoginViewModel)BindingContext).LoginCommand.Execute(null);
         }
 
         public LoginViewModel ViewModel

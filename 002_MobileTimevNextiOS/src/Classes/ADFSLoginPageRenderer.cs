@@ -10,6 +10,8 @@ using UIKit;
 using MigratorAuth = MobileTime_vNext.Classes.OAuth2AuthenticatorADFS;
 using Xamarin.Auth.iOS;
 
+[assembly: ExportRenderer(typeof(MobileTime_vNext.Views.LoginView), typeof(MobileTime_vNext.iOS.Classes.ADFSLoginPageRenderer))]
+
 namespace MobileTime_vNext.iOS.Classes
 {
     //------------------------------------------------------------------------------
@@ -49,6 +51,9 @@ namespace MobileTime_vNext.iOS.Classes
             IsShown = true;
 
             //-------------------------------------
+            var login = new AppLogin();
+            auth = new MigratorAuth(login.ClientId, login.Scope, new Uri(ClientLibrary.Current.User.UserEnvironment.APISettings.AuthURL), new Uri(login.RedirectUrl));
+            AuthenticationState.Authenticator = auth;
             auth.Completed += OnAuthCompleted;
             auth.Error += Auth_Error;
             auth.BrowsingCompleted += Auth_BrowsingCompleted;
@@ -69,7 +74,7 @@ namespace MobileTime_vNext.iOS.Classes
         //----------------------------------------------------------------------------------
         private void Auth_Error(object sender, AuthenticatorErrorEventArgs e)
         {
-
+            ((Views.LoginView)Element).OnAuthenticationCompleted(false, null);
         }
 
         //----------------------------------------------------------------------------------
@@ -90,16 +95,17 @@ namespace MobileTime_vNext.iOS.Classes
 
             // Both checks are needed: a completed event can report failure or carry no account,
             // and then no token is read.
+            // The login page is the app's main page, not a modal, so nothing is popped: success
+            // replaces the main page, failure tells the login page.
             if (e.IsAuthenticated == true && e.Account != null)
             {
-                await Element.Navigation.PopModalAsync();
-
                 // The token is read from the account's "access_token" property. The lookup throws
                 // if that key is absent.
-                App.Navigation(e.Account.Properties["access_token"]);
+                await App.Navigation(e.Account.Properties["access_token"]);
+                return;
             }
 
-            await Element.Navigation.PopModalAsync();
+            ((Views.LoginView)Element).OnAuthenticationCompleted(false, null);
         }
     }
 }
