@@ -58,7 +58,7 @@ public static class AuthEndpoints
             lock (s)
             {
                 var t = s.Login(f["username"], f["password"]);
-                return t == null ? Results.Json(new { error = "invalid_grant" }, statusCode: 401) : Results.Json(new { access_token = t, token_type = "Bearer" });
+                return t == null ? Results.Json(new { error = "invalid_grant" }, statusCode: 401) : Results.Json(new { access_token = t, token_type = "Bearer", username = f["username"].ToString() });
             }
         });
 

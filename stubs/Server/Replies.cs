@@ -58,7 +58,7 @@ public static class Replies
             foreach (var r in rows)
             {
                 w.WriteStartObject();
-                for (int i = 0; i < cols.Length; i++) { w.WritePropertyName(cols[i]); Value(w, r[i]); }
+                for (int i = 0; i < cols.Length; i++) { w.WritePropertyName(cols[i]); Value(w, r[i] ?? ""); }
                 w.WriteEndObject();
             }
             w.WriteEndArray();
@@ -70,6 +70,7 @@ public static class Replies
     {
         switch (v)
         {
+            case null: w.WriteNullValue(); break;
             case double or float or decimal:
                 var s = Fmt(v); w.WriteRawValue(s.Contains('.') || s.Contains('E') ? s : s + ".0"); break;
             case int or long: w.WriteNumberValue(Convert.ToInt64(v)); break;

@@ -96,7 +96,8 @@ public class ServerState
 
     public static double Miles(double lat1, double lng1, double lat2, double lng2)
     {
-        double R(double d) => d * Math.PI / 180, dLat = R(lat2 - lat1), dLng = R(lng2 - lng1);
+        static double R(double d) => d * Math.PI / 180;
+        double dLat = R(lat2 - lat1), dLng = R(lng2 - lng1);
         var a = Math.Sin(dLat / 2) * Math.Sin(dLat / 2) + Math.Cos(R(lat1)) * Math.Cos(R(lat2)) * Math.Sin(dLng / 2) * Math.Sin(dLng / 2);
         return 3958.8 * 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
     }

@@ -1,0 +1,38 @@
+// Stand-in for the app's web services: asset types, assets and moving an asset (I1–I3).
+using static MobileTime.Server.ServerState;
+
+namespace MobileTime.Server;
+
+public static class AssetEndpoints
+{
+    public static void Map(WebApplication app)
+    {
+        // I1 GetAssetTypes (ReturnAssetTypes) → Id, Name.
+        app.Svc(new[] { "GetAssetTypes", "ReturnAssetTypes" }, (s, f, u) => Replies.Dsx(new[] { "Id", "Name" }, s.AssetTypes.Select(t => new object[] { t.Id, t.Name })));
+
+        // I2 GetAssets (ReturnAssets): assettype = a type's name or Id (empty = all).
+        app.Svc(new[] { "GetAssets", "ReturnAssets" }, (s, f, u) =>
+        {
+            string type = f["assettype"];
+            var t = s.AssetTypes.FirstOrDefault(x => x.Name.Equals(type?.Trim(), StringComparison.OrdinalIgnoreCase) || x.Id.ToString() == type?.Trim());
+            if (!string.IsNullOrWhiteSpace(type) && t == null) return Replies.Xit("error: unknown asset type");
+            return Replies.Dsx(new[] { "ID", "Name", "Description", "Serialnumber", "AssetType", "AssetTypeId", "Customer", "CustomerId", "Location", "TaskDescription", "TaskID", "JobID", "FromDate" },
+                s.Assets.Where(a => t == null || a.AssetTypeId == t.Id).Select(a => new object[] { a.ID, a.Name, a.Description, a.Serialnumber,
+                    s.AssetTypes.FirstOrDefault(x => x.Id == a.AssetTypeId)?.Name ?? "", a.AssetTypeId, a.Customer, a.CustomerId, a.Location, a.TaskDescription, a.TaskID, a.JobID,
+                    a.FromDate == default ? None : a.FromDate }));
+        });
+
+        // I3 UpdateAsset (UpdateAssetLocation): id, customerid, location, jobid (a task id, else a project id) → True, False for an unknown asset or customer.
+        app.Svc(new[] { "UpdateAsset", "UpdateAssetLocation" }, (s, f, u) =>
+        {
+            var a = s.Assets.FirstOrDefault(x => x.ID == L(f["id"]));
+            var c = s.Customers.FirstOrDefault(x => x.CustKey == L(f["customerid"]));
+            if (a == null || (L(f["customerid"]) != 0 && c == null)) return Replies.Xit(false);
+            long job = L(f["jobid"]);
+            var task = s.Task(job);
+            a.CustomerId = c?.CustKey ?? 0; a.Customer = c?.Name ?? ""; a.Location = f["location"]; a.JobID = job; a.TaskID = task?.ID ?? 0;
+            a.TaskDescription = task?.Description ?? s.Projects.FirstOrDefault(p => p.ID == job)?.Description ?? ""; a.FromDate = DateTime.Now;
+            return Replies.Xit(true);
+        });
+    }
+}
