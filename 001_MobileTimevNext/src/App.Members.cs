@@ -60,6 +60,11 @@ namespace MobileTime_vNext
             DependencyService.Register<IVendorStore<Vendor>, VendorStore>();
             DependencyService.Register<IExpenseStore<Expense>, ExpenseStore>();
             DependencyService.Register<IAssetStore, AssetStore>();
+            DependencyService.Register<IGeolocationService, GeolocationService>();
+            DependencyService.Register<IMediaPickerService, MediaPickerService>();
+            DependencyService.Register<ISystemHelper, SystemHelper>();
+            DependencyService.Register<IObtainTask, ObtainTask>();
+            DependencyService.Register<IFileSystem, AppFileSystem>();
         }
 
         /// <summary>
@@ -161,6 +166,103 @@ namespace MobileTime_vNext
         {
             Current.MainPage = new LoginView(new LoginViewModel(new PageService()));
         }
+
+        #region Clock in / clock out (issue 5)
+        /// <summary>
+        /// How long a lunch break is, as hours:minutes.
+        /// </summary>
+        public static string DefaultLaunchDuration = "00:30";
+
+        /// <summary>
+        /// The device's position as the last sync read it.
+        /// </summary>
+        public static double Latitude => _CurrentPosition.Latitude;
+        public static double Longitude => _CurrentPosition.Longitude;
+
+        /// <summary>
+        /// Whole days since the last punch on this device (the current job's start, or the end of
+        /// the job clocked out last); -1 when there was none within the span.
+        /// </summary>
+        public static int IsPastTime(TimeSpan span)
+        {
+            Job last = Database.GetCurrentJob(true);
+            DateTime? at = last?.EndTime ?? last?.StartTime;
+            return at == null || DateTime.Now - at.Value > span ? -1 : (DateTime.Now - at.Value).Days;
+        }
+
+        /// <summary>
+        /// Asks for the permissions a punch needs (location); returns how many were refused.
+        /// </summary>
+        public static async Task<int> CheckPermissions()
+        {
+            return await PermissionsHelper.HandlePermission() == Plugin.Permissions.Abstractions.PermissionStatus.Granted ? 0 : 1;
+        }
+
+        /// <summary>
+        /// Kilometres from the device's position to the given point (great-circle distance).
+        /// </summary>
+        public static double GetDistance(double latitude, double longitude)
+        {
+            double dLat = (latitude - Latitude) * Math.PI / 180, dLng = (longitude - Longitude) * Math.PI / 180;
+            double a = Math.Pow(Math.Sin(dLat / 2), 2) + Math.Cos(Latitude * Math.PI / 180) * Math.Cos(latitude * Math.PI / 180) * Math.Pow(Math.Sin(dLng / 2), 2);
+            return 6371 * 2 * Math.Asin(Math.Sqrt(a));
+        }
+
+        /// <summary>
+        /// Clocks in: the job (a new one for the customer when none was picked) gets a task, the
+        /// task a time card; then the task is the current one here and in the task fields.
+        /// Throws when the time service refuses.
+        /// </summary>
+        public static async Task SaveJobIn(double latitude, double longitude, Customer customer, Job job, TimeSpan startTime, DateTime startDate, string jobName, int lunchMinutes, bool useCurrentPosition)
+        {
+            DateTime start = startDate.Date + startTime;
+            Messages.Instance.ErrorMessage = "";
+            long projectId = job?.ID ?? await DependencyService.Get<IProjectStore>().CreateProjectAsync(AuthToken, customer.Name, jobName);
+            int taskId = projectId > 0 ? await DependencyService.Get<IUserTaskStore>().CreateTaskAsync(AuthToken, projectId, jobName) : 0;
+            long timeId = taskId > 0 ? await DependencyService.Get<IClockStore>().PunchInTaskAsync(AuthToken, start, taskId.ToString(), customer.Name, jobName, null, null) : 0;
+            if (timeId <= 0)
+                throw new Exception("The time service did not take the clock in. " + Messages.Instance.ErrorMessage);
+
+            job = job ?? new Job { ID = (int)projectId, ShortDescription = jobName };
+            job.CustomerId = customer.NameID;
+            job.StartTime = start;
+            job.EndTime = null;
+            if (useCurrentPosition)
+            {
+                job.Latitude = latitude;
+                job.Longitude = longitude;
+            }
+            Database.SaveCustomer(customer);
+            Database.SaveJob(job);
+            Database.SaveJobMaterials(job.ID, await DependencyService.Get<IUserTaskStore>().GetMaterialsByTaskAsync(AuthToken, taskId) ?? new System.Collections.Generic.List<Material>());
+            Database.SaveCurrentTask(new UserTask { ID = (int)timeId, TaskID = taskId, StartTime = start, Customer = customer.Name, TaskDescription = jobName, JobId = job.ID, CustomerId = customer.NameID, Lunch = lunchMinutes.ToString() });
+
+            TaskID = taskId;
+            TaskCustomer = customer.Name;
+            TaskDescription = jobName;
+            TaskPunchInDateTime = start;
+        }
+
+        /// <summary>
+        /// Clocks the task out (its time card, by the task's ID) with the work done and the lunch
+        /// minutes; then no task is current. Throws when the time service refuses.
+        /// </summary>
+        public static async Task<bool> SaveJobOut(double latitude, double longitude, Customer customer, UserTask task, TimeSpan endTime, DateTime endDate, string workDone, string lunch, int lunchMinutes, bool useCurrentPosition)
+        {
+            DateTime end = endDate.Date + endTime;
+            Messages.Instance.ErrorMessage = "";
+            long timeId = await DependencyService.Get<IClockStore>().PunchOutTaskAsync(AuthToken, task.ID.ToString(), task.StartTime, end, workDone, null, null, null, null, task.Materials, lunchMinutes.ToString());
+            if (timeId <= 0)
+                throw new Exception("The time service did not take the clock out. " + Messages.Instance.ErrorMessage);
+
+            Database.EndCurrentTask(end);
+            TaskID = 0;
+            TaskCustomer = null;
+            TaskDescription = null;
+            TaskPunchInDateTime = null;
+            return true;
+        }
+        #endregion
 
         class SyncManager : ISyncManager
         {

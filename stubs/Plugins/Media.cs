@@ -23,6 +23,8 @@ namespace Plugin.Media.Abstractions
 
         public MediaFile(string path) { this.path = path; }
 
+        public string Path => path;
+
         public Stream GetStream() => File.OpenRead(path);
     }
 

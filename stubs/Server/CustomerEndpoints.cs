@@ -6,7 +6,7 @@ namespace MobileTime.Server;
 public static class CustomerEndpoints
 {
     static bool Has(string text, string filter) => string.IsNullOrWhiteSpace(filter) || (text ?? "").Contains(filter.Trim(), StringComparison.OrdinalIgnoreCase);
-    static object[] Jobs(ServerState s, Customer c) => s.Projects.Where(p => p.CustKey == c.CustKey).Select(p => (object)Replies.Obj("job_id", (int)p.ID, "apcCustomerId", c.CustKey,
+    static object[] Jobs(ServerState s, Customer c) => s.Projects.Where(p => p.CustKey == c.CustKey).Select(p => (object)Replies.Obj("job_id", (int)p.ID, "ID", (int)p.ID, "apcCustomerId", c.CustKey, "CustomerId", c.CustKey, "Name", c.Name, "ShortDescription", p.Description,
         "CustomerName", c.Name, "JobNumber", p.ID.ToString(), "Description", p.Description, "byPass", p.ByPass, "LaborType", p.LaborType, "Status", p.Status)).ToArray();
 
     public static void Map(WebApplication app)

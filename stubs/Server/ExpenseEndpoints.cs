@@ -39,9 +39,9 @@ public static class ExpenseEndpoints
             string Str(string n) => j.TryGetProperty(n, out var v) ? v.ValueKind == JsonValueKind.String ? v.GetString() : v.ValueKind is JsonValueKind.Null or JsonValueKind.Undefined ? null : v.GetRawText() : null;
             lock (s)
             {
-                var e = Add(s, new Expense { User = s.Bearer(ctx)?.UserName, VendorName = Str("VendorName") ?? "", VendorInvoiceNbr = Str("Reference") ?? "", ReceiptAmt = D(Str("Amount")),
+                var e = Add(s, new Expense { User = s.Bearer(ctx)?.UserName, VendorName = Str("VendorName") ?? "", VendorInvoiceNbr = Str("VendorInvoiceNbr") ?? Str("Reference") ?? "", ReceiptAmt = D(Str("ReceiptAmt") ?? Str("Amount")),
                     Gallons = D(Str("Gallons")), Mileage = (int)D(Str("TotalMiles")), ExpenseType = (int)L(Str("ExpenseType")), TaskID = L(Str("TaskId")), Json = body });
-                var image = Str("AttachmentContent");
+                var image = Str("Image") ?? Str("AttachmentContent");
                 if (!string.IsNullOrEmpty(image)) try { e.Image = Convert.FromBase64String(image); } catch (FormatException) { }
                 return Replies.Envelope(e.ID);
             }

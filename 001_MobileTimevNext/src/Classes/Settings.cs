@@ -16,5 +16,17 @@ namespace MobileTime_vNext
         /// Minutes the next-due marker advances after a sync.
         /// </summary>
         public static int SyncFrequency = 5;
+        /// <summary>
+        /// The customer name the job list starts filtered by.
+        /// </summary>
+        public static string LastInput = "";
+        /// <summary>
+        /// Whether the worker may add jobs (the job list's and job search's Add job).
+        /// </summary>
+        public static bool IsJobRosterEnabled = true;
+        /// <summary>
+        /// Text colour of the mileage page's override field (white while overriding).
+        /// </summary>
+        public static Xamarin.Forms.Color OverrideTextColor = Xamarin.Forms.Color.Default;
     }
 }

@@ -31,6 +31,13 @@ namespace MobileTime_vNext.Classes
 
         public bool ValidateBoolean(object value) => value != null && Convert.ToBoolean(value);
         public string ValidateNullEmpty(object value) => value?.ToString() ?? "";
+        public bool IsChecked(object value) => ValidateBoolean(value);
+        public string[] GetStringArray(string values) => (values ?? "").Split(',');
+
+        /// <summary>
+        /// Whether the server can be reached to bring data in step.
+        /// </summary>
+        public bool DataSyncCheck() => Plugin.Connectivity.CrossConnectivity.Current.IsConnected;
 
         /// <summary>
         /// True only when the app holds a secret key; nothing in this app sets one.
@@ -56,6 +63,7 @@ namespace MobileTime_vNext.Classes
     public class ClientUser
     {
         public UserEnvironment UserEnvironment { get; } = new UserEnvironment();
+        public UserItemList UserItemList { get; } = new UserItemList();
     }
 
     public class UserEnvironment
@@ -74,11 +82,17 @@ namespace MobileTime_vNext.Classes
     public class FunctionSetting
     {
         public GeneralSetting General { get; } = new GeneralSetting();
+        public JobListFunction JobListFunction { get; } = new JobListFunction();
+        public JobSetting Job { get; } = new JobSetting();
     }
 
     public class GeneralSetting
     {
         public bool DisableNativeAuthentication => false;
+        public ClientFilter ClientFilter { get; } = new ClientFilter();
+        public string SystemAlias => App.APPNAME;
+        public string CompanyLogoURL { get; set; } = "";
+        public ListValues ListValues { get; } = new ListValues();
     }
 
     /// <summary>

@@ -2,6 +2,7 @@ using MobileTime_vNext.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 
 using MobileTime_vNext.Services;
@@ -34,6 +35,13 @@ namespace MobileTime_vNext.Classes
         /// </summary>
         public static DateTime SyncTime = DateTime.Now;
 
+        /// <summary>
+        /// The checker pages ask for a status check now.
+        /// </summary>
+        public static StatusChecker Instance { get; } = new StatusChecker(0);
+
+        public void CheckCurrentUserStatus() => SyncCurrentStatus();
+
         public StatusChecker(int count)
         {
             invokeCount = 0;
@@ -58,6 +66,12 @@ namespace MobileTime_vNext.Classes
                 catch (Exception) { StatusChecker.SyncTime = StatusChecker.SyncTime.AddMinutes(15); }
             }
         }
+        /// <summary>
+        /// Reads the device's position and sends it with a status sync now, also when the device
+        /// has not moved (so no position change started a sync).
+        /// </summary>
+        public static Task ProcessGPSNoMove() => App.DataManager.StartSync(true);
+
         /// <summary>
         /// Async void, so exceptions after the first await do not reach the try in CheckStatus.
         /// </summary>

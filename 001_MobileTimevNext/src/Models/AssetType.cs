@@ -1,13 +1,15 @@
 namespace MobileTime_vNext.Models
 {
     /// <summary>
-    /// A write-only holder for an asset type name.
+    /// An asset type: its id and name.
     /// </summary>
     public class AssetType
     {
+        public int Id { get; set; }
         private string _Name;
         public string Name
         {
+            get { return _Name; }
             set { _Name = value; }
         }
     }

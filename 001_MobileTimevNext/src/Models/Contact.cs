@@ -133,10 +133,24 @@ namespace MobileTime_vNext.Models
         /// Set to the green or red dot image by RalnoDorStore.
         /// </summary>
         private FileImageSource _ContactAvailabilityImage;
+        [SQLite.Ignore]
         public FileImageSource ContactAvailabilityImage
         {
             get { return _ContactAvailabilityImage; }
             set { _ContactAvailabilityImage = value; }
         }
+
+        /// <summary>
+        /// The contact's row id in the local contact table (App.Database).
+        /// </summary>
+        [SQLite.PrimaryKey, SQLite.AutoIncrement]
+        public int myContactId { get; set; }
+        public string FirstName => _Name?.Split(' ')[0];
+        public string LastName => _Name?.Substring(FirstName.Length).Trim();
+        public string CurrentStatusLogoId => _ContactAvailabilityImage?.File;
+        /// <summary>
+        /// Seconds since the status last changed.
+        /// </summary>
+        public int CurrentStatusDuration => (int)(DateTime.Now - (_StatusChangeTime ?? DateTime.Now)).TotalSeconds;
     }
 }

@@ -70,5 +70,13 @@ namespace MobileTime_vNext.Models
 
         public double Latitude { get; set; }
         public double Longitude { get; set; }
+        /// <summary>
+        /// The customer's state ("IN PROGRESS OPEN" takes charges), its jobs and its labor type.
+        /// </summary>
+        public string Status { get; set; } = "";
+        public bool IsMultipleJobs { get; set; }
+        [SQLite.Ignore]
+        public Job[] jobs { get; set; }
+        public int LaborType { get; set; }
     }
 }

@@ -8,18 +8,21 @@ namespace MobileTime_vNext.Models
         private long _TaskID;
         public long TaskID
         {
+            get { return _TaskID; }
             set { _TaskID = value; }
         }
 
         private string _VendorName;
         public string VendorName
         {
+            get { return _VendorName; }
             set { _VendorName = value; }
         }
 
         private string _VendorInvoiceNbr;
         public string VendorInvoiceNbr
         {
+            get { return _VendorInvoiceNbr; }
             set { _VendorInvoiceNbr = value; }
         }
 
@@ -29,6 +32,7 @@ namespace MobileTime_vNext.Models
         private double _ReceiptAmt;
         public double ReceiptAmt
         {
+            get { return _ReceiptAmt; }
             set { _ReceiptAmt = value; }
         }
 
@@ -38,7 +42,22 @@ namespace MobileTime_vNext.Models
         private byte[] _Image;
         public byte[] Image
         {
+            get { return _Image; }
             set { _Image = value; }
         }
+
+        public int CustomerId { get; set; }
+        public int JobId { get; set; }
+        public int VendorId { get; set; }
+        public int? EquipmentId { get; set; }
+        public double? TotalMiles { get; set; }
+        public string CustomerEmployeeId { get; set; }
+        public int ExpenseType { get; set; }
+        public double Gallons { get; set; }
+        public bool IsBillable { get; set; }
+        public int SourceId { get; set; }
+        public int APPayment { get; set; }
+        public int? LaborTypeId { get; set; }
+        public bool IsGasReciept { get; set; }
     }
 }

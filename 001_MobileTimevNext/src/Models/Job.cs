@@ -76,6 +76,13 @@ namespace MobileTime_vNext.Models
         public string JobNotes { get; set; }
         public string JobNotesSeen { get; set; }
         public long SyncId { get; set; }
+        /// <summary>
+        /// The job's state ("IN PROGRESS OPEN" takes charges), its labor type, and whether it
+        /// stands for no real job (bypass).
+        /// </summary>
+        public string Status { get; set; } = "";
+        public int LaborType { get; set; }
+        public bool byPass { get; set; }
 
         /// <summary>
         /// A copy of the job as it stands now.

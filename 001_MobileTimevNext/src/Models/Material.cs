@@ -37,5 +37,9 @@ namespace MobileTime_vNext.Models
         public decimal PCOST { get; set; }
         public decimal PPRICE { get; set; }
         public int tm_type { get; set; }
+        /// <summary>
+        /// The job the material was kept for on this device.
+        /// </summary>
+        public int JobId { get; set; }
     }
 }

@@ -127,5 +127,45 @@ namespace MobileTime_vNext.Models
                 fMaterials = value;
             }
         }
+
+        /// <summary>
+        /// The job and customer of this device's current task in the local database; null for a
+        /// task read from the server, which may then be edited with any customer and job.
+        /// </summary>
+        public int? JobId { get; set; }
+        public int? CustomerId { get; set; }
+        /// <summary>
+        /// The server's project the task belongs to.
+        /// </summary>
+        public long? ProjectId { get; set; }
+        public bool isSelected { get; set; }
+
+        // As the task search reads them from the server: the day's latest time card and its hours,
+        // the task's latest card ever, and the task's own fields.
+        public long TaskStatus { get; set; }
+        public int TimeCardID { get; set; }
+        public double Total { get; set; }
+        public DateTime LastBegin { get; set; }
+        public DateTime LastEnd { get; set; }
+        public string B1 { get; set; }
+        public string B2 { get; set; }
+        public string B3 { get; set; }
+        public string B4 { get; set; }
+        public string B5 { get; set; }
+        public string B6 { get; set; }
+        public string B7 { get; set; }
+        public string F1 { get; set; }
+        public string F2 { get; set; }
+        public string F3 { get; set; }
+        public string F4 { get; set; }
+        public string F5 { get; set; }
+        public string F6 { get; set; }
+        public string F7 { get; set; }
+        public string ADDRESS1 { get; set; }
+        public string ADDRESS2 { get; set; }
+        public string ADDRESS3 { get; set; }
+        public string ADDRESS4 { get; set; }
+        public string ADD_BY { get; set; }
+        public string ADD_DATE { get; set; }
     }
 }

@@ -1,3 +1,6 @@
+using System;
+using System.Data;
+
 namespace MobileTime_vNext.Models
 {
     /*
@@ -9,6 +12,7 @@ namespace MobileTime_vNext.Models
         /// Vehicle record chosen when logging a task.
         /// </summary>
         int _ID;
+        [SQLite.PrimaryKey]
         public int ID
         {
             get
@@ -62,6 +66,18 @@ namespace MobileTime_vNext.Models
                 _personalUseFlag = value;
             }
         }
+        public string Make { get; set; }
+        public string Model { get; set; }
+        public string Status { get; set; }
+        public string User { get; set; }
+        /// <summary>
+        /// When the vehicle was last used; DateTime.MinValue when never.
+        /// </summary>
+        public DateTime LastUsed { get; set; }
 
+        /// <summary>
+        /// Takes the row's columns that name a member of the vehicle (VehicleName is its Description).
+        /// </summary>
+        public void ParseDataRow(DataRow row) => CommonUtilities.ParseDataRow(row, this, "VehicleName", "Description");
     }
 }

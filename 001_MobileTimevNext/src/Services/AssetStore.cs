@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Xml;
 using System.Net.Http;
 using System.Runtime.Serialization.Json;
 using System.Threading.Tasks;
@@ -9,39 +12,109 @@ using Newtonsoft.Json;
 namespace MobileTime_vNext.Services
 {
     /// <summary>
-    /// Asset data access; every call returns fixed data without using the token or filters.
+    /// Asset data access through the time service; failures are reported through Messages and
+    /// turned into an empty list or false.
     /// </summary>
     public class AssetStore : BaseViewModel, IAssetStore
     {
         private string Logger = "AssetStore";
 
         /// <summary>
-        /// Always an empty list, whatever the token or asset type.
+        /// The assets of the asset type given (its id or name); an empty list on any failure.
         /// </summary>
         public async Task<List<Asset>> ReturnAssets(string PWDToken, string AssetType = null)
         {
-        #region DatabaseMock
-        List<Asset> Assets = new List<Asset>();
-        #endregion
-        return Assets;
+            List<Asset> Assets = new List<Asset>();
+            try
+            {
+                var parameters = new Dictionary<string, string>();
+                parameters.Add("authtoken", PWDToken);
+                parameters.Add("assettype", AssetType);
+
+                foreach (DataRow newrow in (await PostForTable("GetAssets", parameters)).Rows)
+                {
+                    Assets.Add(new Asset()
+                    {
+                        ID = Convert.ToInt32(newrow["ID"]),
+                        Description = newrow["Description"].ToString(),
+                        Customer = newrow["Customer"].ToString(),
+                        Location = newrow["Location"].ToString(),
+                        TaskDescription = newrow["TaskDescription"].ToString(),
+                        TaskID = Convert.ToInt32(newrow["TaskID"])
+                    });
+                }
+            }
+            catch (Exception ex)
+            {
+                Messages.Instance.ErrorMessage = ex.Message;
+                Messages.Instance.WriteDebugMessage("GetAssets", ex.Message);
+            }
+            return Assets;
         }
 
         public async Task<List<AssetType>> ReturnAssetTypes(string PWDToken)
         {
-           #region DatabaseMock
             List<AssetType> AssetTypes = new List<AssetType>();
-        #endregion
-        return AssetTypes;
+            try
+            {
+                var parameters = new Dictionary<string, string>();
+                parameters.Add("authtoken", PWDToken);
+
+                foreach (DataRow newrow in (await PostForTable("GetAssetTypes", parameters)).Rows)
+                {
+                    AssetTypes.Add(new AssetType() { Id = Convert.ToInt32(newrow["Id"]), Name = newrow["Name"].ToString() });
+                }
+            }
+            catch (Exception ex)
+            {
+                Messages.Instance.ErrorMessage = ex.Message;
+                Messages.Instance.WriteDebugMessage("GetAssetTypes", ex.Message);
+            }
+            return AssetTypes;
         }
 
         /// <summary>
-        /// Zero or null arguments mean not set; the result is always true.
+        /// Zero or null arguments mean not set; false when the service refuses or fails.
         /// </summary>
         public async Task<bool> UpdateAssetLocation(string PWDToken,long ID=0 ,long CustomerID =0, string Location= null ,long JobID = 0)
         {
-            #region MockDatabase
-            return true;
-            #endregion
+            try
+            {
+                var parameters = new Dictionary<string, string>();
+                parameters.Add("authtoken", PWDToken);
+                parameters.Add("id", ID.ToString());
+                parameters.Add("customerid", CustomerID.ToString());
+                parameters.Add("location", Location);
+                parameters.Add("jobid", JobID.ToString());
+
+                var postResponse = await new HttpClient().PostAsync(App.MobileTimeSvc + "UpdateAsset", new FormUrlEncodedContent(parameters));
+                XmlDocument doc = new XmlDocument();
+                doc.XmlResolver = null;
+                doc.LoadXml(await postResponse.Content.ReadAsStringAsync());
+
+                string svcMsg = doc.InnerText;
+                if (svcMsg.Contains("error"))
+                    throw new System.Exception(svcMsg);
+                return Convert.ToBoolean(svcMsg);
+            }
+            catch (Exception ex)
+            {
+                Messages.Instance.ErrorMessage = ex.Message;
+                Messages.Instance.WriteDebugMessage("UpdateAsset", ex.Message);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Posts the form to the time service and reads the first table of its DataSet reply.
+        /// </summary>
+        async Task<DataTable> PostForTable(string name, Dictionary<string, string> parameters)
+        {
+            var postResponse = await new HttpClient().PostAsync(App.MobileTimeSvc + name, new FormUrlEncodedContent(parameters));
+            var postResult = await postResponse.Content.ReadAsStringAsync();
+            var myDataSet = new DataSet();
+            myDataSet.ReadXml(System.Xml.XmlReader.Create(new System.IO.StringReader(postResult)));
+            return myDataSet.Tables[0];
         }
     }
 

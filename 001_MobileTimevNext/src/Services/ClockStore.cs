@@ -1,13 +1,15 @@
 using MobileTime_vNext.Models;
 using MobileTime_vNext.ViewModels;
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Net.Http;
+using System.Xml;
 
 namespace MobileTime_vNext.Services
 {
     /// <summary>
-    /// Clock punches; each call returns a time record ID, always 1 here, and ignores its inputs.
+    /// Clock punches; each call posts to the time service and returns the time record ID, 0 on failure.
     /// </summary>
     public class ClockStore : BaseViewModel, IClockStore
     {
@@ -21,12 +23,15 @@ namespace MobileTime_vNext.Services
         /// </summary>
         public async Task<long> PunchInTaskAsync(string AuthToken, DateTime? ActionDateTime, string TaskID, string customerName, string TaskDescription, string Odometer, string VehicleID)
         {
-
-
-            #region DatabaseMock
-            return 1;
-            #endregion
-
+            var parameters = new Dictionary<string, string>();
+            parameters.Add("authtoken", AuthToken);
+            parameters.Add("actiondatetime", ActionDateTime.ToString());
+            parameters.Add("taskid", TaskID);
+            parameters.Add("customername", customerName);
+            parameters.Add("taskdescription", TaskDescription);
+            parameters.Add("odometer", Odometer);
+            parameters.Add("vehicleid", VehicleID);
+            return await PostPunch("ClockIn", parameters);
         }
 
         /// <summary>
@@ -34,13 +39,16 @@ namespace MobileTime_vNext.Services
         /// </summary>
         public async Task<long> PunchInTimeAsync(string AuthToken, DateTime? ActionDateTime, string PunchinSource = "iPhone", string LaborCode = null, string Late = null, string NeedsApproval = null, string ShiftStart = null, string ShiftEnd = null)
         {
-
-
-
-            #region DatabaseMock
-            return 1;
-            #endregion
-
+            var parameters = new Dictionary<string, string>();
+            parameters.Add("authtoken", AuthToken);
+            parameters.Add("actiondatetime", ActionDateTime.ToString());
+            parameters.Add("punchinsource", PunchinSource);
+            parameters.Add("laborcode", LaborCode);
+            parameters.Add("late", Late);
+            parameters.Add("needsapproval", NeedsApproval);
+            parameters.Add("shiftstart", ShiftStart);
+            parameters.Add("shiftend", ShiftEnd);
+            return await PostPunch("ClockInScheduled", parameters);
         }
 
         /// <summary>
@@ -48,10 +56,19 @@ namespace MobileTime_vNext.Services
         /// </summary>
         public async Task<long> PunchOutTaskAsync(string AuthToken, string TimeID, DateTime? StartTime, DateTime? EndTime, string WorkDone, string Rate, string Completed, string Odometer, string VehicleID, string Materials, string Lunch)
         {
-
-            #region DatabaseMock
-            return 1;
-            #endregion
+            var parameters = new Dictionary<string, string>();
+            parameters.Add("authtoken", AuthToken);
+            parameters.Add("timeid", TimeID);
+            parameters.Add("starttime", StartTime.ToString());
+            parameters.Add("endtime", EndTime.ToString());
+            parameters.Add("workdone", WorkDone);
+            parameters.Add("rate", Rate);
+            parameters.Add("completed", Completed);
+            parameters.Add("odometer", Odometer);
+            parameters.Add("vehicleid", VehicleID);
+            parameters.Add("materials", Materials);
+            parameters.Add("lunch", Lunch);
+            return await PostPunch("ClockOut", parameters);
         }
 
         /// <summary>
@@ -59,12 +76,45 @@ namespace MobileTime_vNext.Services
         /// </summary>
         public async Task<long> PunchOutTimeAsync(string AuthToken, DateTime? ActionDateTime, string PunchinSource = "iPhone", string Early = null, string NeedsApproval = null, string ShiftStart = null, string ShiftEnd = null)
         {
+            var parameters = new Dictionary<string, string>();
+            parameters.Add("authtoken", AuthToken);
+            parameters.Add("actiondatetime", ActionDateTime.ToString());
+            parameters.Add("punchinsource", PunchinSource);
+            parameters.Add("early", Early);
+            parameters.Add("needsapproval", NeedsApproval);
+            parameters.Add("shiftstart", ShiftStart);
+            parameters.Add("shiftend", ShiftEnd);
+            return await PostPunch("ClockOutScheduled", parameters);
+        }
 
+        /// <summary>
+        /// Posts a punch to the time service; returns the punch's id, or 0 on any failure.
+        /// </summary>
+        async Task<long> PostPunch(string name, Dictionary<string, string> parameters)
+        {
+            try
+            {
+                HttpClient myClient = new HttpClient();
+                var postResponse = await myClient.PostAsync(App.MobileTimeSvc + name, new FormUrlEncodedContent(parameters));
+                var postResult = await postResponse.Content.ReadAsStringAsync();
 
-            #region DatabaseMock
-            return 1;
-            #endregion
+                //*** Load XML ***
+                XmlDocument doc = new XmlDocument();
+                doc.XmlResolver = null;
+                doc.LoadXml(postResult);
 
+                string svcMsg = doc.InnerText;
+                //*** Return Error Message ***
+                if (svcMsg.Contains("error"))
+                    throw new System.Exception(svcMsg);
+                return Convert.ToInt64(svcMsg);
+            }
+            catch (Exception ex)
+            {
+                Messages.Instance.ErrorMessage = ex.Message;
+                Messages.Instance.WriteDebugMessage(name, ex.Message);
+                return 0;
+            }
         }
             public long PunchOutTime(string AuthToken, DateTime? ActionDateTime, string PunchinSource, string Early, string NeedsApproval, string ShiftStart, string ShiftEnd) => PunchOutTimeAsync(AuthToken, ActionDateTime, PunchinSource, Early, NeedsApproval, ShiftStart, ShiftEnd).Result;
         public long PunchInTime(string AuthToken, DateTime? ActionDateTime, string PunchinSource, string LaborCode, string Late, string NeedsApproval, string ShiftStart, string ShiftEnd) => PunchInTimeAsync(AuthToken, ActionDateTime, PunchinSource, LaborCode, Late, NeedsApproval, ShiftStart, ShiftEnd).Result;

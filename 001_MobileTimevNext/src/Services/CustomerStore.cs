@@ -3,6 +3,11 @@ using MobileTime_vNext.ViewModels;
 using System.Threading.Tasks;
 using MobileTime_vNext.Models;
 using System.Net.Http;
+using System;
+using System.Data;
+using System.Globalization;
+using System.IO;
+using System.Xml;
 
 namespace MobileTime_vNext.Services
 {
@@ -11,15 +16,47 @@ namespace MobileTime_vNext.Services
         private string Logger = "CustomerStore";
 
         /// <summary>
-        /// Always an empty list; the name and coordinates are not used.
+        /// The customers whose name matches, nearest to the given position first; an empty list on
+        /// any failure, reported through Messages.
         /// </summary>
         public async Task<List<Customer>> GetCustomersAsync(string AuthCode,string Name, double Lng, double Lat)
         {
-           
-            #region DatabaseMock
             List<Customer> Customers = new List<Customer>();
-            #endregion
-          
+            try
+            {
+                var parameters = new Dictionary<string, string>();
+                parameters.Add("authtoken", AuthCode);
+                parameters.Add("name", Name);
+                parameters.Add("lng", Lng.ToString());
+                parameters.Add("lat", Lat.ToString());
+
+                var postResponse = await new HttpClient().PostAsync(App.MobileTimeSvc + "GetCustomers", new FormUrlEncodedContent(parameters));
+                var myDataSet = new DataSet();
+                myDataSet.ReadXml(XmlReader.Create(new StringReader(await postResponse.Content.ReadAsStringAsync())));
+
+                foreach (DataRow newrow in myDataSet.Tables[0].Rows)
+                {
+                    Customers.Add(new Customer()
+                    {
+                        NameID = Convert.ToInt32(newrow["NameID"]),
+                        Name = newrow["Name"].ToString(),
+                        LocationName = newrow["LocationName"].ToString(),
+                        Address1 = newrow["Address1"].ToString(),
+                        Address2 = newrow["Address2"].ToString(),
+                        City = newrow["City"].ToString(),
+                        State = newrow["State"].ToString(),
+                        Zip = newrow["Zip"].ToString(),
+                        Country = newrow["Country"].ToString(),
+                        Latitude = Convert.ToDouble(newrow["Latitude"], CultureInfo.InvariantCulture),
+                        Longitude = Convert.ToDouble(newrow["Longitude"], CultureInfo.InvariantCulture)
+                    });
+                }
+            }
+            catch (Exception ex)
+            {
+                Messages.Instance.ErrorMessage = ex.Message;
+                Messages.Instance.WriteDebugMessage("GetCustomersAsync", ex.Message);
+            }
             return Customers;
         }
             public List<Customer> GetCustomers(string AuthCode, string Name) => GetCustomersAsync(AuthCode, Name).Result;

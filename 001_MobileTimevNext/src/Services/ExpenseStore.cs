@@ -129,6 +129,21 @@ namespace MobileTime_vNext.Services
 			// FormatException to the caller.
 			return Convert.ToBoolean(svcMsg);
         }
-            public Task<long> DeleteExpense(string PWDToken, long ExpenseID) => throw new NotImplementedException("issue 9");
-}
+
+        /// <summary>
+        /// Returns the deleted expense's id; as in CreateExpense, failures reach the caller.
+        /// </summary>
+        public async Task<long> DeleteExpense(string PWDToken, long ExpenseID)
+        {
+            var parameters = new Dictionary<string, string> { { "authtoken", PWDToken }, { "expenseID", ExpenseID.ToString() } };
+            var postResponse = await new HttpClient().PostAsync(App.MobileTimeSvc + "DeleteExpense", new FormUrlEncodedContent(parameters));
+            XmlDocument doc = new XmlDocument();
+            doc.XmlResolver = null;
+            doc.LoadXml(await postResponse.Content.ReadAsStringAsync());
+            string svcMsg = doc.InnerText;
+            if (svcMsg.Contains("error"))
+                throw new System.Exception(svcMsg);
+            return Convert.ToInt64(svcMsg);
+        }
+    }
 }

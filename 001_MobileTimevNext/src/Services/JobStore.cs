@@ -119,14 +119,14 @@ namespace MobileTime_vNext.Services
                 var myDataSet = new DataSet();
 
                 // DataSet.ReadXml infers tables from the reply; a reply with no row elements
-                // leaves Tables empty, and Tables[0] then throws rather than returning null.
+                // leaves Tables empty, which gives an empty list.
                 var xmlReader = System.Xml.XmlReader.Create(new System.IO.StringReader(postResult));
 
                 myDataSet.ReadXml(xmlReader);
 
                 var custList = new List<Job>();
 
-                if (myDataSet.Tables[0] != null)
+                if (myDataSet.Tables.Count > 0)
                 {
 
                     // Only the first inferred table is read; each row must carry every named
@@ -136,6 +136,8 @@ namespace MobileTime_vNext.Services
 
                         var newCust = new Job()
                         {
+                            ID = Convert.ToInt32(newrow["ProjectID"]),
+                            ShortDescription = newrow["Description"].ToString(),
                             ADDRESS1 = newrow["Address_1"].ToString(),
                             ADDRESS2 = newrow["Address_2"].ToString(),
                             ADDRESS3 = newrow["Address_3"].ToString(),
@@ -149,7 +151,7 @@ namespace MobileTime_vNext.Services
                             EMAIL = newrow["email"].ToString(),
                             NOTES = newrow["notes"].ToString(),
                             ZIP = newrow["Zip"].ToString(),
-                            CUST_KEY = Convert.ToInt32(newrow["cust_key"])
+                            CustomerId = Convert.ToInt32(newrow["cust_key"])
 
                         };
 

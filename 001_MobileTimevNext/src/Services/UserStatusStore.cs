@@ -92,7 +92,7 @@ namespace MobileTime_vNext.Services
 							StatusDateTime = Convert.ToDateTime(newrow["StatusDateTime"]),
 							TaskID = Convert.ToInt32(newrow["TaskID"]),
 							TaskDescription = newrow["TaskDescription"].ToString(),
-							TaskPunchInDateTime = Convert.ToDateTime(newrow["TimeBegin"]),
+							TaskPunchInDateTime = Convert.ToDateTime(newrow["TaskPunchInDateTime"]),
 							PunchedInMinutes = Convert.ToInt32(newrow["PunchedInMinutes"]),
 							WeeklyHoursWorked = Convert.ToDecimal(newrow["WeeklyHoursWorked"])
 

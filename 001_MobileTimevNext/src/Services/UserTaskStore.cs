@@ -163,9 +163,8 @@ namespace MobileTime_vNext.Services
 
 				myDataSet.ReadXml(xmlReader);
 
-				// cntItem is never reset between tables, so for a second table Rows[cntItem]
-				// starts past row 0 and can go out of range. With 2 rows in table 0 and 3 in table
-				// 1, table 1 reads from index 2.
+				// cntItem is the row index within the current table; it starts again at 0 for each
+				// table.
 				int cntItem = 0;
 
 				var materialList = new List<Material>();
@@ -174,6 +173,7 @@ namespace MobileTime_vNext.Services
 				{
 					if (myDataSet.Tables[k] != null)
 					{
+						cntItem = 0;
 						foreach (DataRow newrow in myDataSet.Tables[k].Rows)
 						{
 
@@ -250,7 +250,7 @@ namespace MobileTime_vNext.Services
 				var tskList = new List<UserTask>();
 
 				// Only the first table is read; every column below must be present and parseable.
-				if (myDataSet.Tables[0] != null)
+				if (myDataSet.Tables.Count > 0)
 				{
 					foreach (DataRow newrow in myDataSet.Tables[0].Rows)
 					{
@@ -272,20 +272,21 @@ namespace MobileTime_vNext.Services
 							F7 = newrow["F7"].ToString(),
 							LastBegin = Convert.ToDateTime(newrow["LastBegin"]),
 							LastEnd = Convert.ToDateTime(newrow["LastEnd"]),
-							Notes = newrow["notes"].ToString(),
+							WorkDone = newrow["notes"].ToString(),
 							ADDRESS1 = newrow["Address_1"].ToString(),
 							ADDRESS2 = newrow["Address_2"].ToString(),
 							ADDRESS3 = newrow["Address_3"].ToString(),
 							ADDRESS4 = newrow["Address_4"].ToString(),
-							Project = newrow["Name"].ToString(),
-							CUSTOMER = newrow["Customer"].ToString(),
+							TaskDescription = newrow["Name"].ToString(),
+							Customer = newrow["Customer"].ToString(),
 							ADD_BY = newrow["add_by"].ToString(),
 							ADD_DATE = newrow["Add_Date"].ToString(),
-							ID = Convert.ToInt64(newrow["ID"]),
+							ProjectId = Convert.ToInt64(newrow["ProjectId"]),
+							ID = Convert.ToInt32(newrow["ID"]),
 							TaskStatus = Convert.ToInt64(newrow["TaskStatus"]),
 							TimeCardID = Convert.ToInt32(newrow["TimeCardID"]),
-							TimeBegin = Convert.ToDateTime(newrow["TimeBegin"]),
-							TimeEnd = Convert.ToDateTime(newrow["TimeEnd"]),
+							StartTime = Convert.ToDateTime(newrow["TimeBegin"]),
+							EndTime = Convert.ToDateTime(newrow["TimeEnd"]),
 							Total = Convert.ToDouble(newrow["TotalHrs"])
 
 						};

@@ -111,6 +111,7 @@ namespace MobileTime_vNext.Services
                                 Status = (string)R.ItemArray.GetValue(Dataset.Tables[0].Columns["Status"].Ordinal),
                                 User = (string)R.ItemArray.GetValue(Dataset.Tables[0].Columns["User"].Ordinal)
                             };
+                            vehicle.Description = vehicle.Make + " " + vehicle.Model;
 
                             L.Add(vehicle);
                         }
@@ -186,7 +187,7 @@ namespace MobileTime_vNext.Services
         }
 
         /// <summary>
-        /// Checks out a vehicle against the task currently stored in app properties. The task ID is
+        /// Checks out a vehicle against the app's current task (App.TaskID). The task ID is
         /// 0 when none is set.
         /// </summary>
         public async Task<bool> SaveVehicleMileagev2Async(string AuthToken, int VehicleID, string StartingOdometer, string EndingOdometer, string Location)
@@ -201,7 +202,7 @@ namespace MobileTime_vNext.Services
 
             var values = new Dictionary<string, string>
                             {
-                                { "TaskID", Properties.GetPropertyValue("CurrentTaskId", 0).ToString() },
+                                { "TaskID", App.TaskID.ToString() },
                                 { "VehicleID", VehicleID.ToString() },
                                 { "StartingOdometer", StartingOdometer },
                                 { "EndingOdometer", EndingOdometer },

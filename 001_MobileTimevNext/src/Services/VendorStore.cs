@@ -99,12 +99,12 @@ namespace MobileTime_vNext.Services
                     {
                         // Columns are read by position, in this order: ID, name, created,
                         // modified, longitude, latitude and distance in miles. The direct casts
-                        // need exact types, for example Int64 and not Int32.
+                        // need exact types, for example DateTime and not String.
                         foreach (DataRow R in Dataset.Tables[0].Rows)
                         {
                             Vendor vendor = new Vendor
                             {
-                                IX_Vendor = (Int64)R.ItemArray.GetValue(0),
+                                NameID = Convert.ToInt32(R.ItemArray.GetValue(0)),
                                 Name = (String)R.ItemArray.GetValue(1),
                                 DateCreated = (DateTime)R.ItemArray.GetValue(2),
                                 DateModified = (DateTime)R.ItemArray.GetValue(3),
@@ -112,6 +112,14 @@ namespace MobileTime_vNext.Services
                                 Latitude = (double)R.ItemArray.GetValue(5),
                                 MiFromCurrent = (double)R.ItemArray.GetValue(6)
                             };
+                            // Then, when the service sends them, the relation type, the customer of a
+                            // customer's contact and the bypass flag.
+                            if (R.ItemArray.Length > 9)
+                            {
+                                vendor.RelationType = (String)R.ItemArray.GetValue(7);
+                                vendor.apCustomerId = Convert.ToInt32(R.ItemArray.GetValue(8));
+                                vendor.byPass = Convert.ToBoolean(R.ItemArray.GetValue(9));
+                            }
                            
                             L.Add(vendor);
                         }

@@ -25,15 +25,15 @@ namespace MobileTime_vNext.ViewModels
         public ICommand CommandJobSearchView;
 
         Asset selectedAsset;
-        public Asset SelectedAsset { set { selectedAsset = value; } }
+        public Asset SelectedAsset { get { return selectedAsset; } set { SetProperty(ref selectedAsset, value); } }
         Customer _SelectedCustomer;
-        public Customer SelectedCustomer { set { _SelectedCustomer = value; } }
+        public Customer SelectedCustomer { get { return _SelectedCustomer; } set { SetProperty(ref _SelectedCustomer, value); } }
         string _LocationText;
-        public string LocationText { set { _LocationText = value; } }
+        public string LocationText { get { return _LocationText; } set { SetProperty(ref _LocationText, value); } }
         Job _SelectedJob;
-        public Job SelectedJob { set { _SelectedJob = value; } }
+        public Job SelectedJob { get { return _SelectedJob; } set { SetProperty(ref _SelectedJob, value); } }
         bool isLoading;
-        public bool IsLoading { set { isLoading = value; } }
+        public bool IsLoading { get { return isLoading; } set { SetProperty(ref isLoading, value); } }
         public ObservableCollection<Customer> Customers { get; private set; }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace MobileTime_vNext.ViewModels
             // CustomerSelected event path has no such check and will store a null.
             if (customer != null)
             {
-                _SelectedCustomer = customer;
+                SelectedCustomer = customer;
             }
         }
 
@@ -90,7 +90,7 @@ namespace MobileTime_vNext.ViewModels
         {
             try
             {
-                var vm = await _pageService.PushAsync<JobSearchViewModel>();
+                var vm = await _pageService.PushAsync<JobsSearchViewModel>(_SelectedCustomer);
                 vm.JobSelected += OnJobSelected;
             }
             catch (Exception ex)
@@ -101,12 +101,12 @@ namespace MobileTime_vNext.ViewModels
 
         void OnCustomerSelected(object source, Customer customer)
         {
-            _SelectedCustomer = customer;
+            SelectedCustomer = customer;
         }
 
         void OnJobSelected(object source, Job job)
         {
-            _SelectedJob = job;
+            SelectedJob = job;
         }
     }
 }

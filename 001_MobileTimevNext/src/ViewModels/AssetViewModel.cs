@@ -65,6 +65,7 @@ namespace MobileTime_vNext.ViewModels
             CommandLoadAssetTypes = new Command(async () => await ExecuteLoadAssetTypes());
             CommandLoadAssetsByType = new Command(async () => await ExecuteLoadAssetsByType());
             CommandRefreshAssetsByType = new Command(async () => await ExecuteRefreshAssetsByType());
+            CommandEditAsset = new Command<Asset>((asset) => SelectedAsset = asset);
             #region Detail
 
             // The subscription below is keyed to this instance and never removed here, so each new
@@ -72,19 +73,10 @@ namespace MobileTime_vNext.ViewModels
             var local_context = this;
             EventHandler<Customer> CustomerSelectedEventHandler = async (object source, Customer customer) =>
             {
-                var types = await AssetStore.GetTypesAsync();
-                var clockStore = ClockStore;
-                var jobStore = JobStore;
-                var assetStore = AssetStore;
-                var customerStore = CustomerStore;
-                // The detail view model receives the stores through locals because ref arguments
-                // need variables, not property getters.
-                var detail = new AssetDetailViewModel(ref _pageService, ref Logger, ref clockStore, ref jobStore, ref assetStore, ref customerStore);
-                detail.CustomerCompany = customer.CompanyName;
-                detail.CustomerId = customer.Id;
-                // NewEntity mode: only the customer fields are set, so every other detail field
-                // keeps its default.
-                var page = new AssetsDetailPage(types, detail, Constants.NewEntity);
+                var detail = new AssetDetailViewModel(_pageService);
+                // Only the customer is set, so every other detail field keeps its default.
+                detail.SelectedCustomer = customer;
+                var page = new AssetDetailView(detail);
                 page.Title = "New Asset";
                 await _pageService.PushAsync(page);
             };
@@ -168,7 +160,7 @@ namespace MobileTime_vNext.ViewModels
             catch (Exception ex)
             {
                 var msg = ex.Message;
-                ActivityLogger.Log($"{Logger}\r\n{msg}");
+                ActivityLogger.WriteTrace("Error", Logger, msg);
                 Debug.WriteLine($"{Logger}\r\n{msg}");
             }
         }
@@ -180,35 +172,31 @@ namespace MobileTime_vNext.ViewModels
                 // When called from the setter this assignment is a no-op; when called from the
                 // command it also runs the setter, which can push the page a second time.
                 SelectedAsset = asset;
-                var types = await AssetStore.GetTypesAsync();
-                var clockStore = ClockStore;
-                var jobStore = JobStore;
-                var assetStore = AssetStore;
-                var customerStore = CustomerStore;
-                var detail = new AssetDetailViewModel(ref _pageService, ref Logger, ref clockStore, ref jobStore, ref assetStore, ref customerStore);
-                detail.CustomerCompany = asset.Customer;
-                detail.CustomerId = asset.CustomerId;
-                detail.Id = asset.Id;
-                detail.Name = asset.Name;
-                detail.Serialnumber = asset.Serialnumber;
-                detail.Fromdate = asset.FromDate;
+                var detail = new AssetDetailViewModel(_pageService);
+                detail.SelectedAsset = asset;
 
-                var page = new AssetsDetailPage(types, detail, Constants.EditEntity);
-                page.Title = asset.Name;
-                // Replaces the binding context with the Asset itself, so the page binds to the
-                // model, not to the detail view model.
-                page.BindingContext = SelectedAsset;
+                var page = new AssetDetailView(detail);
+                page.Title = asset.Description;
                 await _pageService.PushAsync(page);
 
             }
             catch (Exception ex)
             {
                 var msg = ex.Message;
-                ActivityLogger.Log($"{Logger}\r\n{msg}");
+                ActivityLogger.WriteTrace("Error", Logger, msg);
                 Debug.WriteLine($"{Logger}\r\n{msg}");
             }
         }
 
+
+        /// <summary>
+        /// Loads the asset types and the assets of the type picked.
+        /// </summary>
+        public void FetchData()
+        {
+            CommandLoadAssetTypes.Execute(null);
+            CommandLoadAssetsByType.Execute(null);
+        }
 
         async Task ExecuteLoadAssetTypes()
         {
@@ -221,7 +209,7 @@ namespace MobileTime_vNext.ViewModels
 
             try
             {
-                var assettypes = await AssetStore.GetTypesAsync();
+                var assettypes = await AssetStore.ReturnAssetTypes(App.AuthToken);
                 // Replacing the whole collection raises one change notification instead of one per
                 // item.
                 AssetTypes = new ObservableCollection<AssetType>(assettypes);
@@ -229,7 +217,7 @@ namespace MobileTime_vNext.ViewModels
             catch (Exception ex)
             {
                 var msg = ex.Message;
-                ActivityLogger.Log($"{Logger}\r\n{msg}");
+                ActivityLogger.WriteTrace("Error", Logger, msg);
                 Debug.WriteLine($"{Logger}\r\n{msg}");
             }
         }
@@ -245,13 +233,13 @@ namespace MobileTime_vNext.ViewModels
             {
                 // A missing type sends 0 to the store.
                 var lookup = (SelectedAssetType == null) ? 0 : SelectedAssetType.Id;
-                var returned = await AssetStore.GetAssetsByTypeAsync(lookup);
+                var returned = await AssetStore.ReturnAssets(App.AuthToken, lookup.ToString());
                 Assets = new ObservableCollection<Asset>(returned);
             }
             catch (Exception ex)
             {
                 var msg = ex.Message;
-                ActivityLogger.Log($"{Logger}\r\n{msg}");
+                ActivityLogger.WriteTrace("Error", Logger, msg);
                 Debug.WriteLine($"{Logger}\r\n{msg}");
             }
         }
@@ -266,14 +254,14 @@ namespace MobileTime_vNext.ViewModels
             try
             {
                 var lookup = (SelectedAssetType == null) ? 0 : SelectedAssetType.Id;
-                // Same lookup as the load above; the store's refresh variant fetches the list.
-                var returned = await AssetStore.RefreshAssetsByTypeAsync(lookup);
+                // Same lookup and store call as the load above.
+                var returned = await AssetStore.ReturnAssets(App.AuthToken, lookup.ToString());
                 Assets = new ObservableCollection<Asset>(returned);
             }
             catch (Exception ex)
             {
                 var msg = ex.Message;
-                ActivityLogger.Log($"{Logger}\r\n{msg}");
+                ActivityLogger.WriteTrace("Error", Logger, msg);
                 Debug.WriteLine($"{Logger}\r\n{msg}");
             }
         }

@@ -22,6 +22,11 @@ namespace MobileTime_vNext.ViewModels
         public ICommand CommandRefreshCustomer;
         public ObservableCollection<Customer> Customers    { get; private set; }
 
+        /// <summary>
+        /// The page service used for navigation and alerts.
+        /// </summary>
+        public IPageService PageService { set { _PageService = value; } }
+
 
         public CustomerSearchViewModel( IPageService pageService)
         {
@@ -77,21 +82,16 @@ namespace MobileTime_vNext.ViewModels
 
                 
                 var elapsedTime                     = StopWatchLogging.GetElapstedStopWatch(_dataRequestStopWatch);
-                await _PageService.DisplayAlert("Database operation time","Show me the time","cancel");
                 
              
-                var _crmInfo                        = new CrmConnectionInfo();
-                _logger.Info($"elapsed Time({elapsedTime}), Customer Web Service({_crmInfo.ServiceUrl}/customer-list/1/{maxBitAllowed}/{filter}),fromSearch({filter})", toConsole: true, toast: true);
-                // Called with no property name, so it reports this method's name; Customers itself
-                // raises no change notification.
-                OnPropertyChanged();
+                ActivityLogger.WriteTrace("Info", Logger, $"elapsed Time({elapsedTime}), Customer Web Service({App.MobileTimeSvc}GetCustomers),fromSearch({filter})");
+                OnPropertyChanged(nameof(Customers));
             }
             catch (Exception eX)
             {
                 // Errors are logged and reported here so the async void method does not let them
                 // escape to the caller.
-                _logger.Error(eX, noShow: true, crashReport: true,toConsole:true);
-                await _PageService.DisplayAlert("Database operation time", "try catch exception", "cancel");
+                ActivityLogger.WriteError("Error", Logger, eX.Message, eX.StackTrace);
             }
             finally
             {

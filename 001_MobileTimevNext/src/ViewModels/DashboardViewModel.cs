@@ -7,6 +7,10 @@ using Plugin.Permissions.Abstractions;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 using MobileTime_vNext.Models;
+using System.IO;
+using MobileTime_vNext.Classes;
+using MobileTime_vNext.Views;
+using Plugin.Connectivity;
 
 namespace MobileTime_vNext.ViewModels
 {
@@ -50,6 +54,9 @@ namespace MobileTime_vNext.ViewModels
         string _CallStatusIcon;
         string _DocumentPath;
         string _MyPunchedInMinutes;
+        Color currentStatusButtonColor;
+        Color jobStatusButtonColor;
+        Color callStatusButtonColor;
 
 
 
@@ -57,36 +64,36 @@ namespace MobileTime_vNext.ViewModels
         {
             set
             {
-                SetValue(ref _CurrentStatus, value);
+                SetProperty(ref _CurrentStatus, value);
             }
         }
-        public Color CurrentStatusButtonColor { set { SetProperty(ref currentStatusButtonColor, value); } }
-        public string CurrentStatusText { set { SetProperty(ref _CurrentStatusText, value); } }
+        public Color CurrentStatusButtonColor { get => currentStatusButtonColor; set { SetProperty(ref currentStatusButtonColor, value); } }
+        public string CurrentStatusText { get => _CurrentStatusText; set { SetProperty(ref _CurrentStatusText, value); } }
 
 
 
 
-        public string CallStatusText { set { SetProperty(ref _CallStatusText, value); } }
-        public bool IsCallStatusEnabled { set { SetProperty(ref _IsCallStatusEnabled, value); } }
-        public string CurrentUser { set { SetProperty(ref _CurrentUser, value); } }
-        public string StatusLogo { set { SetProperty(ref _StatusLogo, value); } }
-        public string JobStatus { set { SetProperty(ref _JobStatus, value); } }
-        public Color JobStatusButtonColor { set { SetProperty(ref jobStatusButtonColor, value); } }
-        public Color CallStatusButtonColor { set { SetProperty(ref callStatusButtonColor, value); } }
-        public string JobID { set { SetProperty(ref _JobID, value); } }
-        public string MileageLog { set { SetProperty(ref _MileageLog, value); } }
+        public string CallStatusText { get => _CallStatusText; set { SetProperty(ref _CallStatusText, value); } }
+        public bool IsCallStatusEnabled { get => _IsCallStatusEnabled; set { SetProperty(ref _IsCallStatusEnabled, value); } }
+        public string CurrentUser { get => _CurrentUser; set { SetProperty(ref _CurrentUser, value); } }
+        public string StatusLogo { get => _StatusLogo; set { SetProperty(ref _StatusLogo, value); } }
+        public string JobStatus { get => _JobStatus; set { SetProperty(ref _JobStatus, value); } }
+        public Color JobStatusButtonColor { get => jobStatusButtonColor; set { SetProperty(ref jobStatusButtonColor, value); } }
+        public Color CallStatusButtonColor { get => callStatusButtonColor; set { SetProperty(ref callStatusButtonColor, value); } }
+        public string JobID { get => _JobID; set { SetProperty(ref _JobID, value); } }
+        public string MileageLog { get => _MileageLog; set { SetProperty(ref _MileageLog, value); } }
         public string TaskSearch { set { SetProperty(ref _TaskSearch, value); } }
-        public bool IsTaskSearchEnabled { set { SetProperty(ref _IsTaskSearchEnabled, value); } }
-        public bool IsTimePunchEnabled { set { SetProperty(ref _IsTimePunchEnabled, value); } }
+        public bool IsTaskSearchEnabled { get => _IsTaskSearchEnabled; set { SetProperty(ref _IsTaskSearchEnabled, value); } }
+        public bool IsTimePunchEnabled { get => _IsTimePunchEnabled; set { SetProperty(ref _IsTimePunchEnabled, value); } }
         public bool IsJobPunchEnabled { set { SetProperty(ref _IsJobPunchEnabled, value); } }
-        public bool IsMilagePunchEnabled { set { SetProperty(ref _IsMilagePunchEnabled, value); } }
-        public bool ShowPunchDisabledText { set { SetProperty(ref _ShowPunchDisabledText, value); } }
-        public bool IsLoading { set { SetProperty(ref isLoading, value); } }
-        public bool AreButtonsEnabled { set { SetProperty(ref _AreButtonsEnabled, value); } }
-        public string JobStatusIcon { set { SetProperty(ref _JobStatusIcon, value); } }
-        public string CallStatusIcon { set { SetProperty(ref _CallStatusIcon, value); } }
+        public bool IsMilagePunchEnabled { get => _IsMilagePunchEnabled; set { SetProperty(ref _IsMilagePunchEnabled, value); } }
+        public bool ShowPunchDisabledText { get => _ShowPunchDisabledText; set { SetProperty(ref _ShowPunchDisabledText, value); } }
+        public bool IsLoading { get => isLoading; set { SetProperty(ref isLoading, value); } }
+        public bool AreButtonsEnabled { get => _AreButtonsEnabled; set { SetProperty(ref _AreButtonsEnabled, value); } }
+        public string JobStatusIcon { get => _JobStatusIcon; set { SetProperty(ref _JobStatusIcon, value); } }
+        public string CallStatusIcon { get => _CallStatusIcon; set { SetProperty(ref _CallStatusIcon, value); } }
         public string DocumentPath { set { SetProperty(ref _DocumentPath, value); } }
-        public string MyPunchedInMinutes { set { SetProperty(ref _MyPunchedInMinutes, value); } }
+        public string MyPunchedInMinutes { get => _MyPunchedInMinutes; set { SetProperty(ref _MyPunchedInMinutes, value); } }
 
         public ICommand OnCallStatusCommand { set; get; }
         public ICommand CommandViewJobList { set; get; }
@@ -109,7 +116,7 @@ namespace MobileTime_vNext.ViewModels
             CurrentStatusText = "N/A";
             _CurrentStatus = 0;
             CurrentStatusButtonColor = Color.Gray;
-            CurrentUser = OptionsLibrary.mySettings.UserName;
+            CurrentUser = App.UserName;
 
             // The initial logo is IconStatus[4] until the first refresh picks one through the
             // status switch.
@@ -124,7 +131,7 @@ namespace MobileTime_vNext.ViewModels
             CallStatusButtonColor = Color.Gray;
             // Call status can only be used when the app is not in offline mode. This is checked
             // again on every refresh.
-            IsCallStatusEnabled = !_NetworkChecker.IsOfflineMode;
+            IsCallStatusEnabled = CrossConnectivity.Current.IsConnected;
             CallStatusIcon = IconCallStatus[0];
 
             JobID = _DBMgr.GetJobId();
@@ -149,12 +156,13 @@ namespace MobileTime_vNext.ViewModels
             CommandSendLoggs = new Command(CommandSendLoggsExecute);
             CommandSetVerboseLogging = new Command(CommandSetLoggingVerboseLevelExecute);
             CommandWriteLoggs = new Command(CommandWriteLoggsExecute);
+            OnCallStatusCommand = new Command(CommandCallStatusExecute);
 
             // Subscribing to static events keeps this view model alive as long as those
             // publishers. No unsubscribe is shown.
-            MainPageViewModel.UserStatusUpdated += MainPageViewModel_UserStatusUpdated;
-            StatusChecker._Notifier.ContactRefreshed += StatusChecker_ContactRefreshed;
-            StatusChecker._Notifier.PunchedInSinceChanged += StatusChecker_PunchedInSinceChanged;
+            StatusChecker.UserStatusUpdated += MainPageViewModel_UserStatusUpdated;
+            StatusChecker.ContactRefreshed += StatusChecker_ContactRefreshed;
+            StatusChecker.PunchedInSinceChanged += StatusChecker_PunchedInSinceChanged;
 
 
           
@@ -186,7 +194,7 @@ namespace MobileTime_vNext.ViewModels
         /// </summary>
         public async void UpdateCurrentStatus()
         {
-            IsCallStatusEnabled = !_NetworkChecker.IsOfflineMode;
+            IsCallStatusEnabled = CrossConnectivity.Current.IsConnected;
 
             // If the contact table is empty, one fetch is made and the table is read again. If the
             // fetch also returns nothing, the code goes on with an empty list and a possibly null
@@ -212,7 +220,7 @@ namespace MobileTime_vNext.ViewModels
             }
             
 
-            CurrentUser = OptionsLibrary.mySettings.UserName;
+            CurrentUser = App.UserName;
 
             if(ct != null)
             {
@@ -243,6 +251,7 @@ namespace MobileTime_vNext.ViewModels
             CallStatusText = _DBMgr.GetCallStatus();
             JobID = _DBMgr.GetJobId();
             MileageLog = _DBMgr.GetMileage();
+            MyPunchedInMinutes = App.UserStatus.PunchedInMinutes.ToString();
 
             // Mileage entry is turned off both while in a job and while a call entry is pending;
             // it is on only for other job statuses.
@@ -339,39 +348,108 @@ namespace MobileTime_vNext.ViewModels
                     break;
             }
 
-
+            IsLoading = false;
 
 
 
         }
 
+        /// <summary>
+        /// Records the numeric status the dashboard shows for the rest of the app.
+        /// </summary>
+        Task CurrentStatusChanged(int status)
+        {
+            App.CurrentStatus = status;
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Loads the colleagues' availability into the contact table.
+        /// </summary>
+        async Task GetContacts()
+        {
+            try
+            {
+                await _DBMgr.SaveContactsAsync(await RalnoDorStore.GetPhoneBook(null));
+            }
+            catch (Exception ex)
+            {
+                DM.Log(Logger, ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// The app's theme colours as hex, by index: 4 is the buttons' colour (the iOS tint).
+        /// </summary>
+        static class _CurrentTheme
+        {
+            static readonly Dictionary<int, string> colours = new Dictionary<int, string> { [4] = "#007AFF" };
+
+            public static string GetVal(int index) => colours[index];
+        }
+
+        /// <summary>
+        /// Job In clocks in unless a job is clocked in already.
+        /// </summary>
+        public bool IsClockIn => _JobStatus != "In Job";
+
+        /// <summary>
+        /// Opens Job In for a task picked in the task search.
+        /// </summary>
+        public async void EditingTrue(UserTask task, object unused1, object unused2) => await PushJobIn(task);
+
+        /// <summary>
+        /// Opens Job In (for a task, or a new one); a clock-out there refreshes the dashboard.
+        /// </summary>
+        async Task PushJobIn(UserTask task)
+        {
+            var jivm = new JobInViewModel(this, task, _pageService);
+            jivm.UserTaskChange += (s, e) => UpdateCurrentStatus();
+            await _pageService.PushAsync(new JobInView(jivm, _pageService), true);
+        }
+
+        public void ViewSearchTask() => CommandTaskSearchExecute();
+
         #region Commands
         async void CommandWriteLoggsExecute()
         {
-        
+            IsLoading = true;
+            DocumentPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "debug.log");
+            File.WriteAllText(_DocumentPath, DM.Text);
+            IsLoading = false;
+            await _pageService.DisplayAlert("Log", "Log written to " + _DocumentPath, "Ok");
+        }
+
+        /// <summary>
+        /// Reloads the colleagues' availability, where the call status comes from, and shows it.
+        /// </summary>
+        async void CommandCallStatusExecute()
+        {
+            IsLoading = true;
+            await GetContacts();
+            UpdateCurrentStatus();
         }
 
         async void CommandJobListExecute()
         {
             IsLoading = true;
-            var jlvm = new JobListViewModel();
-            await _pageService.PushAsync(new JobListPage(jlvm), true);
+            var jlvm = new JobListViewModel(_pageService);
+            await _pageService.PushAsync(new JobListView(jlvm), true);
             IsLoading = false;
         }
 
         async void CommandJobInExecute()
         {
             IsLoading = true;
-            var jivm = new JobInViewModel();
-            await _pageService.PushAsync(new JobInPage(jivm), true);
+            await PushJobIn(null);
             IsLoading = false;
         }
 
         async void CommandVehicleMileageExecute()
         {
             IsLoading = true;
-            var vmvm = new VehicleMileageViewModel();
-            await _pageService.PushAsync(new VehicleMileagePage(vmvm), true);
+            var vmvm = new VehicleMileageViewModel(_pageService);
+            await _pageService.PushAsync(new VehicleMileageView(vmvm, _pageService), true);
             IsLoading = false;
         }
 
@@ -395,8 +473,8 @@ namespace MobileTime_vNext.ViewModels
             else
             {
                 IsLoading = true;
-                var tsvm = new TaskSearchViewModel();
-                await _pageService.PushAsync(new TaskSearchPage(tsvm), true);
+                var tsvm = new TaskSearchViewModel(this, _pageService);
+                await _pageService.PushAsync(new TaskSearchView(tsvm, _pageService), true);
                 IsLoading = false;
             }
         }
@@ -407,6 +485,7 @@ namespace MobileTime_vNext.ViewModels
         void ClearCredExecute()
         {
             _DBMgr.DeleteAll();
+            SecurityStore.ClearCredentials(App.APPNAME);
         }
 
         async void CommandSendGPSExecute()
@@ -416,7 +495,7 @@ namespace MobileTime_vNext.ViewModels
             // text _DBMgr returns exactly.
             if (_JobStatus == "In Job" || _CallStatusText == "On Call")
             {
-                StatusChecker.ProcessGPSNoMove();
+                await StatusChecker.ProcessGPSNoMove();
             } else
             {
                 await _pageService.DisplayAlert("Error", "Not On Job or Call", "Ok");
@@ -430,7 +509,7 @@ namespace MobileTime_vNext.ViewModels
             IsLoading = true;
             // SendDebugLoggs is not awaited, so IsLoading is reset right away and does not show
             // how long the send takes.
-            DashboardContentView._self.SendDebugLoggs();
+            DashboardView._self.SendDebugLoggs();
             IsLoading = false;
         }
 
@@ -442,9 +521,8 @@ namespace MobileTime_vNext.ViewModels
             DM.Clear();
             DM.LogLine();
             DM.LogLine();
-            // "hh" is the 12-hour clock with no AM/PM marker, so morning and evening times look
-            // the same in the log.
-            DM.LogLine("STARTING LOGGING SESSION: " + System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss.fff"));
+            // "HH" is the 24-hour clock, so morning and evening times stay apart in the log.
+            DM.LogLine("STARTING LOGGING SESSION: " + System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"));
             DM.LogDeviceInfo();
             DM.LogLine();
             DM.LogLine();

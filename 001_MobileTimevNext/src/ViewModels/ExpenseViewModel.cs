@@ -47,24 +47,55 @@ namespace MobileTime_vNext.ViewModels
         private ExpenseType _SelectedExpenseType;
         private MobileTime_vNext.Models.Customer _selectedCustomer;
         private MobileTime_vNext.Models.Job _selectedJob;
+        private Models.Image _Photo;
+        private MobileTime_vNext.Models.Job _customerPageJob;
         #endregion
    
         #region setter getter
-        public bool IsLoading { set { isLoading = value; OnPropertyChanged("IsLoading"); } }
+        public bool IsLoading { get { return isLoading; } set { isLoading = value; OnPropertyChanged("IsLoading"); } }
         public int TaskId { set { _taskId = value; OnPropertyChanged("TaskId"); } }       
         public ImageSource ImageSource { set { imageSource = value; OnPropertyChanged("ImageSource"); } }
         public byte[] imageData { set { _imageData = value; OnPropertyChanged("imageData"); } }   
         public string VendorName { get { return _vendorName; } set { _vendorName = value; OnPropertyChanged("VendorName"); } }
         public string ReceiptNumber { get { return _ReceiptNumber; } set { _ReceiptNumber = value; OnPropertyChanged("ReceiptNumber"); } }
-        public string PageTitle { set { _PageTitle = value; OnPropertyChanged("PageTitle"); } }
+        public string PageTitle { get { return _PageTitle; } set { _PageTitle = value; OnPropertyChanged("PageTitle"); } }
         public double? Amount { get { return _Amount; } set { _Amount = value; OnPropertyChanged("Amount"); } }
         public double? Gallons { get { return _Gallons; } set { _Gallons = value; OnPropertyChanged("Gallons"); } }
         public bool IsGasReciept { get { return _IsGasReciept; } set { _IsGasReciept = value; OnPropertyChanged("IsGasReciept"); } }
         public int? EndMiles { set { _EndMiles = value; OnPropertyChanged("EndMiles"); } }
-        public ExpenseType SelectedExpenseType { get { return _SelectedExpenseType; } set { _SelectedExpenseType = value; OnPropertyChanged("SelectedExpenseType"); } }
+        public ExpenseType SelectedExpenseType { get { return _SelectedExpenseType; } set { _SelectedExpenseType = value; IsGasReciept = value?.IsFuel == true; OnPropertyChanged("SelectedExpenseType"); } }
         public MobileTime_vNext.Models.Customer SelectedCustomer { get { return _selectedCustomer; } set { _selectedCustomer = value; OnPropertyChanged("SelectedCustomer"); } }
         public MobileTime_vNext.Models.Job SelectedJob { get { return _selectedJob; } set { _selectedJob = value; OnPropertyChanged("SelectedJob"); } }
         public ObservableCollection<ExpenseType> ExpenseTypes { private set; get; }
+        /// <summary>
+        /// The receipt photo; its bytes are what the save keeps.
+        /// </summary>
+        public Models.Image Photo { get { return _Photo; } set { _Photo = value; imageData = value?.BitmapData; } }
+        /// <summary>
+        /// The saved expense's id; 0 until the save.
+        /// </summary>
+        public long ExpenseID { get; set; }
+        public string Location { get; set; }
+        /// <summary>
+        /// The device's position, "latitude,longitude".
+        /// </summary>
+        public string CurrentLocation => FormattableString.Invariant($"{Settings.MobileLatitude},{Settings.MobileLongitude}");
+        public int PunchInLocationType { get; set; }
+        /// <summary>
+        /// Vendors can't be searched: the device is offline. Message and Cancel then tell the user.
+        /// </summary>
+        public bool ShowPopup => !IsInternet();
+        public string Message => "Please check your internet connection";
+        public string Cancel => "OK";
+        public bool ShowVendorPopup { get; set; }
+        /// <summary>
+        /// Reloads the account codes (the expense types of no particular vendor).
+        /// </summary>
+        public ICommand CommandLoadAccountCodes { get; }
+        /// <summary>
+        /// Kept so the job search's selection can be detached from this view model.
+        /// </summary>
+        public JobsSearchViewModel CustomerPage { get; set; }
         #endregion
         private string Logger;
         private IPageService _pageService;
@@ -84,11 +115,12 @@ namespace MobileTime_vNext.ViewModels
             this.CommandExpenseChange = new Command<ExpenseType>(async (ExpenseType x) => await ExecuteExpenseChange(x));
             CommandJobSearchView = new Command(async () => await ExecuteJobSearchView());
             this.CommandRefreshJobSelection = new Command(async () => await ExecuteRefreshJobSelection());
+            this.CommandLoadAccountCodes = new Command(async () => await GetAccountCode());
             this.Logger = "[MUI][v1.1][Expense ViewModel]";
             _pageService = pageService;
            
 
-            ShowWaitCursor = false;
+            IsLoading = false;
         }
 
         private async Task ExecuteTakePhotoClick()
@@ -228,11 +260,11 @@ namespace MobileTime_vNext.ViewModels
                         _apPayment = 0; // Default             
                         _reference = this.ReceiptNumber;
                         // A selected job wins over a separately selected customer, because the
-                        // customer id is then the job's own apcCustomerId. With neither selected,
+                        // customer id is then the job's own CustomerId. With neither selected,
                         // both ids stay 0.
-                        _jobId = (this.SelectedJob == null) ? 0 : this.SelectedJob.job_id;
+                        _jobId = (this.SelectedJob == null) ? 0 : this.SelectedJob.ID;
                        
-                        _customerId = (this.SelectedJob == null) ? (this.SelectedCustomer == null ? 0 : this.SelectedCustomer.apcCustomerId) : this.SelectedJob.apcCustomerId;
+                        _customerId = (this.SelectedJob == null) ? (this.SelectedCustomer == null ? 0 : this.SelectedCustomer.NameID) : this.SelectedJob.CustomerId ?? 0;
                         
                         
 
@@ -258,7 +290,7 @@ namespace MobileTime_vNext.ViewModels
                         var responseStatus = await DependencyService.Get<IObtainTask>().GetTaskItemResponse(_taskId);
                         var _url = MTGeneral.MT_API_URI + "/api/Expense/SaveExpense";
 
-                       _expenseTypeId = this.SelectedExpenseType.etcl_expencetype;
+                       _expenseTypeId = this.SelectedExpenseType.IX_ExpenseType;
 
 
                         Expense _payload = new Expense();
@@ -266,20 +298,20 @@ namespace MobileTime_vNext.ViewModels
                         _payload.CustomerId = _customerId;
                         _payload.JobId = _jobId;
                         _payload.VendorId = _vendorId;
-                        _payload.Reference = _reference;
+                        _payload.VendorInvoiceNbr = _reference;
                         _payload.VendorName = this.VendorName;
                         _payload.EquipmentId = _eqmtId;
                         _payload.TotalMiles = _totalMiles;
                         _payload.CustomerEmployeeId = responseStatus.apEmplid;
                         _payload.ExpenseType = _expenseTypeId; 
-                        _payload.Amount = this.Amount.Value;
+                        _payload.ReceiptAmt = this.Amount.Value;
                         // A receipt without gallons sends 0.
                         _payload.Gallons = this.Gallons??0; //Gas Reciept
                         _payload.IsBillable = _IsBillable;
                         _payload.SourceId = _sourceId;
                         _payload.APPayment = _apPayment;
                         _payload.LaborTypeId = _laborTypeId;
-                        _payload.AttachmentContent = "";                    
+                        _payload.Image = _imageData;
                         _payload.IsGasReciept = this.IsGasReciept;
 
               
@@ -297,13 +329,14 @@ namespace MobileTime_vNext.ViewModels
 
                             IFileSystem _fileHandler =  DependencyService.Get<IFileSystem>();
                             // The image is stored only after the server accepts the expense, under
-                            // the value the server returned. A failed save leaves no file, and
-                            // AttachmentContent is sent empty, so the receipt stays on the device.
+                            // the value the server returned. A failed save leaves no file; the
+                            // receipt also went to the server with the expense.
+                            ExpenseID = Convert.ToInt64(dataObject.Value);
                             string _filename = await _fileHandler.SaveImage(dataObject.Value.ToString(), _imageData);
                           
 
                             //Network call sucessful. Process the response
-                            ExpenseSaved.Invoke(this, new EventArgs());
+                            ExpenseSaved?.Invoke(this, new EventArgs());
 
                         }
                         else
@@ -337,8 +370,17 @@ namespace MobileTime_vNext.ViewModels
         private async Task ExecuteResetExpense()
         {
             IsLoading = true;
-           
-         
+            ImageSource = null;
+            Photo = null;
+            VendorName = null;
+            ReceiptNumber = null;
+            Amount = null;
+            Gallons = null;
+            EndMiles = null;
+            SelectedExpenseType = null;
+            SelectedCustomer = null;
+            SelectedJob = null;
+            ExpenseID = 0;
             this.IsLoading = false;
         }
 
@@ -351,9 +393,10 @@ namespace MobileTime_vNext.ViewModels
             IsLoading = true;
             await Task.Delay(100);
 
-            VendorPage _vendorPage = new VendorPage();
+            var _vendorSearch = new VendorSearchViewModel(_pageService);
+            VendorSearchView _vendorPage = new VendorSearchView(_vendorSearch);
             _vendorPage.Title = "Vendors";
-            _vendorPage.VendorSelectionEvent += VendorSearch_VendorSelectionEvent;
+            _vendorSearch.VendorSelected += VendorSearch_VendorSelectionEvent;
            
 
             if (DependencyService.Get<ISystemHelper>().GetTargetDeviceIdiom() == TargetIdiom.Phone)
@@ -371,10 +414,20 @@ namespace MobileTime_vNext.ViewModels
         {
             
                
-                VendorName = Vendor.Name;
+                VendorName = Vendor?.Name;
+            // The vendor page closes the way it was opened: modal on a phone, from the stack
+            // elsewhere.
+            if (DependencyService.Get<ISystemHelper>().GetTargetDeviceIdiom() == TargetIdiom.Phone)
+            {
+                await Navigation.PopModalAsync();
+            }
+            else
+            {
+                await Navigation.PopAsync();
+            }
             // VendorName is set first so a bypass vendor still names the expense. A bypass vendor
             // then keeps the current expense types and selection.
-            if (Vendor.byPass)
+            if (Vendor != null && Vendor.byPass)
             {
                 IsLoading = false;
                 return;
@@ -439,7 +492,7 @@ namespace MobileTime_vNext.ViewModels
                     // Looks in the list just loaded for the type whose id equals the Customer
                     // vendor-type value. It is null when the fetch failed or returned no such
                     // type, and it is applied only for customer contacts.
-                    ExpenseType _expenseType = ExpenseTypes.FirstOrDefault(x => x.etcl_expencetype == (int)Reference.VendorType.Customer);
+                    ExpenseType _expenseType = ExpenseTypes.FirstOrDefault(x => x.IX_ExpenseType == (int)Reference.VendorType.Customer);
 
                 if (Vendor.RelationType.ToUpper() == Reference.VendorRelationType.CUSTOMER_CONTACT)
                 {
@@ -509,7 +562,7 @@ namespace MobileTime_vNext.ViewModels
 
                                 if (_pageService.GetTopModal() != null && _pageService.GetTopModal().GetType() == typeof(NavigationPage))
                                 {
-                                    await _pageService.PushModalAsync(this);
+                                    await _pageService.PopModalAsync();
                                 }
 
                             }
@@ -566,7 +619,7 @@ namespace MobileTime_vNext.ViewModels
                     // A customer-type expense needs the job in status "IN PROGRESS OPEN", or the
                     // customer when no job is set (compared uppercased). Otherwise the type's
                     // customer label is shown and the selection is not taken.
-                    if (x.etcl_expencetype == (int)Reference.VendorType.Customer)
+                    if (x.IX_ExpenseType == (int)Reference.VendorType.Customer)
                     {
                       bool _showMessage = false;
 
@@ -590,7 +643,7 @@ namespace MobileTime_vNext.ViewModels
 
                     if (_showMessage)
                     {
-                        await _pageService.DisplayAlert("You selected:", x.etcl_customerlabel, "OK");
+                        await _pageService.DisplayAlert("You selected:", x.Name, "OK");
 
                     }
                     else
@@ -647,18 +700,17 @@ namespace MobileTime_vNext.ViewModels
             await Task.Delay(100);
 
             // Kept in CustomerPage so the selection handlers can later detach from this instance.
-            this.CustomerPage = new CustomerPage(this.SelectedCustomer, "Expense");
+            this.CustomerPage = new JobsSearchViewModel(this.SelectedCustomer, _pageService);
                      
-            this.CustomerPage.CommandJobSelectionChanged = new Command<MobileTime_vNext.Models.Job>(async (MobileTime_vNext.Models.Job x) => await ExecuteCustomerJobSelectionChanged(x));
-            this.CustomerPage.JobSelectionEvent += CustomerPage_JobSelectionEvent;
+            this.CustomerPage.JobSelected += CustomerPage_JobSelectionEvent;
 
             if (DependencyService.Get<ISystemHelper>().GetTargetDeviceIdiom() == TargetIdiom.Phone)
             {
-                await Navigation.PushModalAsync(new NavigationPage(this.CustomerPage));
+                await Navigation.PushModalAsync(new NavigationPage(new JobSearchView(this.CustomerPage, _pageService)));
             }
             else
             {
-                await Navigation.PushAsync(this.CustomerPage);
+                await Navigation.PushAsync(new JobSearchView(this.CustomerPage, _pageService));
             }
 
             IsLoading = false;
@@ -675,7 +727,7 @@ namespace MobileTime_vNext.ViewModels
 
                 // Job ids 0 and -1 never replace the current job, but the page is still detached
                 // and the return step still runs.
-                if (!(job.job_id == 0 || job.job_id==-1))
+                if (!(job.ID == 0 || job.ID==-1))
                 {
                     SelectedJob = job;
                 }
@@ -684,14 +736,13 @@ namespace MobileTime_vNext.ViewModels
                 {
                     // Detaching stops the same page instance from delivering another selection to
                     // this view model.
-                    this.CustomerPage.CommandJobSelectionChanged = null;
-                    this.CustomerPage.JobSelectionEvent -= CustomerPage_JobSelectionEvent;
+                    this.CustomerPage.JobSelected -= CustomerPage_JobSelectionEvent;
                 }
                                          
 
                 if (_pageService.GetTopModal() != null && _pageService.GetTopModal().GetType() == typeof(NavigationPage))
                 {
-                    await _pageService.PushModalAsync(this);//After user is done with search, took him back on expense page.
+                    await _pageService.PopModalAsync();//After user is done with search, took him back on expense page.
                 }
 
 
@@ -709,9 +760,9 @@ namespace MobileTime_vNext.ViewModels
 
                 // Only a job already chosen on the page is taken. Otherwise SelectedJob stays as
                 // it is.
-                if (this.CustomerPage != null && this.CustomerPage.selectedJob != null)
+                if (this.CustomerPage != null && _customerPageJob != null)
                 {
-                    this.SelectedJob = this.CustomerPage.selectedJob;
+                    this.SelectedJob = _customerPageJob;
 
                 }
                
@@ -726,16 +777,11 @@ namespace MobileTime_vNext.ViewModels
             await Task.Delay(100);
 
             // This instance is held only in the local variable, not in CustomerPage.
-            CustomerPage _customerPage = new CustomerPage();
+            var _customerPage = new CustomerSearchViewModel(_pageService);
 
             _customerPage.Title = "Customers";
-            // Both the event and the two commands are wired, so whichever the page raises is
-            // handled.
-            _customerPage.CustomerSelectionChangeEvent += CustomerSelectionChangeEvent;//Old Way
-            
-            //New Way. We Need To Listen To Two Different Events
-            _customerPage.CommandCustomerSelectionChanged = new Command<MobileTime_vNext.Models.Customer>(async (MobileTime_vNext.Models.Customer x) => await ExecuteCustomerSelectionChanged(x));
-            _customerPage.CommandJobSelectionChanged = new Command<MobileTime_vNext.Models.Job>(async (MobileTime_vNext.Models.Job x) => await ExecuteCustomerJobSelectionChanged(x));
+            // The page raises the event when a customer is picked.
+            _customerPage.CustomerSelected += CustomerSelectionChangeEvent;//Old Way
 
           
 
@@ -743,11 +789,11 @@ namespace MobileTime_vNext.ViewModels
             {
                 // On a phone the push goes through the page service; on other idioms it goes onto
                 // the navigation stack.
-                await _pageService.PushModalAsync(_customerPage);  //we may be modal page.
+                await _pageService.PushModalAsync(new CustomerSearchView(_customerPage, _pageService));  //we may be modal page.
             }
             else
             {
-               await  Navigation.PushAsync(_customerPage);
+               await  Navigation.PushAsync(new CustomerSearchView(_customerPage, _pageService));
         }
           
 
@@ -762,7 +808,7 @@ namespace MobileTime_vNext.ViewModels
 
                 
                 // Reselecting the current customer returns early and keeps the selected job.
-                if (customer != null && SelectedCustomer != null && customer.apcCustomerId == SelectedCustomer.apcCustomerId)
+                if (customer != null && SelectedCustomer != null && customer.NameID == SelectedCustomer.NameID)
                 {
                     IsLoading = false;
                     return;
@@ -785,7 +831,7 @@ namespace MobileTime_vNext.ViewModels
                     SelectedCustomer.LaborType = _selectedLaborType;
                 }
 
-                         if (SelectedCustomer != null && SelectedCustomer.apcCustomerId > 0)
+                         if (SelectedCustomer != null && SelectedCustomer.NameID > 0)
                         {
 
                             // A single-job customer with a positive id gets its only job selected.
@@ -796,16 +842,6 @@ namespace MobileTime_vNext.ViewModels
 
                         }
 
-                        // Both commands are dropped after one selection so the page cannot fire
-                        // them again.
-                        if (this.CustomerPage != null)
-                        {
-                            this.CustomerPage.ResetToRootPage();
-                           this.CustomerPage.CommandCustomerSelectionChanged = null;
-                           this.CustomerPage.CommandJobSelectionChanged = null;
-
-                        
-                        }
                         
                         IsLoading = false;
                 
@@ -824,11 +860,11 @@ namespace MobileTime_vNext.ViewModels
 
                 // The job takes the selected customer's id, and its name when it has none, so the
                 // save resolves the customer through the job.
-                job.apcCustomerId = SelectedCustomer.apcCustomerId;
+                job.CustomerId = SelectedCustomer.NameID;
 
-                if (job.CustomerName == null)
+                if (job.Name == null)
                 {
-                    job.CustomerName = SelectedCustomer.apcCompanyName;
+                    job.Name = SelectedCustomer.Name;
                 }
 
                 if (SelectedCustomer!=null)
@@ -846,18 +882,11 @@ namespace MobileTime_vNext.ViewModels
                    
                     if (this.CustomerPage != null)
                     {
-                        // Stored back on the page so ExecuteRefreshJobSelection can read it.
-                        this.CustomerPage.selectedJob = job;
+                        // Kept with the page so ExecuteRefreshJobSelection can read it.
+                        _customerPageJob = job;
                     }
 
 
-                if (this.CustomerPage != null)
-                {
-                   
-                    this.CustomerPage.CommandJobSelectionChanged = null;
-                    
-
-                }
 
 
                 IsLoading = false;
@@ -886,7 +915,7 @@ namespace MobileTime_vNext.ViewModels
                 // change. Only a single-job customer with a positive id gets one back.
                 SelectedJob = null; // Reset Job For New Customer       
 
-                if(SelectedCustomer.apcCustomerId > 0 && !SelectedCustomer.IsMultipleJobs)
+                if(SelectedCustomer.NameID > 0 && !SelectedCustomer.IsMultipleJobs)
                 {
                     SelectedJob = SelectedCustomer.jobs[0];
                     
@@ -903,11 +932,8 @@ namespace MobileTime_vNext.ViewModels
                     await Navigation.PopAsync();
                 }
 
-                if (this.CustomerPage != null)
-                {
-                    this.CustomerPage.CustomerSelectionChangeEvent -= CustomerSelectionChangeEvent;
-                    this.CustomerPage = null;
-                }
+                // Detached from the page that raised it, so it delivers no other customer.
+                ((CustomerSearchViewModel)source).CustomerSelected -= CustomerSelectionChangeEvent;
                 IsLoading = false;
             }
             catch (Exception ex)
@@ -918,6 +944,51 @@ namespace MobileTime_vNext.ViewModels
 
         }
 
+        /// <summary>
+        /// Loads the account codes when the page has none and no vendor is chosen yet (a vendor
+        /// brings its own expense types).
+        /// </summary>
+        public async Task FetchStringData()
+        {
+            if (ExpenseTypes.Count == 0 && string.IsNullOrEmpty(VendorName))
+                await GetAccountCode();
+        }
 
+        /// <summary>
+        /// The page is on screen again, so nothing is loading for it.
+        /// </summary>
+        public void OnAppearing()
+        {
+            IsLoading = false;
+        }
+
+        /// <summary>
+        /// Blank text counts as not entered, as the save's checks expect.
+        /// </summary>
+        public void ValidateField()
+        {
+            if (string.IsNullOrWhiteSpace(VendorName))
+                VendorName = null;
+            if (string.IsNullOrWhiteSpace(ReceiptNumber))
+                ReceiptNumber = null;
+        }
+
+        public void UpdateVendors()
+        {
+            CommandShowVendorSearch.Execute(null);
+        }
+
+        /// <summary>
+        /// Replaces the expense types with the account codes.
+        /// </summary>
+        public async Task GetAccountCode()
+        {
+            var _expenseTypesStatic = await Task.Run(() => MTGeneral.getExpenseTypes(0));
+            ExpenseTypes.Clear();
+            foreach (ExpenseType _expenseStatic in _expenseTypesStatic)
+            {
+                ExpenseTypes.Add(_expenseStatic);
+            }
+        }
     }
 }

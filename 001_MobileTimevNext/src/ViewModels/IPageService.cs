@@ -28,5 +28,10 @@ namespace MobileTime_vNext.ViewModels
         Task PopNavigationAsync(Page page);
         Task<bool> DisplayQuestion(string title, string message);
         Page GetTopModal();
+        Page NewJobPage(Models.Customer customer = null, System.EventHandler<JobListViewDetailModel> saved = null);
+        Task<string> DisplayActionSheet(AlertActionSheetModel sheet);
+        Task<TViewModel> PushAsync<TViewModel>(params object[] args) where TViewModel : BaseViewModel;
+        Task DisplayAlert(string title, string message);
+        System.Collections.Generic.List<PrivateMenuItem> GetPrivateMenuItems();
     }
 }

@@ -25,6 +25,7 @@ namespace MobileTime_vNext.ViewModels
         String Logger = "MLkpjI";
 
         IPageService _PageService;
+        public IPageService PageService { set { _PageService = value; } }
 
         private DashboardViewModel _viewModel;
         public EventHandler UserTaskChange;
@@ -36,96 +37,112 @@ namespace MobileTime_vNext.ViewModels
         private String _JobName;
         public String JobName
         {
+            get { return _JobName; }
             set { SetProperty(ref _JobName, value); }
         }
 
         private String _CustomerName;
         public String CustomerName
         {
+            get { return _CustomerName; }
             set { SetProperty(ref _CustomerName, value); }
         }
 
         private DateTime _JobStartDate;
         public DateTime JobStartDate
         {
+            get { return _JobStartDate; }
             set { SetProperty(ref _JobStartDate, value); }
         }
 
         private TimeSpan _JobStartTime;
         public TimeSpan JobStartTime
         {
+            get { return _JobStartTime; }
             set { SetProperty(ref _JobStartTime, value); }
         }
 
         private DateTime _JobEndDate;
         public DateTime JobEndDate
         {
+            get { return _JobEndDate; }
             set { SetProperty(ref _JobEndDate, value); }
         }
 
         private TimeSpan _JobEndTime;
         public TimeSpan JobEndTime
         {
+            get { return _JobEndTime; }
             set { SetProperty(ref _JobEndTime, value); }
         }
 
         private String _JobWorkDone;
         public String JobWorkDone
         {
+            get { return _JobWorkDone; }
             set { SetProperty(ref _JobWorkDone, value); }
         }
 
         private String _Materials;
         public String Materials
         {
+            get { return _Materials; }
             set { SetProperty(ref _Materials, value); }
         }
 
         private String _Lunch;
         public String Lunch
         {
+            get { return _Lunch; }
             set { SetProperty(ref _Lunch, value); }
         }
 
         private Boolean _EnableExpenseAdd;
         public Boolean EnableExpenseAdd
         {
+            get { return _EnableExpenseAdd; }
             set { SetProperty(ref _EnableExpenseAdd, value); }
         }
 
         private Boolean isLoading;
         public Boolean IsLoading
         {
+            get { return isLoading; }
             set { SetProperty(ref isLoading, value); }
         }
 
         private Boolean _AreButtonsEnabled;
         public Boolean AreButtonsEnabled
         {
+            get { return _AreButtonsEnabled; }
             set { SetProperty(ref _AreButtonsEnabled, value); }
         }
 
         private Boolean _UseCurrentPosition;
         public Boolean UseCurrentPosition
         {
+            get { return _UseCurrentPosition; }
             set { SetProperty(ref _UseCurrentPosition, value); }
         }
 
         private Boolean _ShowClockOutControls;
         public Boolean ShowClockOutControls
         {
+            get { return _ShowClockOutControls; }
             set { SetProperty(ref _ShowClockOutControls, value); }
         }
 
         private Boolean _ShowCurrentPositionControls;
         public Boolean ShowCurrentPositionControls
         {
+            get { return _ShowCurrentPositionControls; }
             set { SetProperty(ref _ShowCurrentPositionControls, value); }
         }
 
         private Boolean _EnableEdit;
         public Boolean EnableEdit
         {
+            get { return _EnableEdit; }
             set { SetProperty(ref _EnableEdit, value); }
         }
 
@@ -203,6 +220,7 @@ namespace MobileTime_vNext.ViewModels
             CommandJobSearchView = new Command(JobSearchView);
             CommandJobExpense = new Command(JobExpense);
             CommandMaterialListView = new Command(MaterialListView);
+            AreButtonsEnabled = true;
 
 
             BindForm();
@@ -244,11 +262,11 @@ namespace MobileTime_vNext.ViewModels
                 {
                     // Both ClockIn and ClockOut must have values here, because .Value throws on a
                     // null.
-                    JobStartTime = _editTask.ClockIn.Value.TimeOfDay;
-                    JobEndTime = _editTask.ClockOut.Value.TimeOfDay;
+                    JobStartTime = _editTask.StartTime.Value.TimeOfDay;
+                    JobEndTime = _editTask.EndTime.Value.TimeOfDay;
 
-                    JobStartDate = _editTask.ClockIn.Value;
-                    JobEndDate = _editTask.ClockOut.Value;
+                    JobStartDate = _editTask.StartTime.Value;
+                    JobEndDate = _editTask.EndTime.Value;
 
                     task = _editTask;
                 }
@@ -258,6 +276,8 @@ namespace MobileTime_vNext.ViewModels
                 if (current != null && task != null) {
 
                     Job job = App.Database.GetJob(task.JobId);
+                    // An edited task whose job is not stored on this device keeps only its times.
+                    if (job == null) return;
 
                     // A customer chosen earlier, for example in the constructor, is not replaced.
                     // A job with no customer looks up id 0.
@@ -268,7 +288,7 @@ namespace MobileTime_vNext.ViewModels
 
                     int duration = App.Database.GetTimeLinePercentage();
 
-                    IList<JobMaterial> jobMaterials = App.Database.GetJobMaterials(job.Id);
+                    IList<Material> jobMaterials = App.Database.GetJobMaterials(job.ID);
 
                     if (jobMaterials.Count <= 0)
                     {
@@ -278,7 +298,7 @@ namespace MobileTime_vNext.ViewModels
                     {
                         // Material names are shown as a single comma-separated string, for example
                         // "Pipe,Valve".
-                        this.Materials = string.Join(",", jobMaterials.Select(jm => jm.Name).ToList());
+                        this.Materials = string.Join(",", jobMaterials.Select(jm => jm.DESCRIPTION).ToList());
                     }
 
                     // Expenses can be added only once the timeline value reaches 55 or more.
@@ -287,7 +307,7 @@ namespace MobileTime_vNext.ViewModels
                     if (this._SelectedCustomer != null)
                         this.CustomerName = this._SelectedCustomer.Name;
 
-                    this.JobName = job.JobName;
+                    this.JobName = job.ShortDescription;
                     this.SelectedJob = job;
                 }
             }
@@ -320,6 +340,7 @@ namespace MobileTime_vNext.ViewModels
 
         public Job SelectedJob
         {
+            get { return _SelectedJob; }
             set
             {
 
@@ -333,7 +354,7 @@ namespace MobileTime_vNext.ViewModels
                 {
                     _SelectedJob = value;
 
-                    JobName = _SelectedJob.JobName;
+                    JobName = _SelectedJob.ShortDescription;
                 }
             }
         }
@@ -358,7 +379,7 @@ namespace MobileTime_vNext.ViewModels
                 IsLoading = false;
                 AreButtonsEnabled = false;
 
-                await _PageService.PopModalAsync();
+                await _PageService.PopAsync();
 
                 return;
             } else if (_UseCurrentPosition && _SelectedJob == null) {
@@ -447,7 +468,7 @@ namespace MobileTime_vNext.ViewModels
                     // This sync runs only after SaveJobIn returns, so the new entry is included.
                     await App.DataManager.StartSync(true);
 
-                    await _PageService.PopModalAsync();
+                    await _PageService.PopAsync();
                     }
                 }
                 else
@@ -483,13 +504,10 @@ namespace MobileTime_vNext.ViewModels
 
                             UserTaskChange?.Invoke(this, null);
 
-                            await _PageService.PopNavigationAsync(new HomePage());
-                        }
+                            await _PageService.PopNavigationAsync(new MainPage());
 
-                        // This trace dereferences both selected customer and selected job. A null
-                        // in either lands in the catch below and shows an error even after a
-                        // successful save.
-                        Trace.WriteLine("End user task (SaveJobIn): Latitude: " + location.Latitude + ", Longitude: " + location.Longitude + ", CustomerId: " + _SelectedCustomer.Id + ", JobId: " + _SelectedJob.Id);
+                            Trace.WriteLine("End user task (SaveJobIn): Latitude: " + location.Latitude + ", Longitude: " + location.Longitude + ", CustomerId: " + _SelectedCustomer?.NameID + ", JobId: " + _SelectedJob?.ID);
+                        }
 
                     }
                 }
@@ -512,7 +530,9 @@ namespace MobileTime_vNext.ViewModels
 
         private async void CustomerSearchView()
         {
-            await _PageService.PushNavigationAsync(new CustomerSearchView(_SelectedCustomer));
+            var customerSearch = new CustomerSearchViewModel(_PageService);
+            customerSearch.CustomerSelected += OnCustomerSaved;
+            await _PageService.PushNavigationAsync(new CustomerSearchView(customerSearch, _PageService));
         }
 
         /// <summary>
@@ -526,17 +546,19 @@ namespace MobileTime_vNext.ViewModels
                 return;
             }
 
-            await _PageService.PushNavigationAsync(new JobsSearchView(_SelectedCustomer));
+            var jobSearch = new JobsSearchViewModel(_SelectedCustomer, _PageService);
+            jobSearch.JobSelected += OnJobSaved;
+            await _PageService.PushNavigationAsync(new JobSearchView(jobSearch, _PageService));
         }
 
         private async void JobExpense()
         {
-            await _PageService.PushNavigationAsync(new JobExpenseView(_SelectedJob));
+            await _PageService.PushNavigationAsync(new ExpenseView(new ExpenseViewModel(_PageService) { SelectedJob = _SelectedJob, TaskId = App.Database.GetCurrentTask()?.TaskID ?? 0 }));
         }
 
         private async void MaterialListView()
         {
-            await _PageService.PushNavigationAsync(new MaterialListView(_SelectedJob));
+            await _PageService.PushNavigationAsync(new JobMaterialListView(new JobMaterialListViewModel(_PageService) { TaskID = _editTask?.ID ?? App.Database.GetCurrentTask()?.TaskID ?? 0 }));
         }
         /// <summary>
         /// Sets the field directly and bypasses the SelectedCustomer setter, but repeats its effect

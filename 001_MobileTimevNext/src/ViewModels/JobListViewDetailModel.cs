@@ -30,12 +30,14 @@ namespace MobileTime_vNext.ViewModels
         private String _CustomerName;
         public String CustomerName
         {
+            get { return _CustomerName; }
             set { SetProperty(ref _CustomerName, value); } // If this value is changed, it will show on form.
         }
 
         private String _JobDescription;
         public String JobDescription
         {
+            get { return _JobDescription; }
             set { SetProperty(ref _JobDescription, value); } // If this value is changed, it will show on form.
         }
 
@@ -44,12 +46,14 @@ namespace MobileTime_vNext.ViewModels
         private Boolean isLoading;
         public Boolean IsLoading
         {
+            get { return isLoading; }
             set { SetProperty(ref isLoading, value); }
         }
 
         private Boolean _AreButtonsEnabled;
         public Boolean AreButtonsEnabled
         {
+            get { return _AreButtonsEnabled; }
             set { SetProperty(ref _AreButtonsEnabled, value); }
         }
 
@@ -61,6 +65,7 @@ namespace MobileTime_vNext.ViewModels
 
             JobDescription = "";
             CustomerName = "";
+            AreButtonsEnabled = true;
 
             CommandCreateJob = new Command(SavePressed);
             CommandCustomerSearchView = new Command(CustomerSearchView);
@@ -81,21 +86,33 @@ namespace MobileTime_vNext.ViewModels
         }
 
         /// <summary>
-        /// A customer must be selected before saving. Otherwise building the job throws outside the
-        /// try block.
+        /// A customer must be selected before saving. The job is created on the server, which gives
+        /// its id, then kept on the phone.
         /// </summary>
         private async void SavePressed()
         {
+            if (_SelectedCustomer == null)
+            {
+                await _PageService.DisplayAlert("Alert", "Please select Customer/Location Title", "OK");
+                return;
+            }
+            if (!IsInternet())
+            {
+                CannotConnect();
+                return;
+            }
+            IsLoading = true;
+            AreButtonsEnabled = false;
 
             var job = new Job
             {
-                CustomerId = _SelectedCustomer.Id,
-                JobName = _JobDescription,
-                AddressLine1 = _SelectedCustomer.AddressLine1,
-                AddressLine2 = _SelectedCustomer.AddressLine2,
-                AddressZip = _SelectedCustomer.AddressZip,
-                AddressCity = _SelectedCustomer.AddressCity,
-                AddressState = _SelectedCustomer.AddressState,
+                CustomerId = _SelectedCustomer.NameID,
+                ShortDescription = _JobDescription,
+                ADDRESS1 = _SelectedCustomer.Address1,
+                ADDRESS2 = _SelectedCustomer.Address2,
+                ZIP = _SelectedCustomer.Zip,
+                CITY = _SelectedCustomer.City,
+                STATE = _SelectedCustomer.State,
                 Latitude = _SelectedCustomer.Latitude,
                 Longitude = _SelectedCustomer.Longitude,
                 StartTime = null,
@@ -119,16 +136,20 @@ namespace MobileTime_vNext.ViewModels
                 // above.
                 job.Snapshot();
 
+                job.ID = (int)await ProjectStore.CreateProjectAsync(App.AuthToken, _SelectedCustomer.Name, _JobDescription);
+                if (job.ID == 0)
+                    throw new Exception("The server did not take the job.");
+
                 // A positive id is taken as proof the insert succeeded. Only then does the job
-                // sync, the modal close and listeners get notified.
-                if (App.Database.SaveJob(job).Id > 0)
+                // sync, the page close and listeners get notified.
+                if (App.Database.SaveJob(job).ID > 0)
                 {
 
                     ISyncManager connManager = App.DataManager;
 
                     await connManager.StartSync(true);
 
-                    await _PageService.PopModalAsync();
+                    await _PageService.PopAsync();
 
                     JobListViewSaved?.Invoke(this, this);
 
@@ -140,12 +161,15 @@ namespace MobileTime_vNext.ViewModels
                 AreButtonsEnabled = true;
 
                 Debug.Print("Error on saving job. "  + e.Message);
+                await _PageService.DisplayAlert("Error!", "Error on saving job. " + e.Message, "OK");
             }
         }
 
         private async void CustomerSearchView()
         {
-            await _PageService.PushNavigationAsync(new CustomerSearchView(_SelectedCustomer));
+            var customerSearch = new CustomerSearchViewModel(_PageService);
+            customerSearch.CustomerSelected += (source, customer) => SelectedCustomer = customer;
+            await _PageService.PushNavigationAsync(new CustomerSearchView(customerSearch, _PageService));
         }
 
     }

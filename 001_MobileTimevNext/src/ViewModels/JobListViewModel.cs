@@ -139,8 +139,10 @@ namespace MobileTime_vNext.ViewModels
                     return;
                 }
 
-                // Customer search is not available yet
-                await Application.Current.MainPage.DisplayAlert("Alert", "This function is work in progress!","OK");
+                // Pick the customer; the job list is then filtered by it
+                var customerSearch = new CustomerSearchViewModel(_pageService);
+                customerSearch.CustomerSelected += CustomerLVItemTapped;
+                await _pageService.PushAsync(new CustomerSearchView(customerSearch, _pageService));
             }
             catch
             {
@@ -169,9 +171,9 @@ namespace MobileTime_vNext.ViewModels
 
                 // Filter the cached jobs by the selected customer or the entered name
                 var jobSearch = new ObservableCollection<Models.Job>();
-                // Copies the cache so filtering never changes it. _JobSearchCache is never
-                // assigned in this class, so this throws until something fills it, and the catch
-                // below then shows the error alert.
+                // Copies the cache so filtering never changes it. The cache holds every job and is
+                // fetched once, or again after a job was added.
+                _JobSearchCache = _JobSearchCache ?? await JobStore.GetJobsAsync(App.AuthToken, "", "", "");
                 var fromCache = _JobSearchCache.ToList();
 
                 // The filter follows the current CustomerName, not the filter argument, so a
@@ -179,16 +181,16 @@ namespace MobileTime_vNext.ViewModels
                 if (!string.IsNullOrWhiteSpace(CustomerName))
                 {
                     // A picked customer matches on ID. Typed text only matches jobs with no
-                    // CustomerID, by case-insensitive substring of Name or Address, e.g. "oak"
+                    // CustomerId, by case-insensitive substring of Name or Address, e.g. "oak"
                     // matches the address "12 Oak St". A null Name or Address throws.
                     if (_SelectedCustomer != null)
-                        fromCache = fromCache.Where(x => x.CustomerID == _SelectedCustomer.ID).ToList();
+                        fromCache = fromCache.Where(x => x.CustomerId == _SelectedCustomer.NameID).ToList();
                     else
                         fromCache = fromCache.Where(x =>
-                            string.IsNullOrWhiteSpace(x.CustomerID) &&
+                            x.CustomerId == null &&
                             (
                                 x.Name.ToLower().Contains(CustomerName.ToLower())
-                                || x.Address.ToLower().Contains(CustomerName.ToLower())
+                                || x.ADDRESS1.ToLower().Contains(CustomerName.ToLower())
                             )
                         ).ToList();
                 }
@@ -206,8 +208,6 @@ namespace MobileTime_vNext.ViewModels
                 // view rebinds once, not once per Add.
                 Jobs = jobSearch;
 
-                // Also decides the last argument of the JobCardPage constructor when a job card is
-                // opened.
                 IsNotEmptyData = Jobs.Any();
             }
             catch (Exception ex)
@@ -225,9 +225,17 @@ namespace MobileTime_vNext.ViewModels
         /// </summary>
         private async Task ShowJobCardPage(JobListViewDetailModel job = null)
         {
-            // Passes the selected customer, which may be null, and the tapped job, which is null
-            // for a new job. The last argument is 0 when the list has jobs and 1 when it is empty.
-            await _pageService.PushAsync(new JobCardPage(_SelectedCustomer, job, IsNotEmptyData ? 0 : 1));
+            // Opens the tapped job, or a new job for the selected customer, which may be null.
+            await _pageService.PushAsync(job != null ? new JobListViewDetail(job) : _pageService.NewJobPage(_SelectedCustomer, JobSaved));
+        }
+
+        /// <summary>
+        /// A new job is listed once the jobs are fetched again.
+        /// </summary>
+        private void JobSaved(object source, JobListViewDetailModel job)
+        {
+            _JobSearchCache = null;
+            SearchJob(CustomerName);
         }
 
         /// <summary>

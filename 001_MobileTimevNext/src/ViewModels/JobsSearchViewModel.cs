@@ -31,17 +31,18 @@ namespace MobileTime_vNext.ViewModels
         bool _IsNotEmptyData;
         Customer _SelectedCustomer;
         List<Job> _JobSearchCache;
+        JobDataAccess _JobDA = new JobDataAccess();
 
         #region Properties
         public event EventHandler<Job> JobSelected;
-        public bool CanCreateJob { set { SetProperty(ref _CanCreateJob, value, "CanCreateJob"); } }
-        public string CustomerName { set { SetProperty(ref _CustomerName, value, "CustomerName"); } }
-        public bool IsNotEmptyData { set { SetProperty(ref _IsNotEmptyData, value, "IsNotEmptyData"); } }
+        public bool CanCreateJob { get => _CanCreateJob; set { SetProperty(ref _CanCreateJob, value, "CanCreateJob"); } }
+        public string CustomerName { get => _CustomerName; set { SetProperty(ref _CustomerName, value, "CustomerName"); } }
+        public bool IsNotEmptyData { get => _IsNotEmptyData; set { SetProperty(ref _IsNotEmptyData, value, "IsNotEmptyData"); } }
 
         void SelectCustomer(Customer customer)
         {
             _SelectedCustomer = customer;
-            CustomerName = customer.CustomerName;
+            CustomerName = customer.Name;
         }
         public ObservableCollection<Job> Jobs { get; private set; }
         #endregion
@@ -51,6 +52,7 @@ namespace MobileTime_vNext.ViewModels
             Debug.WriteLine("Search");
             _pageService = pageService; _customer = customer;
             SelectCustomer(customer);
+            CanCreateJob = Settings.IsJobRosterEnabled;
 
             Jobs = new ObservableCollection<Job>();
             CommandFilterJob = new Command<string>(async (filter) =>
@@ -63,13 +65,13 @@ namespace MobileTime_vNext.ViewModels
             });
             OnCreateJobClick = new Command(async () =>
             {
-                await _pageService.PushModalAsync(_pageService.NewJobPage());
+                await _pageService.PushAsync(_pageService.NewJobPage(_customer, OnJobListViewSaved));
             });
         }
         void SelectJob(Job job)
         {
             _SelectedJob = job;
-            
+            OnJobCreated(job);
         }
         public Job SelectedJob { set { SetProperty(ref _SelectedJob, value, "SelectedJob"); } }
         void OnJobCreated(Job job)
@@ -78,13 +80,20 @@ namespace MobileTime_vNext.ViewModels
         }
 
         /// <summary>
+        /// A job created from here is listed once the search reloads from the server.
+        /// </summary>
+        async void OnJobListViewSaved(object source, JobListViewDetailModel job)
+        {
+            _JobSearchCache = null;
+            await LoadJobsAsync("");
+        }
+
+        /// <summary>
         /// Rebuilds Jobs from the cache or the server. Exceptions are only written to debug output,
         /// so a failed load leaves Jobs empty and IsBusy reset by the finally block.
         /// </summary>
         async Task LoadJobsAsync(string filter)
         {
-            var viewModel = new JobListViewDetailViewModel();
-
             IsBusy = true;
             try
             {
@@ -97,8 +106,8 @@ namespace MobileTime_vNext.ViewModels
                 request.Link = _CL.ValidateNullEmpty(_CL.User.UserEnvironment.APISettings.Link);
                 request.Version = _CL.ValidateNullEmpty(_CL.User.UserEnvironment.APISettings.ApiVersion);
                 request.TierId = _CL.User.UserItemList.Tier.Id;
-                request.CustomerName = _SelectedCustomer.CustomerName.Trim();
-                request.CustomerNumber = _SelectedCustomer.CustomerNumber;
+                request.CustomerName = _SelectedCustomer.Name.Trim();
+                request.CustomerNumber = _SelectedCustomer.NameID;
 
                 // An empty filter means "show everything cached". A null filter also takes this
                 // branch and then fails at StartsWith, which lands in the catch.
@@ -110,7 +119,7 @@ namespace MobileTime_vNext.ViewModels
                     // "ab" matches "AB123" but not "XAB1". A null cache yields no matches, which
                     // forces the server lookup below.
                     var filtered_data = from x in _JobSearchCache ?? new List<Job>()
-                                        where x.JobNumber.StartsWith(filter, StringComparison.OrdinalIgnoreCase)
+                                        where x.ID.ToString().StartsWith(filter, StringComparison.OrdinalIgnoreCase)
                                         select x;
                     job_data = filtered_data.ToList();
                 }
@@ -139,11 +148,6 @@ namespace MobileTime_vNext.ViewModels
                     }
                 }
 
-                // Display mode and layout rows are applied to every result, whether it came from
-                // the cache or the server, and then written back into the cache.
-                job_data = _JobDA.AddDisplayMode(job_data, viewModel.IsDisplayJobCustomerMode);
-                job_data = _JobDA.AddJobLayoutRow(job_data, viewModel.IsDisplayJobCustomerMode);
-
                 if (_CL.User.UserEnvironment.FunctionSetting.Job.DetailPageDisplay.DisplayDoneCheckbox)
                     job_data = _JobDA.AddChecked(job_data, _CL.IsChecked(_CL.User.UserEnvironment.FunctionSetting.Job.DisplayDoneJob.DefaultValue));
 
@@ -153,7 +157,8 @@ namespace MobileTime_vNext.ViewModels
                         Jobs.Add(item);
                     }
                 }
-                // The cache is replaced with the decorated current result, so a filtered search
+                IsNotEmptyData = Jobs.Count > 0;
+                // The cache is replaced with the current result, so a filtered search
                 // narrows the cache. A later empty filter then shows only the narrowed set.
                 _JobSearchCache = job_data;
             }

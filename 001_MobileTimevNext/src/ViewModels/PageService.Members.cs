@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -48,6 +49,45 @@ namespace MobileTime_vNext.ViewModels
         /// </summary>
         public Task<bool> DisplayQuestion(string title, string message) => DisplayAlert(title, message, "Yes", "No");
 
+        public Task DisplayAlert(string title, string message) => DisplayAlert(title, message, "OK");
+
+        /// <summary>
+        /// The signed-in user's menu: "Task Info" shows the materials of the task selected.
+        /// </summary>
+        public List<PrivateMenuItem> GetPrivateMenuItems() => new List<PrivateMenuItem>
+        {
+            new PrivateMenuItem { Title = "Task Info", TargetPage = task => new Views.JobMaterialListView(new JobMaterialListViewModel(this) { TaskID = ((Models.UserTask)task).ID }) }
+        };
+
         public Page GetTopModal() => ModalStack.LastOrDefault();
+
+        /// <summary>
+        /// The page that creates a job, for the customer given if any; saved hears of the new job.
+        /// </summary>
+        public Page NewJobPage(Models.Customer customer = null, System.EventHandler<JobListViewDetailModel> saved = null)
+        {
+            var job = new JobListViewDetailModel(this);
+            if (customer != null)
+                job.SelectedCustomer = customer;
+            job.JobListViewSaved += saved;
+            return new Views.JobListViewDetail(job);
+        }
+
+        /// <summary>
+        /// Shows the sheet's buttons; the answer is the button chosen.
+        /// </summary>
+        public Task<string> DisplayActionSheet(AlertActionSheetModel sheet) => Application.Current.MainPage.DisplayActionSheet(sheet.Title, sheet.Cancel, sheet.Destruction, sheet.Button);
+
+        /// <summary>
+        /// Builds the view model from the arguments and this page service, pushes the view that
+        /// takes it (with this page service when the view asks for one) and returns the view model.
+        /// </summary>
+        public async Task<TViewModel> PushAsync<TViewModel>(params object[] args) where TViewModel : BaseViewModel
+        {
+            var viewModel = (TViewModel)Activator.CreateInstance(typeof(TViewModel), args.Append(this).ToArray());
+            var view = typeof(TViewModel).Assembly.GetTypes().SelectMany(t => t.GetConstructors()).First(c => typeof(Page).IsAssignableFrom(c.DeclaringType) && c.GetParameters().FirstOrDefault()?.ParameterType == typeof(TViewModel));
+            await PushAsync((Page)view.Invoke(view.GetParameters().Length == 1 ? new object[] { viewModel } : new object[] { viewModel, this }));
+            return viewModel;
+        }
     }
 }

@@ -43,7 +43,23 @@ namespace MobileTime_vNext.ViewModels
             }
          }
       }
-      public ObservableCollection<UserTask> Tasks { get; private set; }
+      private ObservableCollection<UserTask> _Tasks;
+      public ObservableCollection<UserTask> Tasks { get { return _Tasks; } private set { SetProperty(ref _Tasks, value); } }
+
+      /// <summary>
+      /// The item the menu's pages open on, and the menu entry whose page is shown for it.
+      /// </summary>
+      public object SelectedPage { get; set; }
+      public PrivateMenuItem SideMenuSelectedItem { set { _pageService.PushAsync(value.TargetPage(SelectedPage)); } }
+
+      /// <summary>
+      /// Lets the commands re-read whether they can run.
+      /// </summary>
+      void RefreshComands()
+      {
+         foreach (Command command in new[] { CommandSelectTask, CommandSearchTask, CommandDeleteTask, CommandEditTask })
+            command.ChangeCanExecute();
+      }
 
       public TaskSearchViewModel(DashboardViewModel viewmodel, IPageService pageService) 
       {
@@ -83,7 +99,7 @@ namespace MobileTime_vNext.ViewModels
       private void OnSelectedTaskChanged(UserTask vm)
       {
          // Tasks without an id never open the detail page.
-         if (vm != null && vm.TaskId != null)
+         if (vm != null && vm.ID > 0)
          {
             RefreshComands();
             SelectedPage = SelectedTask;
@@ -101,13 +117,13 @@ namespace MobileTime_vNext.ViewModels
       }
       async void DeleteTask(UserTask vm)
       {
-         if (vm.TaskId != null && vm.ProjectId != null)
+         if (vm.ID > 0 && vm.ProjectId != null)
          {
-            UserTask task = new UserTask() { TaskId = vm.TaskId };
+            UserTask task = new UserTask() { ID = vm.ID };
             DynamicDataManagerModel mgr = new DynamicDataManagerModel(Info.BUILD_MODE);
             // A task may be deleted only when no worklog time is recorded against it; otherwise
             // the user only gets an alert.
-            bool hasTimes = await mgr.WorklogTimesExist(vm.TaskId);
+            bool hasTimes = await mgr.WorklogTimesExist(vm.ID);
             if (hasTimes == false)
             {
                if (await _pageService.DisplayQuestion("Confirm Delete", "This task has no time entries, are you sure you want to delete this task ?"))
@@ -130,11 +146,11 @@ namespace MobileTime_vNext.ViewModels
       }
       async void EditTask(UserTask vm)
       {
-         if (vm.TaskId != null && vm.ProjectId != null)
+         if (vm.ID > 0 && vm.ProjectId != null)
          {
             // Fetches a fresh copy of the task before editing instead of reusing the list item.
-            UserTask task = await new DynamicDataManagerModel(Info.BUILD_MODE).GetTask(vm.TaskId);
-            if (task != null && task.TaskId != null)
+            UserTask task = await new DynamicDataManagerModel(Info.BUILD_MODE).GetTask(vm.ID);
+            if (task != null && task.ID > 0)
             {
                _viewModel.EditingTrue(task, null, null);
             }

@@ -118,7 +118,7 @@ public partial class VehicleMileageViewModel : BaseViewModel
     {
         if (customer != null)
         {
-            Application.Current.Properties["CustomerID"] = customer.ID.ToString();
+            Application.Current.Properties["CustomerID"] = customer.NameID.ToString();
             SelectedCustomer = customer;
         }
         else
@@ -214,11 +214,24 @@ public partial class VehicleMileageViewModel : BaseViewModel
 
     public ICommand CommandOverrideToggled;
 
+    private DateTime lastRefreshed;
+    private bool RefreshVehicleForm;
+
     public VehicleMileageViewModel(IPageService pageService)
     {
         try
         {
             _pageService = pageService;
+            CommandSaveMileage = new Command(SaveMileage);
+            CommandCustomerSearchView = new Command(async () => (await _pageService.PushAsync<CustomerSearchViewModel>()).CustomerSelected += (source, customer) =>
+            {
+                SelectCustomer(customer);
+                ProcessOnPageSelected(source, customer);
+            });
+            CommandVehicleChange = new Command(ProcessVehicleChange);
+            CommandBindVehicleForm = new Command(ProcessCommandBindVehicleForm);
+            CommandLoadVehicles = new Command(ProcessCommandLoadVehicles);
+            CommandOverrideToggled = new Command<bool>(OverrideChange);
 
             Application.Current.Properties["OverrideColor"] = Color.Default;
             OverrideColor = Color.Default;
@@ -227,7 +240,7 @@ public partial class VehicleMileageViewModel : BaseViewModel
                 if (state.IsConnected)
                 {
                     //[ES-960] Adding condition to only call API if user is authenticated
-                    if (!string.IsNullOrWhiteSpace(Constants.BearerToken) && (int)Application.Current.Properties["UserStatus"] <= (int)Constants.TimeStatus.Busy)
+                    if (!string.IsNullOrWhiteSpace(Constants.BearerToken) && App.UserStatus.WorkStatus <= (int)Constants.TimeStatus.Busy)
                     {
                         //This call is here to push all upload activities to ensure that the database
                         //has no records in it before pulling down new data. This should help
@@ -263,8 +276,7 @@ public partial class VehicleMileageViewModel : BaseViewModel
                     (Vehicles == null || Vehicles.Count == 0))
                 {
                     // Vehicles is always null at this point in construction, so the load runs
-                    // whenever a non-empty LocationID is stored. If the command has not been
-                    // created yet, the null-conditional call does nothing.
+                    // whenever a non-empty LocationID is stored.
                     CommandLoadVehicles?.Execute(null);
                 }
 
@@ -282,7 +294,7 @@ public partial class VehicleMileageViewModel : BaseViewModel
         }
         catch (Exception ex)
         {
-            DependencyService.Get<ILoggingService>().LogError(ex, Logger);
+            ActivityLogger.WriteError("Error", Logger, ex.Message, ex.StackTrace);
         }
     }
 
@@ -290,25 +302,25 @@ public partial class VehicleMileageViewModel : BaseViewModel
     {
         if (e.PropertyName == "SelectedCustomer")
         {
-            // This assumes SelectedCustomer is not null whenever it changes. The code in this file
-            // always assigns a Customer, never null.
-            Application.Current.Properties["CustomerID"] = SelectedCustomer.ID.ToString();
+            // SelectedCustomer is null for a moment when the vehicle's customer lookup finds none;
+            // the lookup then replaces it with an empty Customer.
+            Application.Current.Properties["CustomerID"] = SelectedCustomer?.NameID.ToString() ?? Guid.Empty.ToString();
         }
         else if (e.PropertyName == "SelectedVehicle")
         {
-            if (SelectedVehicle != null && SelectedVehicle.ID != Guid.Empty)
+            if (SelectedVehicle != null && SelectedVehicle.ID != 0)
             {
                 // The customer lookup is filtered by the vehicle and by LocationID. A missing
                 // result is replaced below by an empty Customer tied to this vehicle, so
                 // SelectedCustomer is never left null after a lookup.
                 SelectedCustomer = (Customer)await new HTTPService().GetData(typeof(Customer), CommonUtilities.GetApiController<Customer>()
-                    + "?$filter=VehicleID eq " + this.SelectedVehicle.ID + "&uolevel=3&cust360=1&AssignedVendorID=" + Application.Current.Properties["LocationID"]);
+                    + "?$filter=VehicleID eq " + this.SelectedVehicle.ID + "&uolevel=3&cust360=1&AssignedVendorID=" + App.USERLOCATION);
 
                 if (SelectedCustomer == null)
                 {
                     SelectedCustomer = new Customer();
                     SelectedCustomer.VehicleID = SelectedVehicle.ID;
-                    SelectedCustomer.UnitOfWorkID = Application.Current.Properties["VendorID"] as String;
+                    SelectedCustomer.UnitOfWorkID = App.USERLOCATION;
                 }
             }
         }
@@ -335,10 +347,7 @@ public partial class VehicleMileageViewModel : BaseViewModel
     {
         await Task.Run(() =>
                        {
-                           // Here UserStatus is read as a string, while the connectivity handler
-                           // casts the same key to int. Each branch depends on the type actually
-                           // stored under that key.
-                           if ((((string)Application.Current.Properties["UserStatus"] == "3" || (string)Application.Current.Properties["UserStatus"] == "4") &&
+                           if (((App.UserStatus.WorkStatus == 3 || App.UserStatus.WorkStatus == 4) &&
                                 (DateTime.UtcNow - this.lastRefreshed).TotalMilliseconds > Constants.REFRESH_VEHICLE_MILEAGE_RATE) || this.RefreshVehicleForm)
                            {
                                // The timestamp and flag are reset before the rebind is queued to
@@ -374,15 +383,15 @@ public partial class VehicleMileageViewModel : BaseViewModel
 
                 this.Logger = "SelectVehicle set - " + ((this.SelectedVehicle == null) ? "Null" : SelectedVehicle.ID.ToString());
 
-                if (SelectedVehicle != null && SelectedVehicle.ID != Guid.Empty)
+                if (SelectedVehicle != null && SelectedVehicle.ID != 0)
                 {
                     Application.Current.Properties["VehicleID"] = this.SelectedVehicle.ID.ToString();
-                    _SelectedVehicleName = this.SelectedVehicle.VehicleName;
+                    _SelectedVehicleName = this.SelectedVehicle.Description;
                     if (SelectedVehicle.LastUsed != DateTime.MinValue)
                     {
-                        // StartMiles holds the text form of LastUsed, not a number. It is empty
-                        // only when LastUsed is DateTime.MinValue.
-                        StartMiles = this.SelectedVehicle.LastUsed.ToString();
+                        // StartMiles holds the vehicle's last odometer reading. It is empty only
+                        // when the vehicle has never been used.
+                        StartMiles = this.SelectedVehicle.Odometer.ToString();
                     }
                     else
                     {
@@ -424,7 +433,7 @@ public partial class VehicleMileageViewModel : BaseViewModel
         }
         catch (Exception ex)
         {
-            DependencyService.Get<ILoggingService>().LogError(ex, this.Logger);
+            ActivityLogger.WriteError("Error", this.Logger, ex.Message, ex.StackTrace);
         }
     }
 
@@ -436,7 +445,7 @@ public partial class VehicleMileageViewModel : BaseViewModel
             {
                 string _searchURI = CommonUtilities.GetApiController<Customer>()
                                     + "?$filter=VehicleID eq " + SelectedVehicle.ID.ToString()
-                                    + "&AssignedVendorID=" + Application.Current.Properties["VendorID"]
+                                    + "&AssignedVendorID=" + App.USERLOCATION
                                     + "&uolevel=3&cust360=1";
                 this.Logger = "CustomerSearchProcess - " + _searchURI;
                 // SelectedCustomer is replaced before the request is sent. Each returned row is
@@ -456,7 +465,7 @@ public partial class VehicleMileageViewModel : BaseViewModel
         }
         catch (Exception ex)
         {
-            DependencyService.Get<ILoggingService>().LogError(ex, this.Logger);
+            ActivityLogger.WriteError("Error", this.Logger, ex.Message, ex.StackTrace);
         }
     }
 
@@ -494,6 +503,7 @@ public partial class VehicleMileageViewModel : BaseViewModel
                         break;
                     }
                 }
+                StartMiles = (await VehicleStore.GetVehicleMileageAsync(App.AuthToken, SelectedVehicle.ID)).ToString();
 
                 // Called without awaiting, so this method can finish before the customer lookup
                 // completes.
@@ -510,7 +520,7 @@ public partial class VehicleMileageViewModel : BaseViewModel
         }
         catch (Exception ex)
         {
-            DependencyService.Get<ILoggingService>().LogError(ex, this.Logger);
+            ActivityLogger.WriteError("Error", this.Logger, ex.Message, ex.StackTrace);
         }
     }
 
@@ -527,7 +537,7 @@ public partial class VehicleMileageViewModel : BaseViewModel
         }
         catch (Exception ex)
         {
-            DependencyService.Get<ILoggingService>().LogError(ex, Logger);
+            ActivityLogger.WriteError("Error", Logger, ex.Message, ex.StackTrace);
         }
     }
 
@@ -562,7 +572,7 @@ public partial class VehicleMileageViewModel : BaseViewModel
         }
         catch (Exception ex)
         {
-            DependencyService.Get<ILoggingService>().LogError(ex, Logger);
+            ActivityLogger.WriteError("Error", Logger, ex.Message, ex.StackTrace);
         }
     }
 
@@ -598,7 +608,7 @@ public partial class VehicleMileageViewModel : BaseViewModel
         }
         catch (Exception ex)
         {
-            DependencyService.Get<ILoggingService>().LogError(ex, Logger);
+            ActivityLogger.WriteError("Error", Logger, ex.Message, ex.StackTrace);
         }
     }
 
@@ -608,14 +618,14 @@ public partial class VehicleMileageViewModel : BaseViewModel
         {
             if (customer != null)
             {
-                OverrideText = customer.CustomerName;
+                OverrideText = customer.Name;
             }
 
             HandleOfflineMode();
         }
         catch (Exception ex)
         {
-            DependencyService.Get<ILoggingService>().LogError(ex, Logger);
+            ActivityLogger.WriteError("Error", Logger, ex.Message, ex.StackTrace);
         }
     }
 }

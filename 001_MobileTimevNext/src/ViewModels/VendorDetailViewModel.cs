@@ -6,7 +6,7 @@ using Xamarin.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System.Runtime.CompilerServices;
-using Location = MobileTime_vNext.Models.Location;
+using Location = MobileTime_vNext.Models.Vendor;
 
 namespace MobileTime_vNext.ViewModels
 {
@@ -78,16 +78,16 @@ namespace MobileTime_vNext.ViewModels
         {
             long vendorID = 0;
             vendorID = await CreateLocation();
-            // A zero ID means no location was created, and in that case the user is not added. The
-            // page is closed whether or not creation succeeded.
-            if (vendorID != 0)
+            // The service's failures are negative IDs (-1 rejected, -99999 unreachable), and then the
+            // user is not added. The page is closed whether or not creation succeeded.
+            if (vendorID > 0)
             {
                 await AddUserToVendor(vendorID);
             }
 
             // Implementation moves logic out of Location detail page into location page.  Since this is done we need to make sure the locations are enumerated again to include the newly created location.
             await _pageService.PopAsync();
-            (_pageService.CurrentPage.BindingContext as LocationViewModel).CommandLoadLocations.Execute(null);
+            (_pageService.CurrentPage.BindingContext as VendorSearchViewModel).CommandLoadVendors.Execute(VendorName);
         }
     }
 }

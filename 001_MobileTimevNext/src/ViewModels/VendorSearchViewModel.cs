@@ -7,6 +7,9 @@ using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using MobileTime_vNext.Services;
+using MobileTime_vNext.Views;
+using Plugin.Geolocator;
+using System.Net.Http;
 using System.Runtime.CompilerServices;
 
 namespace MobileTime_vNext.ViewModels
@@ -42,13 +45,14 @@ namespace MobileTime_vNext.ViewModels
                 {
                     SetProperty(ref _SelectedVendor, value);
                     // Fires whether or not SetProperty saw a change, and runs on the thread that
-                    // set the property, which from the commands is a pool thread.
+                    // set the property, which from the commands is the main thread.
                     VendorSelected?.Invoke(this, value);
                 }
             }
 
             public bool IsNotEmptyData
             {
+                get { return _IsNotEmptyData; }
                 set
                 {
                     SetProperty(ref _IsNotEmptyData, value);
@@ -57,6 +61,7 @@ namespace MobileTime_vNext.ViewModels
 
             public ObservableCollection<Vendor> Vendors
             {
+                get { return _vendors; }
                 private set
                 {
                     _vendors = value;
@@ -88,7 +93,7 @@ namespace MobileTime_vNext.ViewModels
             /// </summary>
             private async void onCommandSelectVendor(Vendor vm)
             {
-                await Task.Run(() =>
+                Device.BeginInvokeOnMainThread(() =>
                 {
                     SelectedVendor = vm;
                 });
@@ -96,25 +101,44 @@ namespace MobileTime_vNext.ViewModels
 
             private async void onCommandLoadVendors(string filter)
             {
-                await Task.Run(() =>
+                Device.BeginInvokeOnMainThread(async () =>
                 {
-                    // A null or empty filter only clears the list; any other filter leaves it as
-                    // it is.
-                    if (string.IsNullOrEmpty(filter))
+                    IsBusy = true;
+                    try
                     {
-                        // Runs on a pool thread, so any bound view gets its change notice off the
-                        // UI thread.
-                        _vendors.Clear();
+                        // A null or empty filter only clears the list; any other filter lists the
+                        // vendors whose name holds it, nearest to the device first.
+                        if (string.IsNullOrEmpty(filter))
+                        {
+                            _vendors.Clear();
+                        }
+                        else
+                        {
+                            var position = App.CurrentPosition ?? await CrossGeolocator.Current.GetPositionAsync(TimeSpan.FromSeconds(10));
+                            _VendorSearchCache = await VendorStore.GetVendors(App.AuthToken, filter, position.Longitude, position.Latitude) ?? new List<Vendor>();
+                            _vendors.Clear();
+                            foreach (var vendor in _VendorSearchCache)
+                                _vendors.Add(vendor);
+                        }
+                        IsNotEmptyData = _vendors.Count > 0;
+                    }
+                    catch (HttpRequestException)
+                    {
+                        CannotConnect();
+                    }
+                    finally
+                    {
+                        IsBusy = false;
                     }
             });
             }
 
             private async void onCommandCreateVendor()
             {
-                await Task.Run(async () =>
+                Device.BeginInvokeOnMainThread(async () =>
                 {
-                    Trace.WriteLine("VendorStore > onCommandLoadVendors");
-                    await Task.Yield();
+                    Trace.WriteLine("VendorStore > onCommandCreateVendor");
+                    await _pageService.PushAsync(new VendorDetailView(new VendorDetailViewModel(_pageService)));
                 });
             }
 

@@ -50,11 +50,11 @@ namespace MobileTime_vNext.Views
         private async void Save_Clicked(object sender, EventArgs e)
         {
 
-            // SaveCommand runs synchronously here, so IsSave is read straight after Execute
-            // returns. The page only pops when the view model marks the save as done.
-            if (viewModel.SaveCommand.CanExecute(null))
+            // The save is awaited here, so IsSave is read once it is done. The page only pops
+            // when the view model marks the save as done.
+            if (viewModel.CommndSave.CanExecute(null))
             {
-                viewModel.SaveCommand.Execute(null);
+                await viewModel.SaveAndExit();
                 if(viewModel.IsSave)
                     await Navigation.PopAsync();
             }
@@ -92,11 +92,27 @@ namespace MobileTime_vNext.Views
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void SearchJob_Clicked(object sender, EventArgs e)
         {
+            viewModel.CommandJobSearchView.Execute(null);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void TxtJob_Focused(object sender, FocusEventArgs e)
         {
+            viewModel.CommandJobSearchView.Execute(null);
+        }
+
+        private void SearchCustomer_Clicked(object sender, EventArgs e)
+        {
+            viewModel.CommandShowCusomerSearch.Execute(null);
+        }
+
+        /// <summary>
+        /// A vendor picked from the list becomes the destination.
+        /// </summary>
+        private void VendorList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            if (e.SelectedItem is Vendor vendor)
+                viewModel.UpdateVendor(vendor);
         }
     }
 }

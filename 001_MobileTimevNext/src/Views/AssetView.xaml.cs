@@ -2,6 +2,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using MobileTime_vNext.ViewModels;
+using MobileTime_vNext.Models;
 
 namespace MobileTime_vNext.Views
 {
@@ -18,7 +19,7 @@ namespace MobileTime_vNext.Views
         public AssetView()
         {
             InitializeComponent();
-            BindingContext = viewModel = new AssetViewModel();
+            BindingContext = viewModel = new AssetViewModel(new PageService());
         }
 
         /// <summary>
@@ -46,26 +47,34 @@ namespace MobileTime_vNext.Views
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void AssetList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
+            viewModel.SelectedAsset = e.SelectedItem as Asset;
+            ((ListView)sender).SelectedItem = null;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void EditMenuItem_Clicked(object sender, EventArgs e)
         {
+            viewModel.CommandEditAsset.Execute(((MenuItem)sender).CommandParameter);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void PickerAssets_Focused(object sender, FocusEventArgs e)
         {
+            if (viewModel.AssetTypes.Count == 0)
+                viewModel.CommandLoadAssetTypes.Execute(null);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void PickerAssets_SelectedIndexChanged(object sender, EventArgs e)
         {
+            viewModel.SelectedAssetType = ((Picker)sender).SelectedItem as AssetType;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void AssetList_Refreshing(object sender, EventArgs e)
         {
+            viewModel.CommandRefreshAssetsByType.Execute(null);
+            ((ListView)sender).EndRefresh();
         }
     }
 }

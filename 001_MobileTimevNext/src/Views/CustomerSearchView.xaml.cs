@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using MobileTime_vNext.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -28,6 +29,7 @@ namespace MobileTime_vNext.Views
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void OnAppearing()
         {
+            viewModel.CommandFilterCompany.Execute(customerSearch.Text ?? "");
         }
 
         /// <summary>
@@ -45,23 +47,33 @@ namespace MobileTime_vNext.Views
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void CustomerList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        private async void CustomerList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
+            // The picker closes once the opener has the customer, unless the opener closed it.
+            if (e.SelectedItem is Customer customer)
+            {
+                viewModel.CommandSelectCustomer.Execute(customer);
+                if (Navigation.NavigationStack.LastOrDefault() == this)
+                    await Navigation.PopAsync();
+            }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnCustomerSearch(object sender, TextChangedEventArgs e)
         {
+            viewModel.CommandFilterCompany.Execute(e.NewTextValue ?? "");
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void OnCancelClick(object sender, EventArgs e)
+        private async void OnCancelClick(object sender, EventArgs e)
         {
+            await Navigation.PopAsync();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnCustomerList_Refreshing(object sender, EventArgs e)
         {
+            viewModel.CommandRefreshCustomer.Execute(customerSearch.Text ?? "");
         }
     }
 }

@@ -98,9 +98,7 @@ namespace MobileTime_vNext.Views
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnLogout_Clicked(object sender, EventArgs e)
         {
-            DependencyService.Get<ISecurityStore>().ClearCredentials(App.APPNAME);
-            App.ResetGlobalVariables();
-            App.ShowLogin();
+            App.SignOut();
         }
     }
 }

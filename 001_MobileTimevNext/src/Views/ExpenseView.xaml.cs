@@ -32,6 +32,8 @@ namespace MobileTime_vNext.Views
         {
             InitializeComponent();
             BindingContext = this.viewModel = viewModel;
+            // A saved expense closes the page.
+            viewModel.ExpenseSaved += async (sender, e) => await Navigation.PopAsync();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -50,10 +52,10 @@ namespace MobileTime_vNext.Views
             }
             else
             {
-                Photo.Source = viewModel.ExpenseType?.ExpenseTypeName?.ToLower() == "fuel" ? "gps_icon_ai.png" : viewModel.Photo.FileName;
+                Photo.Source = viewModel.SelectedExpenseType?.Name?.ToLower() == "fuel" ? "gps_icon_ai.png" : viewModel.Photo.FileName;
             }
-            if (viewModel.ExpenseType != null)
-                gallonStack.IsVisible = viewModel.ExpenseType.IsFuel;
+            if (viewModel.SelectedExpenseType != null)
+                gallonStack.IsVisible = viewModel.SelectedExpenseType.IsFuel;
 
             // A saved expense (ExpenseID above 0) keeps its photo, so both photo buttons are
             // disabled.
@@ -89,18 +91,17 @@ namespace MobileTime_vNext.Views
         {
             viewModel.ValidateField();
 
-            // Zero stands in when the job has no coordinates; float.Parse throws on text that is
-            // not a number.
+            // Zero stands in when there is no job.
             var jobLat = 0.0f;
             var jobLng = 0.0f;
 
-            if (!string.IsNullOrEmpty(viewModel.Job?.JobLatitude))
+            if (viewModel.SelectedJob != null)
             {
-                jobLat = float.Parse(viewModel.Job.JobLatitude);
+                jobLat = (float)viewModel.SelectedJob.Latitude;
             }
-            if (!string.IsNullOrEmpty(viewModel.Job?.JobLongitude))
+            if (viewModel.SelectedJob != null)
             {
-                jobLng = float.Parse(viewModel.Job.JobLongitude);
+                jobLng = (float)viewModel.SelectedJob.Longitude;
             }
             var photo = await mediaPicker.TakePhotoAsync();
 
@@ -154,8 +155,7 @@ namespace MobileTime_vNext.Views
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void OnPickPhoto_Clicked(object sender, EventArgs e)
         {
-            // Here, unlike the camera path, parse errors and picker failures are caught and shown
-            // as an alert.
+            // Here, unlike the camera path, picker failures are caught and shown as an alert.
             try
             {
 
@@ -171,13 +171,13 @@ namespace MobileTime_vNext.Views
 
                 }
 
-                if (!string.IsNullOrEmpty(viewModel.Job?.JobLatitude))
+                if (viewModel.SelectedJob != null)
                 {
-                    jobLat = float.Parse(viewModel.Job.JobLatitude);
+                    jobLat = (float)viewModel.SelectedJob.Latitude;
                 }
-                if (!string.IsNullOrEmpty(viewModel.Job?.JobLongitude))
+                if (viewModel.SelectedJob != null)
                 {
-                    jobLng = float.Parse(viewModel.Job.JobLongitude);
+                    jobLng = (float)viewModel.SelectedJob.Longitude;
                 }
 
                 if (photo != null)
@@ -212,13 +212,27 @@ namespace MobileTime_vNext.Views
                 viewModel.UpdateVendors();
                 DisplayAlert(viewModel.Title, viewModel.Message, viewModel.Cancel);
             }
+            else
+            {
+                viewModel.CommandShowVendorSearch.Execute(null);
+            }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnSave_Clicked(object sender, EventArgs e)
         {
-            if (viewModel.SaveCommand.CanExecute(null))
-                viewModel.SaveCommand.Execute(null);
+            if (viewModel.CommandSaveExpense.CanExecute(null))
+                viewModel.CommandSaveExpense.Execute(null);
+        }
+
+        /// <summary>
+        /// Clears the form: the view model's fields, and the entries that only feed it.
+        /// </summary>
+        private void OnReset_Clicked(object sender, EventArgs e)
+        {
+            viewModel.CommandResetExpense.Execute(null);
+            amount.Text = gallons.Text = endMiles.Text = null;
+            Photo.Source = null;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -228,7 +242,8 @@ namespace MobileTime_vNext.Views
             // model.
             if (amount.Text != "" && amount.Text != null)
             {
-                viewModel.Amount = amount.Text;
+                if (double.TryParse(amount.Text, out var amountValue))
+                    viewModel.Amount = amountValue;
             }
         }
 
@@ -245,31 +260,36 @@ namespace MobileTime_vNext.Views
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void OnExpenseType_Focused(object sender, FocusEventArgs e)
+        private async void OnExpenseType_Focused(object sender, FocusEventArgs e)
         {
+            await viewModel.FetchStringData();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnPickerExpenseType_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (viewModel.ExpenseType != null)
+            // The view model takes the type, or refuses it (a customer type needs an open job).
+            viewModel.CommandExpenseChange.Execute(((Picker)sender).SelectedItem);
+            if (viewModel.SelectedExpenseType != null)
             {
-                gallonStack.IsVisible = viewModel.ExpenseType.IsFuel;
+                gallonStack.IsVisible = viewModel.SelectedExpenseType.IsFuel;
 
                 // Only new expenses (ExpenseID 0) get their photo swapped to match the type.
                 if (viewModel.ExpenseID == 0)
-                    Photo.Source = viewModel.ExpenseType.IsFuel ? "gps_icon_ai.png" : null;
+                    Photo.Source = viewModel.SelectedExpenseType.IsFuel ? "gps_icon_ai.png" : null;
             }
 
             // Photos are enabled only for a chosen type that is not fuel. With no type, the null
             // falls back to true and both buttons are disabled.
-            TakePhotoButton.IsEnabled = !(viewModel.ExpenseType?.IsFuel ?? true);
-            PickPhotoButton.IsEnabled = !(viewModel.ExpenseType?.IsFuel ?? true);
+            TakePhotoButton.IsEnabled = !(viewModel.SelectedExpenseType?.IsFuel ?? true);
+            PickPhotoButton.IsEnabled = !(viewModel.SelectedExpenseType?.IsFuel ?? true);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void TxtEndMiles_TextChanged(object sender, TextChangedEventArgs e)
         {
+            if (int.TryParse(e.NewTextValue, out var miles))
+                viewModel.EndMiles = miles;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -279,7 +299,7 @@ namespace MobileTime_vNext.Views
             if (ExpenseSession.Job)
             {
                 await viewModel.FetchStringData();
-                viewModel.OpenSearchCommand.Execute(null);
+                viewModel.CommandJobSearchView.Execute(null);
             }
             else
             {
@@ -307,7 +327,7 @@ namespace MobileTime_vNext.Views
         {
             if (ExpenseSession.Job)
             {
-                viewModel.OpenSearchCommand.Execute(null);
+                viewModel.CommandJobSearchView.Execute(null);
             }
             else
             {
@@ -331,7 +351,7 @@ namespace MobileTime_vNext.Views
                 else
                 {
                     // Not awaited, so "Updated" shows before the refresh may have finished.
-                    viewModel.GetJobLists();
+                    viewModel.CommandRefreshJobSelection.Execute(null);
 
                     DisplayAlert("Refresh Job List", "Updated", "OK");
                 }

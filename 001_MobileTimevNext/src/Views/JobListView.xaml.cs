@@ -10,9 +10,23 @@ namespace MobileTime_vNext.Views
     {
         public JobListView()
         {
+            InitializeComponent();
+            BindingContext = new JobListViewModel(new PageService());
         }
         public JobListView(JobListViewModel viewmodel)
         {
+            InitializeComponent();
+            BindingContext = viewmodel;
+        }
+
+        JobListViewModel viewModel => (JobListViewModel)BindingContext;
+
+        /// <summary>
+        /// The list follows the customer picked or the job added while the page was covered.
+        /// </summary>
+        protected override void OnAppearing()
+        {
+            viewModel.CommandListRefresh.Execute(null);
         }
         public JobListViewModel ViewModel
         {
@@ -22,26 +36,27 @@ namespace MobileTime_vNext.Views
         }
         private void JobList_Refreshing(object sender, EventArgs e)
         {
-
+            viewModel.CommandListRefresh.Execute(null);
         }
 
         private void Customer_Focused(object sender, FocusEventArgs e)
         {
+            viewModel.CommandCustomerSearchView.Execute(null);
         }
 
         private void SearchCustomer_Clicked(object sender, EventArgs e)
         {
-
+            viewModel.CommandCustomerSearchView.Execute(null);
         }
 
         private void OnAddJob_Click(object sender, EventArgs e)
         {
-
+            viewModel.CommandAddNewJob.Execute(null);
         }
 
         private void ListItems_Refreshing(object sender, EventArgs e)
         {
-
+            viewModel.CommandListRefresh.Execute(null);
         }
     }
 }

@@ -10,8 +10,11 @@ namespace MobileTime_vNext.Views
     {
         public JobListViewDetail(JobListViewDetailModel _viewModel)
         {
-
+            InitializeComponent();
+            BindingContext = _viewModel;
         }
+
+        JobListViewDetailModel viewModel => (JobListViewDetailModel)BindingContext;
 
         /// <summary>
         /// Write-only: assigning swaps the BindingContext, and existing bindings re-resolve against
@@ -23,17 +26,17 @@ namespace MobileTime_vNext.Views
         }
         private void Customer_Focused(object sender, FocusEventArgs e)
         {
-            
+            viewModel.CommandCustomerSearchView.Execute(null);
         }
 
         private void SearchCustomer_Clicked(object sender, EventArgs e)
         {
-
+            viewModel.CommandCustomerSearchView.Execute(null);
         }
 
         private void Create_Clicked(object sender, EventArgs e)
         {
-
+            viewModel.CommandCreateJob.Execute(null);
         }
     }
 }

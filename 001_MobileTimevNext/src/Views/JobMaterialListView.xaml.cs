@@ -10,7 +10,10 @@ namespace MobileTime_vNext.Views
     {
         public JobMaterialListView(JobMaterialListViewModel viewModel)
         {
-
+            InitializeComponent();
+            BindingContext = viewModel;
+            // TaskID is set before the page is built, so the materials load at once.
+            viewModel.CommandRefreshList.Execute(null);
         }
 
         /// <summary>
@@ -23,7 +26,7 @@ namespace MobileTime_vNext.Views
 
         private void ListItems_Refreshing(object sender, EventArgs e)
         {
-
+            ((JobMaterialListViewModel)BindingContext).CommandRefreshList.Execute(null);
         }
     }
 }

@@ -1,3 +1,4 @@
+using MobileTime_vNext.Models;
 using MobileTime_vNext.ViewModels;
 using System;
 using Xamarin.Forms;
@@ -15,7 +16,10 @@ namespace MobileTime_vNext.Views
         protected override void OnAppearing()
         {
             searchEntry.Focus();
+            viewModel.CommandFilterJob.Execute(searchEntry.Text ?? "");
         }
+
+        JobsSearchViewModel viewModel => (JobsSearchViewModel)BindingContext;
 
         /// <summary>
         /// Write-only: assigning replaces the BindingContext used by the job search bindings.
@@ -26,25 +30,35 @@ namespace MobileTime_vNext.Views
         }
         public JobSearchView(JobsSearchViewModel viewModel, IPageService pageService)
         {
-
+            InitializeComponent();
+            BindingContext = viewModel;
         }
 
-        private void JobList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        /// <summary>
+        /// The picker closes once the opener has the job.
+        /// </summary>
+        private async void JobList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-
+            if (e.SelectedItem is Job job)
+            {
+                viewModel.CommandSelectJob.Execute(job);
+                await Navigation.PopAsync();
+            }
         }
 
         private void OnJobSearch(object sender, TextChangedEventArgs e)
         {
+            viewModel.CommandFilterJob.Execute(e.NewTextValue ?? "");
         }
 
         private void CreateJob_Clicked(object sender, EventArgs e)
         {
-
+            viewModel.OnCreateJobClick.Execute(null);
         }
 
-        private void OnCancelClick(object sender, EventArgs e)
+        private async void OnCancelClick(object sender, EventArgs e)
         {
+            await Navigation.PopAsync();
         }
     }
 }

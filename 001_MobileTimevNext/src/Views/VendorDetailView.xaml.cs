@@ -8,9 +8,12 @@ namespace MobileTime_vNext.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VendorDetailView : ContentPage
     {
+        VendorDetailViewModel viewModel;
+
         public VendorDetailView(VendorDetailViewModel viewModel)
         {
-
+            InitializeComponent();
+            BindingContext = this.viewModel = viewModel;
         }
 
         /// <summary>
@@ -18,11 +21,11 @@ namespace MobileTime_vNext.Views
         /// </summary>
         public VendorDetailViewModel ViewModel
         {
-            set { this.BindingContext = value; }
+            set { this.BindingContext = viewModel = value; }
         }
         private void OnSave_Clicked(object sender, EventArgs e)
         {
-
+            viewModel.CommandCreateVendor.Execute(null);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using Xamarin.Forms;
+using MobileTime_vNext.Models;
 using MobileTime_vNext.ViewModels;
 using Xamarin.Forms.Xaml;
 
@@ -8,12 +9,15 @@ namespace MobileTime_vNext.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VendorSearchView : ContentPage
     {
+        VendorSearchViewModel viewModel;
+
         protected override void OnAppearing()
         {
         }
         public VendorSearchView(VendorSearchViewModel viewModel)
         {
-
+            InitializeComponent();
+            BindingContext = this.viewModel = viewModel;
         }
 
         /// <summary>
@@ -21,7 +25,7 @@ namespace MobileTime_vNext.Views
         /// </summary>
         public VendorSearchViewModel ViewModel
         {
-            set { this.BindingContext = value; }
+            set { this.BindingContext = viewModel = value; }
         }
 
         /// <summary>
@@ -30,21 +34,23 @@ namespace MobileTime_vNext.Views
         /// </summary>
         private void OnVendorSearch(object sender, TextChangedEventArgs e)
         {
+            viewModel.CommandLoadVendors.Execute(e.NewTextValue);
         }
 
         private void OnCreate_Clicked(object sender, EventArgs e)
         {
-
+            viewModel.CommandCreateVendor.Execute(null);
         }
 
         private void VendorList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-
+            if (e.SelectedItem is Vendor vendor)
+                viewModel.CommandSelectVendor.Execute(vendor);
         }
 
         private void OnVendorList_Refreshing(object sender, EventArgs e)
         {
-
+            viewModel.CommandLoadVendors.Execute(vendorSearch.Text);
         }
     }
 }

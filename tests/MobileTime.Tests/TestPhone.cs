@@ -1,0 +1,63 @@
+using MobileTime.Phone;
+using MobileTime.Server;
+using MobileTime_vNext;
+using MobileTime_vNext.Services;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using Xamarin.Forms;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MobileTime.Tests;
+
+/// <summary>
+/// One test's world: a fresh server stand-in and the app started on the phone stand-in with its
+/// own data folder, as a user starts it.
+/// </summary>
+public sealed class TestPhone : IDisposable
+{
+    public WebApplication Server { get; }
+    public string Url { get; }
+    public ServerState State { get; }
+    public string DataDir { get; } = Path.Combine(Path.GetTempPath(), "mobiletime-" + Guid.NewGuid().ToString("N"));
+    public PhoneDriver Phone { get; private set; }
+
+    public TestPhone()
+    {
+        (Server, Url) = ServerHost.Start();
+        State = Server.Services.GetRequiredService<ServerState>();
+        Phone = PhoneDriver.Start(Url, DataDir);
+    }
+
+    /// <summary>Closes the app and starts it again on the same data folder.</summary>
+    public void Restart() => Phone = PhoneDriver.Start(Url, DataDir);
+
+    /// <summary>Runs code on the phone's UI thread (where the app's code runs) and settles.</summary>
+    public T Ui<T>(Func<T> work)
+    {
+        var done = new TaskCompletionSource<T>();
+        Device.BeginInvokeOnMainThread(() => { try { done.SetResult(work()); } catch (Exception ex) { done.SetException(ex); } });
+        var result = done.Task.GetAwaiter().GetResult();
+        Phone.WaitIdle();
+        return result;
+    }
+
+    /// <summary>Signs in through the login page as a user does.</summary>
+    public void SignIn(string user = "jdoe", string password = "secret1")
+    {
+        Phone.Tap("Sign in");
+        Phone.Type("User", user);
+        Phone.Type("Password", password);
+        Phone.Tap("Sign in");
+    }
+
+    public static ISecurityStore Security => DependencyService.Get<ISecurityStore>();
+
+    public bool OnMainPage => Ui(() => Application.Current.MainPage is NavigationPage nav && nav.RootPage is MobileTime_vNext.Views.MainPage);
+
+    public void Dispose()
+    {
+        Server.StopAsync().Wait();
+        try { Directory.Delete(DataDir, true); } catch (IOException) { }
+    }
+}
