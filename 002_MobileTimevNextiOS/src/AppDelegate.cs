@@ -18,6 +18,7 @@ namespace MobileTime_vNext.iOS
             Forms.Init();
             DependencyService.Register<INotificationManager, iOS.Classes.NotificationManager>();
             DependencyService.Register<IAssemblyResourceReader, iOS.Classes.AssemblyResourceReader>();
+            DependencyService.Register<IGPSNotification, iOS.Classes.GPSNotification>();
             LoadApplication(new App());
             return base.FinishedLaunching(app, options);
         }

@@ -15,6 +15,7 @@ namespace MobileTime.Phone
             App.VNEXTSTSSERVERPATH = server + "/sts";
             App.RALNODORSERVERPATH = server + "/ralnodor/api";
             DependencyService.Register<INotificationManager, PrintedNotifications>();
+            DependencyService.Register<IGPSNotification, PrintedGpsNotification>();
             var app = new App();
             Application.Current = app;
             app.SendStart();

@@ -28,15 +28,15 @@ public static class CustomerEndpoints
             return Replies.Xit(true);
         });
 
-        // A12 GetCustomerSearch (GetJobs): customer, projectid, name filters (empty = none; substring, case-insensitive).
+        // A12 GetCustomerSearch (GetJobs): the projects (jobs) with their customer; customer, projectid,
+        // name (customer, description or job number) filters (empty = none; substring, case-insensitive).
         app.Svc(new[] { "GetCustomerSearch" }, (s, f, u) =>
         {
             var pid = L(f["projectid"]);
-            var rows = s.Customers.Where(c => (Has(c.Name, f["customer"]) || Has(c.Code, f["customer"]))
-                && (pid == 0 || s.Projects.Any(p => p.ID == pid && p.CustKey == c.CustKey))
-                && (Has(c.Name, f["name"]) || s.Projects.Any(p => p.CustKey == c.CustKey && Has(p.Description, f["name"]))));
-            return Replies.Dsx(new[] { "Address_1", "Address_2", "Address_3", "Address_4", "City", "State", "ADD_BY", "ADD_DATE", "Cust_Name", "customer", "email", "notes", "Zip", "cust_key" },
-                rows.Select(c => new object[] { c.Address1, c.Address2, c.Address3, c.Address4, c.City, c.State, c.AddBy, c.AddDate, c.Name, c.Code, c.Email, c.Notes, c.Zip, c.CustKey }));
+            var rows = s.Projects.Select(p => (p, c: s.CustomerOf(p))).Where(x => x.c != null && (Has(x.c.Name, f["customer"]) || Has(x.c.Code, f["customer"]))
+                && (pid == 0 || x.p.ID == pid) && (Has(x.c.Name, f["name"]) || Has(x.p.Description, f["name"]) || Has(x.p.ID.ToString(), f["name"])));
+            return Replies.Dsx(new[] { "ProjectID", "Description", "Address_1", "Address_2", "Address_3", "Address_4", "City", "State", "ADD_BY", "ADD_DATE", "Cust_Name", "customer", "email", "notes", "Zip", "cust_key" },
+                rows.Select(x => new object[] { x.p.ID, x.p.Description, x.c.Address1, x.c.Address2, x.c.Address3, x.c.Address4, x.c.City, x.c.State, x.p.AddBy, x.p.AddDate, x.c.Name, x.c.Code, x.c.Email, x.c.Notes, x.c.Zip, x.c.CustKey }));
         });
 
         // I8 GetCustomers: name, lng, lat → customers whose name matches, nearest first.
@@ -61,7 +61,7 @@ public static class CustomerEndpoints
             }
         });
 
-        // C4/C5 GET /api/Customer?$filter=VehicleID eq {vehicle guid}&AssignedVendorID=..: JSON array (a DataTable; C4 takes row 0 or none)
+        // C4/C5 GET /api/Customer?$filter=VehicleID eq {vehicle id}&AssignedVendorID=..: JSON array (a DataTable; C4 takes row 0 or none)
         // of the customers the vehicle is working for (the customer of its rentals' tasks, latest first).
         app.MapGet("/api/Customer", (HttpContext ctx, ServerState s) =>
         {
@@ -71,7 +71,7 @@ public static class CustomerEndpoints
                 var rows = s.Rentals.Where(r => vid == null || r.VehicleID == vid).OrderByDescending(r => r.Time)
                     .Select(r => (r, c: s.CustomerOf(s.Task(r.TaskID)))).Where(x => x.c != null).DistinctBy(x => x.c.CustKey);
                 return Results.Text(Replies.JsonRows(new[] { "ID", "NameID", "Name", "CustomerName", "VehicleID", "UnitOfWorkID", "City", "State" },
-                    rows.Select(x => new object[] { x.c.CustKey, x.c.CustKey, x.c.Name, x.c.Name, VehicleEndpoints.Guid(x.r.VehicleID), x.r.TaskID, x.c.City, x.c.State })), "application/json; charset=utf-8");
+                    rows.Select(x => new object[] { x.c.CustKey, x.c.CustKey, x.c.Name, x.c.Name, x.r.VehicleID, x.r.TaskID, x.c.City, x.c.State })), "application/json; charset=utf-8");
             }
         });
 

@@ -6,8 +6,6 @@ namespace MobileTime.Server;
 
 public static class VehicleEndpoints
 {
-    /// <summary>The Guid form of an int vehicle id used by the v3 controllers (C4–C6): 0000002a-0000-0000-0000-000000000000.</summary>
-    public static string Guid(int id) => new System.Guid(id, 0, 0, new byte[8]).ToString();
     /// <summary>The id in an OData "$filter=Field eq value" (a Guid form or an int), or null when there is none.</summary>
     public static int? FilterId(string filter, string field)
     {
@@ -74,7 +72,7 @@ public static class VehicleEndpoints
             }
         });
 
-        // C6 GET /api/Vehicle?$filter=ID eq {guid}&$orderby=LastUsed desc: JSON array (a DataTable) of vehicles, latest used first.
+        // C6 GET /api/Vehicle?$filter=ID eq {id}&$orderby=LastUsed desc: JSON array (a DataTable) of vehicles, latest used first.
         app.MapGet("/api/Vehicle", (HttpContext ctx, ServerState s) =>
         {
             lock (s)
@@ -82,7 +80,7 @@ public static class VehicleEndpoints
                 var id = FilterId(ctx.Request.Query["$filter"], "ID");
                 return Results.Text(Replies.JsonRows(new[] { "ID", "VehicleID", "VehicleName", "LastUsed", "Make", "Model", "Status", "User", "Odometer" },
                     s.Vehicles.Where(v => id == null || v.ID == id).OrderByDescending(v => v.LastUsed)
-                    .Select(v => new object[] { Guid(v.ID), v.ID, v.VehicleName, v.LastUsed == default ? None : v.LastUsed, v.Make, v.Model, v.Status, v.User, v.Odometer })), "application/json; charset=utf-8");
+                    .Select(v => new object[] { v.ID, v.ID, v.VehicleName, v.LastUsed == default ? None : v.LastUsed, v.Make, v.Model, v.Status, v.User, v.Odometer })), "application/json; charset=utf-8");
             }
         });
     }

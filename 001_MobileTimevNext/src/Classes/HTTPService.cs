@@ -3,7 +3,8 @@ using System.Data;
 using System.Net.Http;
 using System.Reflection;
 using System.Threading.Tasks;
-using Newtonsoft.Json;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 
 namespace MobileTime_vNext
 {
@@ -13,8 +14,9 @@ namespace MobileTime_vNext
     public class HTTPService
     {
         /// <summary>
-        /// GETs the address and reads the JSON reply as the given type (an object, or a DataTable
-        /// from an array of rows); null when the service does not answer 200.
+        /// GETs the address and reads the JSON reply as the given type: a DataTable from its array
+        /// of rows, an object from its first row. Null when the service does not answer 200 or
+        /// sends no row.
         /// </summary>
         public async Task<object> GetData(Type type, string uri)
         {
@@ -25,7 +27,10 @@ namespace MobileTime_vNext
             var response = await httpClient.GetAsync(uri);
             if (response.StatusCode != System.Net.HttpStatusCode.OK)
                 return null;
-            return JsonConvert.DeserializeObject(await response.Content.ReadAsStringAsync(), type);
+            var reply = JToken.Parse(await response.Content.ReadAsStringAsync());
+            if (reply is JArray rows && type != typeof(DataTable))
+                reply = rows.FirstOrDefault();
+            return reply?.ToObject(type);
         }
     }
 

@@ -26,11 +26,12 @@ namespace MobileTime_vNext.Data
         }
 
         /// <summary>
-        /// Empties every table.
+        /// Empties every table (sqlite-net also maps types it only reads, such as ColumnInfo).
         /// </summary>
         public void DeleteAll()
         {
-            foreach (var map in db.TableMappings.ToList())
+            var tables = db.QueryScalars<string>("SELECT name FROM sqlite_master WHERE type = 'table'");
+            foreach (var map in db.TableMappings.Where(m => tables.Contains(m.TableName)).ToList())
                 db.DeleteAll(map);
         }
 
@@ -51,6 +52,17 @@ namespace MobileTime_vNext.Data
         /// (e.g. "On Call"), "N/A" when the worker is not in it.
         /// </summary>
         public string GetCallStatus() => GetCurContact()?.Status ?? "N/A";
+
+        /// <summary>
+        /// The mileage line: the vehicle the worker has in use, with its last odometer reading,
+        /// from the vehicles the mileage page keeps; "N/A" when none.
+        /// </summary>
+        public string GetMileage()
+        {
+            string user = App.UserName;
+            Vehicle mine = db.Table<Vehicle>().Where(v => v.User == user).FirstOrDefault();
+            return mine == null ? "N/A" : mine.Description + " " + mine.Odometer;
+        }
 
         public Task<List<Contact>> GetContactsAsync() => Task.FromResult(db.Table<Contact>().ToList());
 

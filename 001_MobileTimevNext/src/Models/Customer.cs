@@ -70,6 +70,17 @@ namespace MobileTime_vNext.Models
 
         public double Latitude { get; set; }
         public double Longitude { get; set; }
+
+        /// <summary>
+        /// The vehicle the customer is tied to, and the user's location (unit of work) it came from.
+        /// </summary>
+        public int VehicleID { get; set; }
+        public string UnitOfWorkID { get; set; }
+
+        /// <summary>
+        /// Takes the row's columns that name a member of the customer.
+        /// </summary>
+        public void ParseDataRow(System.Data.DataRow row) => CommonUtilities.ParseDataRow(row, this);
         /// <summary>
         /// The customer's state ("IN PROGRESS OPEN" takes charges), its jobs and its labor type.
         /// </summary>

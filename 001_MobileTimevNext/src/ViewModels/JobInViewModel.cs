@@ -576,6 +576,11 @@ namespace MobileTime_vNext.ViewModels
             this.SelectedJob = job;
         }
 
+        public void Logout()
+        {
+            App.SignOut();
+        }
+
         private void OnSortDateFiltersSaved(object source, EventArgs arg)
         {
         }
