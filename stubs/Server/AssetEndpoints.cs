@@ -23,6 +23,7 @@ public static class AssetEndpoints
         });
 
         // I3 UpdateAsset (UpdateAssetLocation): id, customerid, location, jobid (a task id, else a project id) → True, False for an unknown asset or customer.
+        // Zero or empty means not set: that part of the asset stays as it is (AssetStore's rule).
         app.Svc(new[] { "UpdateAsset", "UpdateAssetLocation" }, (s, f, u) =>
         {
             var a = s.Assets.FirstOrDefault(x => x.ID == L(f["id"]));
@@ -30,8 +31,10 @@ public static class AssetEndpoints
             if (a == null || (L(f["customerid"]) != 0 && c == null)) return Replies.Xit(false);
             long job = L(f["jobid"]);
             var task = s.Task(job);
-            a.CustomerId = c?.CustKey ?? 0; a.Customer = c?.Name ?? ""; a.Location = f["location"]; a.JobID = job; a.TaskID = task?.ID ?? 0;
-            a.TaskDescription = task?.Description ?? s.Projects.FirstOrDefault(p => p.ID == job)?.Description ?? ""; a.FromDate = DateTime.Now;
+            if (c != null) { a.CustomerId = c.CustKey; a.Customer = c.Name; }
+            if (!string.IsNullOrEmpty(f["location"])) a.Location = f["location"];
+            if (job != 0) { a.JobID = job; a.TaskID = task?.ID ?? 0; a.TaskDescription = task?.Description ?? s.Projects.FirstOrDefault(p => p.ID == job)?.Description ?? ""; }
+            a.FromDate = DateTime.Now;
             return Replies.Xit(true);
         });
     }

@@ -64,12 +64,26 @@ public class ContactTests
     }
 
     [Fact]
-    public void CallWithNobodySelectedShowsAnAlertAndOpensNothing()
+    public void CallWithNobodySelectedShowsAnAlertAndOpensNothingAlsoAfterTheListChanged()
     {
         using var t = OnContacts();
         t.Phone.Tap("Call");
-        Assert.Contains(t.Phone.Alerts, a => a.Contains("select a contact"));
+        Assert.Single(t.Phone.Alerts, a => a.Contains("select a contact"));
+
+        t.Phone.Tap("Ben Wong");
+        t.Phone.Type("txtContact", "anna");
+        t.Phone.Tap("Call");
+        Assert.Equal(2, t.Phone.Alerts.Count(a => a.Contains("select a contact")));
         Assert.Empty(t.Phone.OpenedUris);
+    }
+
+    [Fact]
+    public void NoServerShowsTheCannotConnectAlert()
+    {
+        using var t = OnContacts();
+        t.Server.StopAsync().Wait();
+        t.Phone.Type("txtContact", "anna");
+        Assert.Contains(t.Phone.Alerts, a => a.Contains("Cannot connect"));
     }
 
     [Fact]

@@ -29,6 +29,31 @@ public class DashboardTests
     }
 
     [Fact]
+    public void APunchTheServerRefusesAlertsAndKeepsThePageOpen()
+    {
+        using var t = new TestPhone();
+        t.SignIn();
+        t.Phone.Tap("Status:");
+        lock (t.State) t.State.Sessions.Clear();
+        t.Phone.Tap("Punch In");
+        Assert.Contains("Error: Punch in failed [Ok]", t.Phone.Alerts);
+        Assert.Contains("(UserStatusPage)", t.Phone.Show());
+        Assert.Empty(t.State.ShiftPunches);
+    }
+
+    [Fact]
+    public void AStatusChangedOnTheServerShowsAfterTheBackgroundSync()
+    {
+        using var t = new TestPhone();
+        t.SignIn();
+        Assert.True(Shows(t, "[Status: Unavailable]"));
+        t.State.Users.First(u => u.UserName == "jdoe").WorkStatus = (int)MobileTime_vNext.Models.Status.Available;
+        MobileTime_vNext.Classes.StatusChecker.SyncTime = DateTime.Now;
+        App.t.Change(0, Timeout.Infinite);
+        Assert.True(Shows(t, "[Status: Available]"));
+    }
+
+    [Fact]
     public void EachButtonOpensItsPage()
     {
         using var t = new TestPhone();

@@ -40,7 +40,7 @@ namespace MobileTime_vNext.Data
         /// </summary>
         public string GetJobStatus() => GetCurrentTask() != null ? "In Job" : "N/A";
 
-        public string GetJobId() => GetCurrentTask()?.TaskID.ToString() ?? "N/A";
+        public string GetJobId() => GetCurrentTask()?.JobId?.ToString() ?? "N/A";
 
         /// <summary>
         /// The worker's status as the last status sync saw it.

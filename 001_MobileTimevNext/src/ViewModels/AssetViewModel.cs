@@ -190,11 +190,12 @@ namespace MobileTime_vNext.ViewModels
 
 
         /// <summary>
-        /// Loads the asset types and the assets of the type picked.
+        /// Loads the asset types (until some are listed) and the assets of the type picked.
         /// </summary>
         public void FetchData()
         {
-            CommandLoadAssetTypes.Execute(null);
+            if (AssetTypes.Count == 0)
+                CommandLoadAssetTypes.Execute(null);
             CommandLoadAssetsByType.Execute(null);
         }
 

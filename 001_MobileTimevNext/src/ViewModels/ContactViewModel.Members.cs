@@ -15,7 +15,7 @@ namespace MobileTime_vNext.ViewModels
         /// <summary>
         /// No filter asks for the whole phone book (and fills the dashboard's contact table),
         /// a filter asks for the matching subscribers. A reply for a filter that has since
-        /// changed is dropped; no rows show as an empty list.
+        /// changed is dropped; no rows show as an empty list. A new list has no selection.
         /// </summary>
         private async Task LoadContactsAsync(string filter)
         {
@@ -27,6 +27,7 @@ namespace MobileTime_vNext.ViewModels
                 var list = (string.IsNullOrEmpty(filter) ? await RalnoDorStore.GetPhoneBook(query) : await RalnoDorStore.GetSubscriber(query)) ?? new List<Contact>();
                 if (_filteredText != filter)
                     return;
+                _SelectedContact = null;
                 Contacts = new ObservableCollection<Contact>(list);
                 OnPropertyChanged(nameof(IsNotEmptyData));
                 if (string.IsNullOrEmpty(filter))

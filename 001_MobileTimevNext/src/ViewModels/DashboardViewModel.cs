@@ -159,7 +159,8 @@ namespace MobileTime_vNext.ViewModels
             OnCallStatusCommand = new Command(CommandCallStatusExecute);
 
             // Subscribing to static events keeps this view model alive as long as those
-            // publishers. No unsubscribe is shown.
+            // publishers. No unsubscribe is shown. The status sync raises them off the UI thread,
+            // so the handlers refresh on it.
             StatusChecker.UserStatusUpdated += MainPageViewModel_UserStatusUpdated;
             StatusChecker.ContactRefreshed += StatusChecker_ContactRefreshed;
             StatusChecker.PunchedInSinceChanged += StatusChecker_PunchedInSinceChanged;
@@ -174,17 +175,17 @@ namespace MobileTime_vNext.ViewModels
 
         private void StatusChecker_ContactRefreshed(object sender, EventArgs e)
         {
-            UpdateCurrentStatus();
+            Device.BeginInvokeOnMainThread(UpdateCurrentStatus);
         }
 
         private void StatusChecker_PunchedInSinceChanged(object sender, EventArgs e)
         {
-            UpdateCurrentStatus();
+            Device.BeginInvokeOnMainThread(UpdateCurrentStatus);
         }
 
         private void MainPageViewModel_UserStatusUpdated(object sender, EventArgs e)
         {
-            UpdateCurrentStatus();
+            Device.BeginInvokeOnMainThread(UpdateCurrentStatus);
         }
 
         /// <summary>

@@ -11,7 +11,11 @@ namespace MobileTime_vNext.ViewModels
     /// </summary>
     public partial class PageService
     {
-        static INavigation Nav => Application.Current.MainPage.Navigation;
+        /// <summary>
+        /// MainPage's navigation, or that of the modal NavigationPage on top of it (pages pushed
+        /// under a modal page would not show).
+        /// </summary>
+        static INavigation Nav => ((Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() as NavigationPage) ?? Application.Current.MainPage).Navigation;
 
         public IReadOnlyList<Page> NavigationStack => Nav.NavigationStack;
         public IReadOnlyList<Page> ModalStack => Nav.ModalStack;

@@ -34,6 +34,13 @@ namespace MobileTime_vNext.Views
             BindingContext = this.viewModel = viewModel;
             // A saved expense closes the page.
             viewModel.ExpenseSaved += async (sender, e) => await Navigation.PopAsync();
+            // The picker shows the view model's type (a binding would be dropped the first time the
+            // picker changes its own selection).
+            viewModel.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(ExpenseViewModel.SelectedExpenseType))
+                    expenseType.SelectedItem = viewModel.SelectedExpenseType;
+            };
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -268,8 +275,13 @@ namespace MobileTime_vNext.Views
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnPickerExpenseType_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // The view model takes the type, or refuses it (a customer type needs an open job).
-            viewModel.CommandExpenseChange.Execute(((Picker)sender).SelectedItem);
+            // A type the user picked goes to the view model, which takes it or refuses it (a customer
+            // type needs an open job); the picker then shows what the view model holds.
+            if (((Picker)sender).SelectedItem != viewModel.SelectedExpenseType)
+            {
+                viewModel.CommandExpenseChange.Execute(((Picker)sender).SelectedItem);
+                ((Picker)sender).SelectedItem = viewModel.SelectedExpenseType;
+            }
             if (viewModel.SelectedExpenseType != null)
             {
                 gallonStack.IsVisible = viewModel.SelectedExpenseType.IsFuel;

@@ -1,0 +1,81 @@
+using Xunit;
+
+namespace MobileTime.Tests;
+
+/// <summary>Issue 5: clock in to a job and clock out on the Job In page.</summary>
+public class JobInTests
+{
+    static string Today => DateTime.Today.ToString("yyyy-MM-dd");
+
+    static void ClockInAtAcme(TestPhone t)
+    {
+        t.Phone.Tap("Job:");
+        t.Phone.Tap("Search Customer");
+        t.Phone.Tap("Acme Corp");
+        t.Phone.Tap("Save");
+    }
+
+    [Fact]
+    public void ClockInForASeedCustomerOpensATimeCardAndTheDashboardShowsInJob()
+    {
+        using var t = new TestPhone();
+        t.SignIn();
+        ClockInAtAcme(t);
+
+        var card = Assert.Single(t.State.TimeCards, c => c.User == "jdoe" && c.TimeEnd == null);
+        Assert.Equal("Acme Corp", t.State.CustomerOf(t.State.Task(card.TaskID)).Name);
+        Assert.Equal(DateTime.Today, card.TimeBegin);
+        Assert.Contains("[Job: In Job]", t.Phone.Show());
+    }
+
+    [Fact]
+    public void AStartDateOtherThanTodayIsRefusedAndNothingIsPunched()
+    {
+        using var t = new TestPhone();
+        t.SignIn();
+        int cards = t.State.TimeCards.Count;
+        t.Phone.Tap("Job:");
+        t.Phone.Tap("Search Customer");
+        t.Phone.Tap("Acme Corp");
+        t.Phone.Type("StartDate", DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"));
+        t.Phone.Tap("Save");
+
+        Assert.Contains("Incorrect Clock in: Please check Start Date/Time to clock in. [Ok]", t.Phone.Alerts);
+        Assert.Equal(cards, t.State.TimeCards.Count);
+        Assert.Contains("[Save]", t.Phone.Show());
+    }
+
+    [Fact]
+    public void SavingWithoutACustomerShowsTheAlert()
+    {
+        using var t = new TestPhone();
+        t.SignIn();
+        int cards = t.State.TimeCards.Count;
+        t.Phone.Tap("Job:");
+        t.Phone.Tap("Save");
+
+        Assert.Contains("Incorrect Clock in: Please enter Customer/Location Title. [Ok]", t.Phone.Alerts);
+        Assert.Equal(cards, t.State.TimeCards.Count);
+    }
+
+    [Fact]
+    public void ClockOutClosesTheCardWithTheWorkDone()
+    {
+        using var t = new TestPhone();
+        t.SignIn();
+        ClockInAtAcme(t);
+        var card = t.State.TimeCards.Single(c => c.User == "jdoe" && c.TimeEnd == null);
+
+        t.Phone.Tap("Job: In Job");
+        t.Phone.Type("EndDate", Today);
+        t.Phone.Type("EndTime", "01:30");
+        t.Phone.Type("WorkDone", "Coil cleaned");
+        t.Phone.Pick("Lunch", 0);
+        t.Phone.Tap("Save");
+
+        Assert.Equal(DateTime.Today.AddHours(1.5), card.TimeEnd);
+        Assert.Equal("Coil cleaned", card.WorkDone);
+        Assert.Equal("30", card.Lunch);
+        Assert.Contains("[Job: N/A]", t.Phone.Show());
+    }
+}

@@ -1,0 +1,78 @@
+using MobileTime_vNext.Models;
+using Xamarin.Forms;
+using Xunit;
+
+namespace MobileTime.Tests;
+
+/// <summary>Issue 7: the tasks of a day: list, delete, edit.</summary>
+public class TaskSearchTests
+{
+    /// <summary>Signs in and opens the task search on 15 Jan 2024 (seed: task 102 with time, 103 without).</summary>
+    static TestPhone OpenDayWithTwoTasks()
+    {
+        var t = new TestPhone();
+        t.SignIn();
+        t.Phone.Tap("Task Search");
+        t.Phone.Type("SearchDate", "2024-01-15");
+        return t;
+    }
+
+    /// <summary>Long-press menu of the task's row: runs the menu item, as the phone does.</summary>
+    static void Menu(TestPhone t, int taskId, string item) => t.Ui(() =>
+    {
+        var page = (Page)((NavigationPage)Application.Current.MainPage).CurrentPage;
+        var cells = ((ITemplatedItemsView<Cell>)page.FindByName<ListView>("TaskList")).TemplatedItems;
+        var cell = cells.Cast<Cell>().Single(c => ((UserTask)c.BindingContext).ID == taskId);
+        ((IMenuItemController)cell.ContextActions.Single(m => m.Text == item)).Activate();
+        return 0;
+    });
+
+    [Fact]
+    public void ADayWithTasksListsThemAndAnotherDayDoesNot()
+    {
+        using var t = new TestPhone();
+        t.SignIn();
+        t.Phone.Tap("Task Search");
+        Assert.Contains("HVAC maintenance | Acme Corp | 08:00 | 2.5 h", t.Phone.Show());
+
+        t.Phone.Type("SearchDate", "2023-03-01");
+        Assert.Contains("(empty)", t.Phone.Show());
+        Assert.DoesNotContain("HVAC maintenance", t.Phone.Show());
+    }
+
+    [Fact]
+    public void DeletingATaskWithoutTimeRemovesIt()
+    {
+        using var t = OpenDayWithTwoTasks();
+        Assert.Contains("Network cabling", t.Phone.Show());
+        Menu(t, 103, "Delete");
+
+        Assert.Contains(t.Phone.Alerts, a => a.StartsWith("Confirm Delete:"));
+        Assert.Equal(1, t.State.Task(103).TaskStatus);
+        Assert.DoesNotContain("Network cabling", t.Phone.Show());
+        Assert.Contains("Conveyor repair", t.Phone.Show());
+    }
+
+    [Fact]
+    public void DeletingATaskWithTimeShowsTheAlertAndKeepsIt()
+    {
+        using var t = OpenDayWithTwoTasks();
+        Menu(t, 102, "Delete");
+
+        Assert.Contains("Selected Task: This task has time data, it may NOT be deleted. [OK]", t.Phone.Alerts);
+        Assert.Equal(0, t.State.Task(102).TaskStatus);
+        Assert.Contains("Conveyor repair", t.Phone.Show());
+    }
+
+    [Fact]
+    public void EditingATaskOpensJobInWithItsTimes()
+    {
+        using var t = OpenDayWithTwoTasks();
+        Menu(t, 102, "Edit");
+
+        var page = t.Phone.Show();
+        Assert.Contains("(JobInView)", page);
+        Assert.Contains("date StartDate: 2024-01-15", page);
+        Assert.Contains("time StartTime: 08:00", page);
+    }
+}
