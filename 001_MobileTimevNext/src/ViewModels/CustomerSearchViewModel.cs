@@ -84,14 +84,14 @@ namespace MobileTime_vNext.ViewModels
                 var elapsedTime                     = StopWatchLogging.GetElapstedStopWatch(_dataRequestStopWatch);
                 
              
-                ActivityLogger.WriteTrace("Info", Logger, $"elapsed Time({elapsedTime}), Customer Web Service({App.MobileTimeSvc}GetCustomers),fromSearch({filter})");
+                _ = ActivityLogger.WriteTraceAsync("Info", Logger, $"elapsed Time({elapsedTime}), Customer Web Service({App.MobileTimeSvc}GetCustomers),fromSearch({filter})");
                 OnPropertyChanged(nameof(Customers));
             }
             catch (Exception eX)
             {
                 // Errors are logged and reported here so the async void method does not let them
                 // escape to the caller.
-                ActivityLogger.WriteError("Error", Logger, eX.Message, eX.StackTrace);
+                await ActivityLogger.WriteErrorAsync("Error", Logger, eX.Message, eX.StackTrace);
             }
             finally
             {

@@ -30,7 +30,7 @@ public partial class VehicleMileageViewModel : BaseViewModel
     private int _OverrideMaxLength;
     private string _EndMiles;
     private string _selectedLocation;
-    private int _SelectedVehicleIndex;
+    private int _SelectedVehicleIndex = -1;
     private bool _AreButtonsEnabled;
     private Vehicle _SelectedVehicle;
     private Customer _SelectedCustomer;
@@ -319,7 +319,7 @@ public partial class VehicleMileageViewModel : BaseViewModel
                 if (SelectedCustomer == null)
                 {
                     SelectedCustomer = new Customer();
-                    SelectedCustomer.VehicleID = SelectedVehicle.ID;
+                    SelectedCustomer.VehicleID = SelectedVehicle?.ID ?? 0;
                     SelectedCustomer.UnitOfWorkID = App.USERLOCATION;
                 }
             }
