@@ -14,6 +14,8 @@ public static class ServerHost
 
     public static WebApplication Build(string[] args)
     {
+        // No file watching of the settings: many in-process servers (tests) would use up the inotify limit.
+        Environment.SetEnvironmentVariable("DOTNET_hostBuilder__reloadConfigOnChange", "false");
         var builder = WebApplication.CreateBuilder(args);
         if (string.IsNullOrEmpty(builder.Configuration["urls"])) builder.WebHost.UseUrls("http://127.0.0.1:5080");
         builder.WebHost.ConfigureKestrel(o => o.Limits.MaxRequestBodySize = null);
