@@ -700,7 +700,8 @@ namespace MobileTime_vNext.ViewModels
             await Task.Delay(100);
 
             // Kept in CustomerPage so the selection handlers can later detach from this instance.
-            this.CustomerPage = new JobsSearchViewModel(this.SelectedCustomer, _pageService);
+            // With only a job, the search lists the jobs of the job's customer.
+            this.CustomerPage = new JobsSearchViewModel(this.SelectedCustomer ?? new MobileTime_vNext.Models.Customer { NameID = _selectedJob.CustomerId ?? 0, Name = _selectedJob.Name }, _pageService);
                      
             this.CustomerPage.JobSelected += CustomerPage_JobSelectionEvent;
 
