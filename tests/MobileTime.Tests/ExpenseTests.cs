@@ -9,7 +9,7 @@ public class ExpenseTests
     static readonly byte[] Receipt = Enumerable.Range(0, 3000).Select(i => (byte)(i * 7)).ToArray();
 
     /// <summary>
-    /// Signs in, clocks in at Acme's job an hour ago (the Expense button waits 55 minutes) and opens
+    /// Signs in, clocks in at Acme's job, an hour ago as the phone keeps it (the Expense button waits 55 minutes), and opens
     /// the expense page from Job In, with the receipt photo the camera will give.
     /// </summary>
     static TestPhone OnExpensePage()
@@ -25,9 +25,14 @@ public class ExpenseTests
         t.Phone.Tap("Acme Corp");
         t.Phone.Tap("Search Job");
         t.Phone.Tap("HVAC maintenance");
-        var start = DateTime.Now.AddHours(-1) < DateTime.Today ? DateTime.Today : DateTime.Now.AddHours(-1);
-        t.Phone.Type("StartTime", start.ToString("HH:mm"));
         t.Phone.Tap("Save");
+        t.Ui(() =>
+        {
+            var task = MobileTime_vNext.App.Database.GetCurrentTask();
+            task.StartTime = DateTime.Now.AddHours(-1);
+            MobileTime_vNext.App.Database.SaveCurrentTask(task);
+            return 0;
+        });
         t.Phone.Tap("Job:");
         t.Phone.Tap("Expense");
         return t;
