@@ -357,9 +357,13 @@ namespace MobileTime.Phone
                     var cell = ((IReadOnlyList<Cell>)group)[i];
                     var line = CellText(cell, screen);
                     bool selected = cell.BindingContext != null && Equals(cell.BindingContext, list.SelectedItem);
-                    lines.Add((selected ? "  * " : "  - ") + line);
+                    // A row's long-press menu shows after it; "tap <menu text> <row text>" picks from it.
+                    var menu = cell.ContextActions.Count == 0 ? "" : "  {" + string.Join(" | ", cell.ContextActions.Select(m => m.Text)) + "}";
+                    lines.Add((selected ? "  * " : "  - ") + line + menu);
                     int groupIndex = list.IsGroupingEnabled ? g : -1, row = i;
                     screen.Taps.Add((3, line, () => { if (groupIndex < 0) list.NotifyRowTapped(row, cell); else list.NotifyRowTapped(groupIndex, row, cell); }));
+                    foreach (var action in cell.ContextActions)
+                        screen.Taps.Add((3, action.Text + " " + line, () => ((IMenuItemController)action).Activate()));
                     rows++;
                 }
             }
