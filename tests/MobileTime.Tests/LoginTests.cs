@@ -33,7 +33,7 @@ public class LoginTests
     {
         using var t = new TestPhone();
         t.SignIn();
-        t.Ui(() => { App.SignOut(); return 0; });
+        t.Phone.Tap("Logout");
         Assert.Contains("Sign in", t.Phone.Show());
         Assert.Empty(t.Ui(() => TestPhone.Security.GetCredentials(App.APPNAME)));
         Assert.True(string.IsNullOrEmpty(App.AuthToken));
