@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using MobileTime_vNext.Models;
-using MobileTime_vNext.Services;
 using Newtonsoft.Json;
 using Xamarin.Auth;
 using Xamarin.Auth.Presenters;
@@ -126,7 +126,7 @@ namespace MobileTime_vNext.Classes
                 return false;
             result.Account.Properties.TryGetValue("username", out string user);
             await App.Navigation(result.Account.Properties["access_token"], user);
-            Claims = await DependencyService.Get<ITokenStore>().GetUserClaims(App.APPNAME) ?? new List<UserClaim>();
+            Claims = App.APPCLAIMS.Select(claim => new UserClaim { Type = claim.Key, Value = claim.Value }).ToList();
             return true;
         }
     }
