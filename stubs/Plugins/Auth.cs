@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
@@ -107,6 +108,7 @@ namespace Xamarin.Auth.Presenters
             };
             signIn.Clicked += async (s, e) =>
             {
+                SynchronizationContext.Current?.OperationStarted();
                 signIn.IsEnabled = false;
                 IDictionary<string, string> fragment = new Dictionary<string, string> { ["error"] = "access_denied" };
                 Exception error = null;
@@ -141,6 +143,8 @@ namespace Xamarin.Auth.Presenters
             {
                 auth.OnPageLoading(auth.AuthorizeUrl);
                 await Application.Current.MainPage.Navigation.PushModalAsync(page);
+                // The app's sign-in now waits on the user, not on work: Sign in starts it again.
+                SynchronizationContext.Current?.OperationCompleted();
                 auth.OnPageLoaded(auth.AuthorizeUrl);
             });
         }
