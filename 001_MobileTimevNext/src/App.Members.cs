@@ -167,7 +167,7 @@ namespace MobileTime_vNext
             Current.MainPage = new LoginView(new LoginViewModel(new PageService()));
         }
 
-        #region Clock in / clock out (issue 5)
+        #region Clock in / clock out
         /// <summary>
         /// How long a lunch break is, as hours:minutes.
         /// </summary>

@@ -205,9 +205,9 @@ null, 1000, Timeout.Infinite);
         }
 
         /// <summary>
-        /// Clears all per-user state so the next sign-in starts empty. Claims and client ids get
-        /// new dictionaries rather than being cleared in place. The session id and the timer are
-        /// left alone, so they outlive a sign-out.
+        /// Clears all per-user state so the next sign-in starts empty, and makes the next status
+        /// sync due at once. Claims and client ids get new dictionaries rather than being cleared
+        /// in place. The session id and the timer are left alone, so they outlive a sign-out.
         /// </summary>
         public static void ResetGlobalVariables()
         {
@@ -229,6 +229,8 @@ null, 1000, Timeout.Infinite);
             TaskPunchInDateTime = null;
             StatusDateTime = null;
             _WeeklyHoursWorked = 0;
+            UserStatus = new UserStatus();
+            Classes.StatusChecker.SyncTime = DateTime.Now;
         }
     }
 }

@@ -19,6 +19,7 @@ namespace MobileTime_vNext.iOS
             DependencyService.Register<INotificationManager, iOS.Classes.NotificationManager>();
             DependencyService.Register<IAssemblyResourceReader, iOS.Classes.AssemblyResourceReader>();
             DependencyService.Register<IGPSNotification, iOS.Classes.GPSNotification>();
+            global::Xamarin.Auth.Presenters.XamarinIOS.AuthenticationConfiguration.Init();
             LoadApplication(new App());
             return base.FinishedLaunching(app, options);
         }

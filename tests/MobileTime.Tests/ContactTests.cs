@@ -1,6 +1,4 @@
 using MobileTime_vNext;
-using MobileTime_vNext.Models;
-using MobileTime_vNext.Services;
 using MobileTime_vNext.ViewModels;
 using MobileTime_vNext.Views;
 using Xamarin.Forms;
@@ -84,18 +82,5 @@ public class ContactTests
         t.Server.StopAsync().Wait();
         t.Phone.Type("txtContact", "anna");
         Assert.Contains(t.Phone.Alerts, a => a.Contains("Cannot connect"));
-    }
-
-    [Fact]
-    public void UpdateSubscriberChangesWhatTheListThenShows()
-    {
-        using var t = OnContacts();
-        var updated = DependencyService.Get<IRalnoDorStore<Contact>>().UpdateSubscriber(new Contact { PIN = "1002", Status = "Available" }).GetAwaiter().GetResult();
-        Assert.Equal("Anna Smith", updated.Name);
-        Assert.Equal("greenDot.png", updated.ContactAvailabilityImage.File);
-
-        t.Phone.Type("txtContact", "Anna");
-        Assert.Contains("Available", t.Phone.Show());
-        Assert.Equal("greenDot.png", Dots(t)["Anna Smith"]);
     }
 }

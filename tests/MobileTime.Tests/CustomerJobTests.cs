@@ -8,7 +8,7 @@ using Xunit;
 
 namespace MobileTime.Tests;
 
-/// <summary>Issue 6: customer search, job search, job list, create a job, job materials.</summary>
+/// <summary>Customer search, job search, job list, create a job, job materials.</summary>
 public class CustomerJobTests
 {
     static TestPhone SignedIn()
@@ -48,9 +48,7 @@ public class CustomerJobTests
     {
         using var t = SignedIn();
         t.State.Projects.Add(new MobileTime.Server.Project { ID = 20, CustKey = 1, Description = "Boiler check" });
-        t.Phone.Tap("Job:");
-        t.Phone.Tap("Search Customer");
-        t.Phone.Tap("Acme Corp");
+        t.JobInAt("Acme Corp");
         t.Phone.Tap("Search Job");
         Assert.Equal(new[] { "Job 10 | HVAC maintenance", "Job 20 | Boiler check" }, Rows(t));
 
@@ -77,7 +75,7 @@ public class CustomerJobTests
     }
 
     [Fact]
-    public void AJobCreatedFromTheJobListIsSavedOnTheServerAndThePhoneAndFoundAfterwards()
+    public void AJobCreatedFromTheJobListOrTheJobSearchIsSavedAndListedOnce()
     {
         using var t = SignedIn();
         t.Phone.Tap("Job List");
@@ -94,11 +92,13 @@ public class CustomerJobTests
         Assert.Equal("Belt replacement", t.Ui(() => App.Database.GetJob((int)project.ID)).ShortDescription);
 
         t.Phone.Back();
-        t.Phone.Tap("Job:");
-        t.Phone.Tap("Search Customer");
-        t.Phone.Tap("Globex Inc");
+        t.JobInAt("Globex Inc");
         t.Phone.Tap("Search Job");
-        Assert.Contains("Job " + project.ID + " | Belt replacement", Rows(t));
+        t.Phone.Tap("Create job");
+        t.Phone.Type("Job description", "Dock door sensor");
+        t.Phone.Tap("Create");
+        var created = Assert.Single(t.State.Projects, p => p.Description == "Dock door sensor");
+        Assert.Equal(new[] { "Job 11 | Conveyor repair", "Job " + project.ID + " | Belt replacement", "Job " + created.ID + " | Dock door sensor" }, Rows(t));
     }
 
     [Fact]
@@ -134,9 +134,7 @@ public class CustomerJobTests
     public void MaterialsOfTheClockedInTaskLoadAndPullToRefreshShowsNewOnes()
     {
         using var t = SignedIn();
-        t.Phone.Tap("Job:");
-        t.Phone.Tap("Search Customer");
-        t.Phone.Tap("Acme Corp");
+        t.JobInAt("Acme Corp");
         t.Phone.Tap("Save");
         var card = t.State.TimeCards.Single(c => c.User == "jdoe" && c.TimeEnd == null);
         t.State.Materials.Add(new MobileTime.Server.Material { TaskID = card.TaskID, ItemNbr = 5003, Description = "Coil cleaner", Unit = "CAN", PQty = 2 });

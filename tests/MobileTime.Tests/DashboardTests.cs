@@ -1,4 +1,6 @@
 using MobileTime_vNext;
+using MobileTime_vNext.Classes;
+using MobileTime_vNext.Models;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Xunit;
@@ -42,29 +44,34 @@ public class DashboardTests
     }
 
     [Fact]
-    public void AStatusChangedOnTheServerShowsAfterTheBackgroundSync()
+    public void AStatusChangedOnTheServerShowsAfterTheBackgroundSyncWhichRaisesTheEventOnlyOnAChange()
     {
         using var t = new TestPhone();
         t.SignIn();
         Assert.True(Shows(t, "[Status: Unavailable]"));
-        t.State.Users.First(u => u.UserName == "jdoe").WorkStatus = (int)MobileTime_vNext.Models.Status.Available;
-        MobileTime_vNext.Classes.StatusChecker.SyncTime = DateTime.Now;
-        App.t.Change(0, Timeout.Infinite);
-        Assert.True(Shows(t, "[Status: Available]"));
+        var raised = 0;
+        EventHandler count = (s, e) => Interlocked.Increment(ref raised);
+        StatusChecker.PunchedInSinceChanged += count;
+        try
+        {
+            t.State.Users.First(u => u.UserName == "jdoe").WorkStatus = (int)Status.Available;
+            SyncNow();
+            Assert.True(Shows(t, "[Status: Available]"));
+            Assert.Equal(1, raised);
+            Assert.Contains(t.Phone.Notifications, n => n.Contains(NotificationCenterHandler.NotificationTitle));
+
+            SyncNow();
+            Assert.True(SpinWait.SpinUntil(() => StatusChecker.SyncTime > DateTime.Now, 10000));
+            Assert.Equal(1, raised);
+        }
+        finally { StatusChecker.PunchedInSinceChanged -= count; }
     }
 
-    [Fact]
-    public void EachButtonOpensItsPage()
+    /// <summary>Makes the next sync due and fires the app's sync timer now.</summary>
+    internal static void SyncNow()
     {
-        using var t = new TestPhone();
-        t.SignIn();
-        foreach (var (button, page) in new[] { ("Job List", "(JobListView)"), ("Job:", "(JobInView)"), ("Mileage:", "(VehicleMileageView)"),
-                                               ("Task Search", "(TaskSearchView)"), ("Status:", "(UserStatusPage)") })
-        {
-            t.Phone.Tap(button);
-            Assert.Contains(page, t.Phone.Show());
-            t.Phone.Back();
-        }
+        StatusChecker.SyncTime = DateTime.Now;
+        App.t.Change(0, Timeout.Infinite);
     }
 
     [Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace MobileTime.Tests;
 
-/// <summary>Issue 9: expenses with a receipt photo; vendor search and create.</summary>
+/// <summary>Expenses with a receipt photo; vendor search and create.</summary>
 public class ExpenseTests
 {
     static readonly byte[] Receipt = Enumerable.Range(0, 3000).Select(i => (byte)(i * 7)).ToArray();
@@ -20,9 +20,7 @@ public class ExpenseTests
         File.WriteAllBytes(photo, Receipt);
         CrossMedia.DevicePhoto = photo;
         t.SignIn();
-        t.Phone.Tap("Job:");
-        t.Phone.Tap("Search Customer");
-        t.Phone.Tap("Acme Corp");
+        t.JobInAt("Acme Corp");
         t.Phone.Tap("Search Job");
         t.Phone.Tap("HVAC maintenance");
         t.Phone.Tap("Save");

@@ -2,16 +2,14 @@ using Xunit;
 
 namespace MobileTime.Tests;
 
-/// <summary>Issue 5: clock in to a job and clock out on the Job In page.</summary>
+/// <summary>Clock in to a job and clock out on the Job In page.</summary>
 public class JobInTests
 {
     static string Today => DateTime.Today.ToString("yyyy-MM-dd");
 
     static void ClockInAtAcme(TestPhone t)
     {
-        t.Phone.Tap("Job:");
-        t.Phone.Tap("Search Customer");
-        t.Phone.Tap("Acme Corp");
+        t.JobInAt("Acme Corp");
         t.Phone.Tap("Save");
     }
 
@@ -34,9 +32,7 @@ public class JobInTests
         using var t = new TestPhone();
         t.SignIn();
         int cards = t.State.TimeCards.Count;
-        t.Phone.Tap("Job:");
-        t.Phone.Tap("Search Customer");
-        t.Phone.Tap("Acme Corp");
+        t.JobInAt("Acme Corp");
         t.Phone.Type("StartDate", DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"));
         t.Phone.Tap("Save");
 

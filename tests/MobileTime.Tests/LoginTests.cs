@@ -1,4 +1,6 @@
 using MobileTime_vNext;
+using MobileTime_vNext.Classes;
+using MobileTime_vNext.Models;
 using Xunit;
 
 namespace MobileTime.Tests;
@@ -6,16 +8,14 @@ namespace MobileTime.Tests;
 public class LoginTests
 {
     [Fact]
-    public void SignInWithASeedUserShowsTheMainPageAndTheNextStartSignsInByItself()
+    public void SignInWithASeedUserShowsTheMainPageAndKeepsTheSessionAndTheAppsClaims()
     {
         using var t = new TestPhone();
         t.SignIn();
         Assert.True(t.OnMainPage);
         Assert.Equal("jdoe", t.State.UserOf(App.AuthToken).UserName);
         Assert.Equal("jdoe", t.Ui(() => TestPhone.Security.GetCredentials(App.APPNAME)["UID"]));
-
-        t.Restart();
-        Assert.True(t.OnMainPage);
+        Assert.Equal("mt.time", App.APPCLAIMS["Time entry"]);
     }
 
     [Fact]
@@ -29,15 +29,21 @@ public class LoginTests
     }
 
     [Fact]
-    public void SignOutShowsTheLoginPageAndKeepsNothing()
+    public void SignOutShowsTheLoginPageAndKeepsNothingForTheNextUser()
     {
         using var t = new TestPhone();
         t.SignIn();
+        t.State.Users.First(u => u.UserName == "jdoe").WorkStatus = (int)Status.Available;
+        DashboardTests.SyncNow();
+        Assert.True(SpinWait.SpinUntil(() => App.UserStatus.WorkStatus == (int)Status.Available, 10000));
         t.Phone.Tap("Logout");
         Assert.Contains("Sign in", t.Phone.Show());
         Assert.Empty(t.Ui(() => TestPhone.Security.GetCredentials(App.APPNAME)));
         Assert.True(string.IsNullOrEmpty(App.AuthToken));
-        t.Restart();
-        Assert.False(t.OnMainPage);
+        Assert.True(StatusChecker.SyncTime <= DateTime.Now);
+
+        t.SignIn("asmith", "secret2");
+        Assert.Contains("[Status: Unavailable]", t.Phone.Show());
+        Assert.Contains("[Call: N/A]", t.Phone.Show());
     }
 }

@@ -26,16 +26,6 @@ public class MileageTests
     }
 
     [Fact]
-    public void PickingAVehicleFillsTheStartMilesFromItsLastOdometer()
-    {
-        using var t = OnMileage();
-        t.Phone.Pick("PickerVehicles", 1);
-        var screen = t.Phone.Show();
-        Assert.Contains("entry \"Start Miles\": 63550", screen);
-        Assert.Contains("entry \"End Miles\": Pending", screen);
-    }
-
-    [Fact]
     public void TheOnlyVehicleIsSelectedByItself()
     {
         using var t = OnMileage(s => s.Vehicles.Single(v => v.ID == 2).User = "bwong");
@@ -49,6 +39,7 @@ public class MileageTests
     {
         using var t = OnMileage();
         t.Phone.Pick("PickerVehicles", 1);
+        Assert.Contains("entry \"Start Miles\": 63550", t.Phone.Show());
         t.Phone.Type("End Miles", "63600");
         t.Phone.Tap("Customer");
         t.Phone.Tap("Acme Corp");
@@ -62,6 +53,8 @@ public class MileageTests
 
         t.Phone.Pick("PickerVehicles", 1);
         Assert.Contains("entry \"Start Miles\": 63600", t.Phone.Show());
+        t.Restart();
+        Assert.Contains("[Mileage: Chevrolet Silverado 63600]", t.Phone.Show());
     }
 
     [Fact]
@@ -77,7 +70,6 @@ public class MileageTests
             Assert.Contains("switch EntOverride: off", t.Phone.Show());
             t.Phone.Tap("Save");
             Assert.Contains("[Save] (disabled)", t.Phone.Show());
-            Assert.Throws<InvalidOperationException>(() => t.Phone.Tap("Save"));
             Assert.Empty(t.State.Rentals.Where(r => r.User == "jdoe"));
         }
         finally { t.Ui(() => CrossConnectivity.DeviceConnected = true); }

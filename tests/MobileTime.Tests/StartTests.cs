@@ -1,6 +1,4 @@
 using MobileTime_vNext;
-using MobileTime_vNext.Classes;
-using MobileTime_vNext.Models;
 using Xunit;
 
 namespace MobileTime.Tests;
@@ -44,35 +42,5 @@ public class StartTests
         Assert.True(t.OnMainPage);
         Assert.NotEqual("stale", App.AuthToken);
         Assert.Equal("jdoe", t.State.UserOf(App.AuthToken).UserName);
-    }
-
-    [Fact]
-    public void StatusSyncSeesAServerChangeAndRaisesTheEventOnlyOnAChange()
-    {
-        using var t = new TestPhone();
-        t.SignIn();
-        var raised = 0;
-        EventHandler count = (s, e) => Interlocked.Increment(ref raised);
-        StatusChecker.PunchedInSinceChanged += count;
-        try
-        {
-            t.State.Users.First(u => u.UserName == "jdoe").WorkStatus = (int)Status.Available;
-            SyncNow();
-            Assert.True(SpinWait.SpinUntil(() => raised == 1, 10000));
-            Assert.Equal((int)Status.Available, App.UserStatus.WorkStatus);
-            Assert.Contains(t.Phone.Notifications, n => n.Contains(NotificationCenterHandler.NotificationTitle));
-
-            SyncNow();
-            Thread.Sleep(1500);
-            Assert.Equal(1, raised);
-        }
-        finally { StatusChecker.PunchedInSinceChanged -= count; }
-    }
-
-    /// <summary>Makes the next sync due and fires the app's sync timer now.</summary>
-    static void SyncNow()
-    {
-        StatusChecker.SyncTime = DateTime.Now;
-        App.t.Change(0, Timeout.Infinite);
     }
 }

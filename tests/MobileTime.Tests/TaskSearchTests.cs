@@ -1,10 +1,8 @@
-using MobileTime_vNext.Models;
-using Xamarin.Forms;
 using Xunit;
 
 namespace MobileTime.Tests;
 
-/// <summary>Issue 7: the tasks of a day: list, delete, edit.</summary>
+/// <summary>The tasks of a day: list, delete, edit.</summary>
 public class TaskSearchTests
 {
     /// <summary>Signs in and opens the task search on 15 Jan 2024 (seed: task 102 with time, 103 without).</summary>
@@ -16,16 +14,6 @@ public class TaskSearchTests
         t.Phone.Type("SearchDate", "2024-01-15");
         return t;
     }
-
-    /// <summary>Long-press menu of the task's row: runs the menu item, as the phone does.</summary>
-    static void Menu(TestPhone t, int taskId, string item) => t.Ui(() =>
-    {
-        var page = (Page)((NavigationPage)Application.Current.MainPage).CurrentPage;
-        var cells = ((ITemplatedItemsView<Cell>)page.FindByName<ListView>("TaskList")).TemplatedItems;
-        var cell = cells.Cast<Cell>().Single(c => ((UserTask)c.BindingContext).ID == taskId);
-        ((IMenuItemController)cell.ContextActions.Single(m => m.Text == item)).Activate();
-        return 0;
-    });
 
     [Fact]
     public void ADayWithTasksListsThemAndAnotherDayDoesNot()
@@ -45,7 +33,7 @@ public class TaskSearchTests
     {
         using var t = OpenDayWithTwoTasks();
         Assert.Contains("Network cabling", t.Phone.Show());
-        Menu(t, 103, "Delete");
+        t.Phone.Tap("Delete Network cabling");
 
         Assert.Contains(t.Phone.Alerts, a => a.StartsWith("Confirm Delete:"));
         Assert.Equal(1, t.State.Task(103).TaskStatus);
@@ -57,7 +45,7 @@ public class TaskSearchTests
     public void DeletingATaskWithTimeShowsTheAlertAndKeepsIt()
     {
         using var t = OpenDayWithTwoTasks();
-        Menu(t, 102, "Delete");
+        t.Phone.Tap("Delete Conveyor repair");
 
         Assert.Contains("Selected Task: This task has time data, it may NOT be deleted. [OK]", t.Phone.Alerts);
         Assert.Equal(0, t.State.Task(102).TaskStatus);
@@ -68,7 +56,7 @@ public class TaskSearchTests
     public void EditingATaskOpensJobInWithItsTimes()
     {
         using var t = OpenDayWithTwoTasks();
-        Menu(t, 102, "Edit");
+        t.Phone.Tap("Edit Conveyor repair");
 
         var page = t.Phone.Show();
         Assert.Contains("(JobInView)", page);

@@ -51,6 +51,14 @@ public sealed class TestPhone : IDisposable
         Phone.Tap("Sign in");
     }
 
+    /// <summary>Opens Job In from the dashboard and picks the customer in its customer search.</summary>
+    public void JobInAt(string customer)
+    {
+        Phone.Tap("Job:");
+        Phone.Tap("Search Customer");
+        Phone.Tap(customer);
+    }
+
     public static ISecurityStore Security => DependencyService.Get<ISecurityStore>();
 
     public bool OnMainPage => Ui(() => Application.Current.MainPage is NavigationPage nav && nav.RootPage is MobileTime_vNext.Views.MainPage);

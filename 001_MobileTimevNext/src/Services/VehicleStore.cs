@@ -109,7 +109,8 @@ namespace MobileTime_vNext.Services
                                 Make = (string)R.ItemArray.GetValue(Dataset.Tables[0].Columns["Make"].Ordinal),
                                 Model = (string)R.ItemArray.GetValue(Dataset.Tables[0].Columns["Model"].Ordinal),
                                 Status = (string)R.ItemArray.GetValue(Dataset.Tables[0].Columns["Status"].Ordinal),
-                                User = (string)R.ItemArray.GetValue(Dataset.Tables[0].Columns["User"].Ordinal)
+                                User = (string)R.ItemArray.GetValue(Dataset.Tables[0].Columns["User"].Ordinal),
+                                Odometer = Convert.ToInt32(R.ItemArray.GetValue(Dataset.Tables[0].Columns["Odometer"].Ordinal))
                             };
                             vehicle.Description = vehicle.Make + " " + vehicle.Model;
 

@@ -97,9 +97,6 @@ namespace MobileTime_vNext.ViewModels
             IsBusy = true;
             try
             {
-                // Jobs is cleared before any lookup, so the list stays empty if the request
-                // throws.
-                Jobs.Clear();
                 List<Job> job_data;
                 bool reload = false;
                 JobSearchModel request = new JobSearchModel();
@@ -151,6 +148,9 @@ namespace MobileTime_vNext.ViewModels
                 if (_CL.User.UserEnvironment.FunctionSetting.Job.DetailPageDisplay.DisplayDoneCheckbox)
                     job_data = _JobDA.AddChecked(job_data, _CL.IsChecked(_CL.User.UserEnvironment.FunctionSetting.Job.DisplayDoneJob.DefaultValue));
 
+                // Jobs is cleared only once the lookup is back, so two loads running at once
+                // do not both append.
+                Jobs.Clear();
                 {
                     foreach (var item in job_data)
                     {
