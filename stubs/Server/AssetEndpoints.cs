@@ -7,11 +7,11 @@ public static class AssetEndpoints
 {
     public static void Map(WebApplication app)
     {
-        // I1 GetAssetTypes (ReturnAssetTypes) → Id, Name.
-        app.Svc(new[] { "GetAssetTypes", "ReturnAssetTypes" }, (s, f, u) => Replies.Dsx(new[] { "Id", "Name" }, s.AssetTypes.Select(t => new object[] { t.Id, t.Name })));
+        // I1 GetAssetTypes → Id, Name.
+        app.Svc("GetAssetTypes", (s, f, u) => Replies.Dsx(new[] { "Id", "Name" }, s.AssetTypes.Select(t => new object[] { t.Id, t.Name })));
 
-        // I2 GetAssets (ReturnAssets): assettype = a type's name or Id (empty = all).
-        app.Svc(new[] { "GetAssets", "ReturnAssets" }, (s, f, u) =>
+        // I2 GetAssets: assettype = a type's name or Id (empty = all).
+        app.Svc("GetAssets", (s, f, u) =>
         {
             string type = f["assettype"];
             var t = s.AssetTypes.FirstOrDefault(x => x.Name.Equals(type?.Trim(), StringComparison.OrdinalIgnoreCase) || x.Id.ToString() == type?.Trim());
@@ -22,9 +22,9 @@ public static class AssetEndpoints
                     a.FromDate == default ? None : a.FromDate }));
         });
 
-        // I3 UpdateAsset (UpdateAssetLocation): id, customerid, location, jobid (a task id, else a project id) → True, False for an unknown asset or customer.
+        // I3 UpdateAsset: id, customerid, location, jobid (a task id, else a project id) → True, False for an unknown asset or customer.
         // Zero or empty means not set: that part of the asset stays as it is (AssetStore's rule).
-        app.Svc(new[] { "UpdateAsset", "UpdateAssetLocation" }, (s, f, u) =>
+        app.Svc("UpdateAsset", (s, f, u) =>
         {
             var a = s.Assets.FirstOrDefault(x => x.ID == L(f["id"]));
             var c = s.Customers.FirstOrDefault(x => x.CustKey == L(f["customerid"]));

@@ -1,4 +1,4 @@
-// Stand-in for the app's web services: sign-in, tokens, claims and the user's status (A1–A5, the STS sign-in, C7).
+// Stand-in for the app's web services: sign-in, tokens, claims and the user's status (A1, A3–A5, the STS sign-in, C7).
 using static MobileTime.Server.ServerState;
 
 namespace MobileTime.Server;
@@ -8,17 +8,10 @@ public static class AuthEndpoints
     public static void Map(WebApplication app)
     {
         // A1 Login: username, password → the session token.
-        app.Svc(new[] { "Login" }, (s, f, _) => Replies.Xit(s.Login(f["username"], f["password"]) ?? "error: invalid user name or password"), anonymous: true);
-
-        // A2 CheckLastLog: the open punch-in time (shift punch, else open time card).
-        app.Svc(new[] { "CheckLastLog" }, (s, f, u) =>
-        {
-            var at = s.OpenShift(u)?.Time ?? s.OpenCard(u)?.TimeBegin;
-            return Replies.Xit((object)at ?? "error: not punched in");
-        });
+        app.Svc("Login", (s, f, _) => Replies.Xit(s.Login(f["username"], f["password"]) ?? "error: invalid user name or password"), anonymous: true);
 
         // A3 Auth: username, guid, location → <Token> for a known user and an accepted app GUID.
-        app.Svc(new[] { "Auth" }, (s, f, _) =>
+        app.Svc("Auth", (s, f, _) =>
         {
             var u = s.FindUser(f["username"]);
             if (u == null || !s.AppGuids.Contains(f["guid"].ToString(), StringComparer.OrdinalIgnoreCase))
@@ -27,11 +20,11 @@ public static class AuthEndpoints
         }, anonymous: true);
 
         // A4 GetClaims: application → <Token>[{"Description","Token"}]</Token>.
-        app.Svc(new[] { "GetClaims" }, (s, f, _) => Replies.Token(Replies.Json(
+        app.Svc("GetClaims", (s, f, _) => Replies.Token(Replies.Json(
             (s.AppClaims.GetValueOrDefault(f["application"].ToString()) ?? new()).Select(c => (object)Replies.Obj("Description", c.Description, "Token", c.Token)).ToArray())), anonymous: true);
 
         // A5 GetUserStatus: one row, the store's 8 columns + the UserStatus model's 12.
-        app.Svc(new[] { "GetUserStatus" }, (s, f, u) =>
+        app.Svc("GetUserStatus", (s, f, u) =>
         {
             double lng = D(f["lng"]), lat = D(f["lat"]);
             if (lng != 0 || lat != 0) { u.Lng = lng; u.Lat = lat; }
@@ -41,11 +34,10 @@ public static class AuthEndpoints
             var weekStart = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
             var shift = s.OpenShift(u);
             var since = shift?.Time ?? u.TaskPunchInDateTime;
-            var places = s.Locations.Count(l => Miles(l.Lat, l.Lng, lat, lng) <= 0.25);
             string[] cols = { "CUst_Name", "TimeCardID", "TimeBegin", "TimeEnd", "VAC_CAT_HOLDAY", "cust_key", "TotalHrs", "GooglePlaces",
                 "Extension", "Name", "CellPhone", "WorkStatus", "Division", "StatusDateTime", "TaskDescription", "TaskID", "Customer", "TaskPunchInDateTime", "PunchedInMinutes", "WeeklyHoursWorked" };
             var row = new object[] { cust?.Name ?? "", card?.ID ?? 0, card?.TimeBegin ?? None, card?.TimeEnd ?? None, shift?.LaborCode ?? "", cust?.CustKey ?? 0,
-                Math.Round(mine.Where(c => c.TimeBegin.Date == DateTime.Today).Sum(Hours), 2), places,
+                Math.Round(mine.Where(c => c.TimeBegin.Date == DateTime.Today).Sum(Hours), 2), 0,
                 u.Extension, u.Name, u.CellPhone, u.WorkStatus, u.Division, u.StatusDateTime == default ? None : u.StatusDateTime, u.TaskDescription, u.TaskID, u.Customer,
                 u.TaskPunchInDateTime ?? None, since == null ? 0 : (int)(DateTime.Now - since.Value).TotalMinutes, Math.Round(mine.Where(c => c.TimeBegin >= weekStart).Sum(Hours), 2) };
             return Replies.Dsx(cols, new[] { row });

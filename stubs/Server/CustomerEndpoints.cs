@@ -1,4 +1,4 @@
-// Stand-in for the app's web services: customers, projects (jobs) and locations (A10–A12, I8, C3, C4/C5, C8).
+// Stand-in for the app's web services: customers and projects (jobs) (A10, A12, I8, C3, C4/C5, C8).
 using static MobileTime.Server.ServerState;
 
 namespace MobileTime.Server;
@@ -12,7 +12,7 @@ public static class CustomerEndpoints
     public static void Map(WebApplication app)
     {
         // A10 AddProject: customer (name or code), Description → new project id.
-        app.Svc(new[] { "AddProject" }, (s, f, u) =>
+        app.Svc("AddProject", (s, f, u) =>
         {
             var c = s.FindCustomer(f["customer"]);
             if (c == null) return Replies.Xit("error: unknown customer");
@@ -21,16 +21,9 @@ public static class CustomerEndpoints
             return Replies.Xit(p.ID);
         });
 
-        // A11 AddBatchApproval (CreateLocation): projectName, lng, lat → stores the location.
-        app.Svc(new[] { "AddBatchApproval" }, (s, f, u) =>
-        {
-            s.Locations.Add(new LocationRow { ProjectName = f["projectName"], Lng = D(f["lng"]), Lat = D(f["lat"]), User = u.UserName, Time = DateTime.Now });
-            return Replies.Xit(true);
-        });
-
         // A12 GetCustomerSearch (GetJobs): the projects (jobs) with their customer; customer, projectid,
         // name (customer, description or job number) filters (empty = none; substring, case-insensitive).
-        app.Svc(new[] { "GetCustomerSearch" }, (s, f, u) =>
+        app.Svc("GetCustomerSearch", (s, f, u) =>
         {
             var pid = L(f["projectid"]);
             var rows = s.Projects.Select(p => (p, c: s.CustomerOf(p))).Where(x => x.c != null && (Has(x.c.Name, f["customer"]) || Has(x.c.Code, f["customer"]))
@@ -40,7 +33,7 @@ public static class CustomerEndpoints
         });
 
         // I8 GetCustomers: name, lng, lat → customers whose name matches, nearest first.
-        app.Svc(new[] { "GetCustomers" }, (s, f, u) =>
+        app.Svc("GetCustomers", (s, f, u) =>
         {
             double lng = D(f["lng"]), lat = D(f["lat"]);
             return Replies.Dsx(new[] { "NameID", "Name", "LocationName", "Address1", "Address2", "City", "State", "Zip", "Country", "Latitude", "Longitude", "Distance" },

@@ -1,4 +1,4 @@
-// Stand-in for the app's web services: expenses, their images and types, vendors (A13, A14, I9, C1, C2, B5, B6).
+// Stand-in for the app's web services: expenses, their images and types, vendors (C1, C2, B5, B6).
 using System.Text.Json;
 using static MobileTime.Server.ServerState;
 
@@ -8,27 +8,6 @@ public static class ExpenseEndpoints
 {
     public static void Map(WebApplication app)
     {
-        // A13 AddExpense: taskid, vendorname, vendorInvoiceNbr, receiptamt, gallons, mileage, expensetype → new expense id.
-        app.Svc(new[] { "AddExpense" }, (s, f, u) => Replies.Xit(Add(s, new Expense { User = u.UserName, TaskID = L(f["taskid"]), VendorName = f["vendorname"], VendorInvoiceNbr = f["vendorInvoiceNbr"],
-            ReceiptAmt = D(f["receiptamt"]), Gallons = D(f["gallons"]), Mileage = (int)L(f["mileage"]), ExpenseType = (int)L(f["expensetype"]) }).ID));
-
-        // A14 AddExpenseImage (UploadExpenseImage): expenseID, expenseimage (Base64) → True, False for an unknown expense or bad image.
-        app.Svc(new[] { "AddExpenseImage", "UploadExpenseImage" }, (s, f, u) =>
-        {
-            var e = s.Expenses.FirstOrDefault(x => x.ID == L(f["expenseID"]) && !x.Deleted);
-            try { if (e != null) e.Image = Convert.FromBase64String(f["expenseimage"].ToString()); } catch (FormatException) { return Replies.Xit(false); }
-            return Replies.Xit(e != null);
-        });
-
-        // I9 DeleteExpense: expenseID → the deleted id (kept, marked deleted).
-        app.Svc(new[] { "DeleteExpense" }, (s, f, u) =>
-        {
-            var e = s.Expenses.FirstOrDefault(x => x.ID == L(f["expenseID"]) && !x.Deleted);
-            if (e == null) return Replies.Xit("error: unknown expense");
-            e.Deleted = true;
-            return Replies.Xit(e.ID);
-        });
-
         // C1 POST /api/Expense/SaveExpense: JSON Expense (auth optional) → envelope with Value = the new expense id.
         app.MapPost("/api/Expense/SaveExpense", async (HttpContext ctx, ServerState s) =>
         {
@@ -88,7 +67,7 @@ public static class ExpenseEndpoints
 
     static Expense Add(ServerState s, Expense e)
     {
-        e.ID = NextId(s.Expenses.Select(x => x.ID)); e.Time = DateTime.Now; // deleted expenses stay listed, so ids are never reused
+        e.ID = NextId(s.Expenses.Select(x => x.ID)); e.Time = DateTime.Now;
         s.Expenses.Add(e);
         return e;
     }

@@ -7,7 +7,7 @@ public static class LogEndpoints
     {
         // I10 WriteError: level, logger, message, stacktrace; I11 WriteTrace: level, logger, message. No token needed.
         foreach (var kind in new[] { "WriteError", "WriteTrace" })
-            app.Svc(new[] { kind }, (s, f, u) =>
+            app.Svc(kind, (s, f, u) =>
             {
                 s.Logs.Add(new LogEntry { Kind = kind, Level = f["level"], Logger = f["logger"], Message = f["message"], StackTrace = f["stacktrace"], Time = DateTime.Now });
                 return Results.Text("<?xml version=\"1.0\" encoding=\"utf-8\"?><boolean xmlns=\"http://tempuri.org/\">true</boolean>", "text/xml; charset=utf-8");

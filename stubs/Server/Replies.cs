@@ -26,7 +26,7 @@ public static class Replies
     /// <summary>Root &lt;Token&gt; with no namespace (A3, A4).</summary>
     public static IResult Token(string v) => Results.Text($"<?xml version=\"1.0\" encoding=\"utf-8\"?><Token>{SecurityElement.Escape(v)}</Token>", XmlType);
 
-    /// <summary>Web API style &lt;string&gt; reply (B3–B5); "-1" means failure.</summary>
+    /// <summary>Web API style &lt;string&gt; reply (B4, B5); "-1" means failure.</summary>
     public static IResult Str(object v) => Results.Text($"<string xmlns=\"http://schemas.microsoft.com/2003/10/Serialization/\">{SecurityElement.Escape(Fmt(v))}</string>", XmlType);
 
     /// <summary>DataSet XML: one table "Table", every column in every row, with an inline schema so 0 rows still make a table.</summary>

@@ -9,9 +9,6 @@ namespace MobileTime.Server;
 
 public static class ServerHost
 {
-    /// <summary>The state of the server built last (tests may also use app.Services.GetRequiredService&lt;ServerState&gt;()).</summary>
-    public static ServerState State { get; private set; }
-
     public static WebApplication Build(string[] args)
     {
         // No file watching of the settings: many in-process servers (tests) would use up the inotify limit.
@@ -24,7 +21,6 @@ public static class ServerHost
         var state = ServerState.Load(builder.Configuration["seed"]);
         builder.Services.AddSingleton(state);
         var app = builder.Build();
-        State = state;
         app.Use((ctx, next) =>
         {
             var p = ctx.Request.Path.Value;
@@ -46,20 +42,19 @@ public static class ServerHost
         return (app, url.TrimEnd('/'));
     }
 
-    /// <summary>Maps a form post of the time service at /MobileTimeSvc/{name} for each name. Unless anonymous,
+    /// <summary>Maps a form post of the time service at /MobileTimeSvc/{name}. Unless anonymous,
     /// the authtoken field must resolve to a user, else the reply is an "error" XIT.</summary>
-    public static void Svc(this WebApplication app, string[] names, Func<ServerState, IFormCollection, User, IResult> handler, bool anonymous = false)
+    public static void Svc(this WebApplication app, string name, Func<ServerState, IFormCollection, User, IResult> handler, bool anonymous = false)
     {
-        foreach (var n in names)
-            app.MapPost("/MobileTimeSvc/" + n, async (HttpContext ctx, ServerState s) =>
+        app.MapPost("/MobileTimeSvc/" + name, async (HttpContext ctx, ServerState s) =>
+        {
+            var f = ctx.Request.HasFormContentType ? await ctx.Request.ReadFormAsync() : FormCollection.Empty;
+            lock (s)
             {
-                var f = ctx.Request.HasFormContentType ? await ctx.Request.ReadFormAsync() : FormCollection.Empty;
-                lock (s)
-                {
-                    var u = s.UserOf(f["authtoken"]);
-                    return u == null && !anonymous ? Replies.Xit("error: invalid token") : handler(s, f, u);
-                }
-            });
+                var u = s.UserOf(f["authtoken"]);
+                return u == null && !anonymous ? Replies.Xit("error: invalid token") : handler(s, f, u);
+            }
+        });
     }
 
     /// <summary>User of the request's "Authorization: Bearer" header (or null).</summary>

@@ -7,7 +7,7 @@ using System.Text.Json.Serialization;
 namespace MobileTime.Server;
 
 public class User { public string UserName, Password, UID, Name, Extension, CellPhone, Division, apEmplid, TaskDescription = "", Customer = ""; public int WorkStatus, TaskID; public DateTime StatusDateTime, LastLogin; public DateTime? TaskPunchInDateTime; public double Lng, Lat; }
-public class Session { public string Token; public User User; public DateTime Issued; }
+public class Session { public string Token; public User User; }
 public class ClaimRow { public string Description, Token; }
 public class Customer { public int CustKey; public string Code, Name, Address1 = "", Address2 = "", Address3 = "", Address4 = "", City = "", State = "", Zip = "", Country = "", LocationName = "", Email = "", Notes = "", AddBy = "", Status = "IN PROGRESS OPEN"; public DateTime AddDate; public double Lat, Lng; public int LaborType; }
 public class Project { public long ID; public int CustKey; public string Description, AddBy = "", Status = "IN PROGRESS OPEN"; public DateTime AddDate; public int LaborType; public bool ByPass; }
@@ -15,12 +15,10 @@ public class TaskItem { public int ID; public long ProjectID; public string Desc
 public class TimeCard { public int ID, TaskID; public string User, WorkDone = "", Rate = "", Completed = "", Odometer = "", VehicleID = "", Materials = "", Lunch = ""; public DateTime TimeBegin; public DateTime? TimeEnd; }
 public class ShiftPunch { public int ID; public string User, Source, LaborCode, LateEarly, NeedsApproval, ShiftStart, ShiftEnd; public bool In; public DateTime Time; }
 public class Material { public int TaskID, ItemNbr, VendNbr, WhNbr, TmType; public string Description, MatlType = "", SrcType = "", Unit = ""; public decimal PQty, PCost, PPrice; }
-public class Expense { public long ID, TaskID; public string User, VendorName, VendorInvoiceNbr, Json; public double ReceiptAmt, Gallons; public int Mileage, ExpenseType; public byte[] Image; public bool Deleted; public DateTime Time; }
+public class Expense { public long ID, TaskID; public string User, VendorName, VendorInvoiceNbr, Json; public double ReceiptAmt, Gallons; public int Mileage, ExpenseType; public byte[] Image; public DateTime Time; }
 public class ExpenseTypeRow { public int Id, Reimbursable, VendorTypeCode; public string Name, CustomerLabel = ""; public bool IsFuel; }
-public class LocationRow { public string ProjectName, User; public double Lng, Lat; public DateTime Time; }
 public class Vehicle { public int ID, Odometer; public string Make, Model, Status = "Available", User = "", VehicleName; public DateTime LastUsed; }
 public class Rental { public int ID, VehicleID; public long TaskID; public string User, StartingOdometer, EndingOdometer, Location; public DateTime Time; }
-public class VehicleReturn { public int VehicleID, Odometer; public string User, Location, Reimburse; public DateTime Time; }
 public class Vendor { public long ID; public string Name, RelationType = "VENDOR"; public double Lat, Lng; public DateTime DateCreated, DateModified; public int ApCustomerId; public bool ByPass; }
 public class Contact { public string PIN, Name, PhoneNumber, Status, Email, TimeZone, Availability; public DateTime StatusChangeTime; }
 public class AssetTypeRow { public int Id; public string Name; }
@@ -32,7 +30,7 @@ public class ServerState
     public List<User> Users = new(); public List<string> AppGuids = new(); public Dictionary<string, List<ClaimRow>> AppClaims = new(StringComparer.OrdinalIgnoreCase);
     public List<Customer> Customers = new(); public List<Project> Projects = new(); public List<TaskItem> Tasks = new(); public List<TimeCard> TimeCards = new();
     public List<ShiftPunch> ShiftPunches = new(); public List<Material> Materials = new(); public List<Expense> Expenses = new(); public List<ExpenseTypeRow> ExpenseTypes = new();
-    public List<LocationRow> Locations = new(); public List<Vehicle> Vehicles = new(); public List<Rental> Rentals = new(); public List<VehicleReturn> Returns = new();
+    public List<Vehicle> Vehicles = new(); public List<Rental> Rentals = new();
     public List<Vendor> Vendors = new(); public List<Contact> Contacts = new(); public List<AssetTypeRow> AssetTypes = new(); public List<Asset> Assets = new();
     public List<LogEntry> Logs = new(); public Dictionary<string, Session> Sessions = new();
 
@@ -55,7 +53,7 @@ public class ServerState
     public string Issue(User u)
     {
         var t = Guid.NewGuid().ToString("N"); // hex only: never contains "error"
-        Sessions[t] = new Session { Token = t, User = u, Issued = DateTime.Now }; u.LastLogin = DateTime.Now;
+        Sessions[t] = new Session { Token = t, User = u }; u.LastLogin = DateTime.Now;
         return t;
     }
     public User UserOf(string token) => token != null && Sessions.TryGetValue(token.Trim(), out var s) ? s.User : null;

@@ -13,7 +13,7 @@ public static class TaskEndpoints
     public static void Map(WebApplication app)
     {
         // A6 AddTask: projectid, description → new task id (found by A9 for today).
-        app.Svc(new[] { "AddTask" }, (s, f, u) =>
+        app.Svc("AddTask", (s, f, u) =>
         {
             var p = s.Projects.FirstOrDefault(x => x.ID == L(f["projectid"]));
             if (p == null) return Replies.Xit("error: unknown project");
@@ -23,7 +23,7 @@ public static class TaskEndpoints
         });
 
         // A7 AddTaskStatus: id → closes the user's task (it drops out of A9).
-        app.Svc(new[] { "AddTaskStatus" }, (s, f, u) =>
+        app.Svc("AddTaskStatus", (s, f, u) =>
         {
             var t = s.Task(L(f["id"]));
             var ok = t != null && (t.AddBy == u.UserName || s.TimeCards.Any(c => c.TaskID == t.ID && c.User == u.UserName));
@@ -32,11 +32,11 @@ public static class TaskEndpoints
         });
 
         // A8 GetTaskDetails: taskid → its materials, one table.
-        app.Svc(new[] { "GetTaskDetails" }, (s, f, u) => Replies.Dsx(MaterialCols, s.Materials.Where(m => m.TaskID == L(f["taskid"]))
+        app.Svc("GetTaskDetails", (s, f, u) => Replies.Dsx(MaterialCols, s.Materials.Where(m => m.TaskID == L(f["taskid"]))
             .Select(m => new object[] { m.ItemNbr, m.Description, m.MatlType, m.SrcType, m.VendNbr, m.WhNbr, m.Unit, m.PQty, m.PCost, m.PPrice, m.TmType })));
 
         // A9 GetTasks: date (device short date) → the user's open tasks of that day.
-        app.Svc(new[] { "GetTasks" }, (s, f, u) =>
+        app.Svc("GetTasks", (s, f, u) =>
         {
             var day = Date(f["date"]);
             if (day == null) return Replies.Xit("error: bad date");
@@ -54,16 +54,16 @@ public static class TaskEndpoints
             }));
         });
 
-        // I4 ClockIn (PunchInTask): opens a time card → its id.
-        app.Svc(new[] { "ClockIn", "PunchInTask" }, (s, f, u) =>
+        // I4 ClockIn: opens a time card → its id.
+        app.Svc("ClockIn", (s, f, u) =>
         {
             var id = (int)L(f["taskid"]);
             if (s.Task(id) == null) return Replies.Xit("error: unknown task");
             return Replies.Xit(s.ClockIn(u, Date(f["actiondatetime"]) ?? DateTime.Now, id, f["customername"], f["taskdescription"], f["odometer"], f["vehicleid"]).ID);
         });
 
-        // I5 ClockOut (PunchOutTask): closes time card timeid → its id; "materials" text is added to the task's materials.
-        app.Svc(new[] { "ClockOut", "PunchOutTask" }, (s, f, u) =>
+        // I5 ClockOut: closes time card timeid → its id; "materials" text is added to the task's materials.
+        app.Svc("ClockOut", (s, f, u) =>
         {
             var c = s.TimeCards.FirstOrDefault(x => x.ID == L(f["timeid"]) && x.User == u.UserName);
             if (c == null) return Replies.Xit("error: unknown time card");
@@ -75,9 +75,9 @@ public static class TaskEndpoints
             return Replies.Xit(c.ID);
         });
 
-        // I6 ClockInScheduled (PunchInTime) / I7 ClockOutScheduled (PunchOutTime): shift punches → punch id.
-        foreach (var (names, isIn) in new[] { (new[] { "ClockInScheduled", "PunchInTime" }, true), (new[] { "ClockOutScheduled", "PunchOutTime" }, false) })
-            app.Svc(names, (s, f, u) =>
+        // I6 ClockInScheduled / I7 ClockOutScheduled: shift punches → punch id.
+        foreach (var (name, isIn) in new[] { ("ClockInScheduled", true), ("ClockOutScheduled", false) })
+            app.Svc(name, (s, f, u) =>
             {
                 var p = new ShiftPunch { ID = (int)NextId(s.ShiftPunches.Select(x => (long)x.ID)), User = u.UserName, In = isIn, Time = Date(f["actiondatetime"]) ?? DateTime.Now,
                     Source = string.IsNullOrEmpty(f["punchinsource"]) ? "iPhone" : f["punchinsource"], LaborCode = f["laborcode"], LateEarly = isIn ? f["late"] : f["early"],

@@ -1,4 +1,4 @@
-// Stand-in for the app's web services: vehicles, their rentals, returns and odometers (B1–B4, C6; C4/C5 are in CustomerEndpoints).
+// Stand-in for the app's web services: vehicles, their rentals and odometers (B1, B2, B4, C6; C4/C5 are in CustomerEndpoints).
 using System.Text.RegularExpressions;
 using static MobileTime.Server.ServerState;
 
@@ -36,21 +36,6 @@ public static class VehicleEndpoints
                 if (u == null) return Results.StatusCode(401);
                 return Replies.Jds(new[] { "ID", "Make", "Model", "Status", "User", "Odometer", "VehicleName", "Description" },
                     s.Vehicles.Where(v => v.User == "" || v.User == u.UserName).Select(v => new object[] { v.ID, v.Make, v.Model, v.Status, v.User, v.Odometer, v.VehicleName, $"{v.Make} {v.Model}" }));
-            }
-        });
-
-        // B3 POST /api/GetMobileTimeData/ReturnVehicle: form ID, Odometer, Location, Reimburse → <string>ID</string>, -1 on failure.
-        app.MapPost("/api/GetMobileTimeData/ReturnVehicle", async (HttpContext ctx, ServerState s) =>
-        {
-            var f = await ctx.Form();
-            lock (s)
-            {
-                var u = s.Bearer(ctx);
-                var v = s.Vehicles.FirstOrDefault(x => x.ID == L(f["ID"]));
-                if (u == null || v == null || (v.User != "" && v.User != u.UserName) || !int.TryParse(f["Odometer"], out var odo)) return Replies.Str(-1);
-                s.Returns.Add(new VehicleReturn { VehicleID = v.ID, Odometer = odo, Location = f["Location"], Reimburse = f["Reimburse"], User = u.UserName, Time = DateTime.Now });
-                v.Odometer = odo; v.User = ""; v.Status = "Available"; v.LastUsed = DateTime.Now;
-                return Replies.Str(v.ID);
             }
         });
 
