@@ -2,7 +2,6 @@
 // screen as text and taps, types, picks and goes back on it. Used by the console (Program.cs) and by
 // tests. Every action runs on the UI thread and returns once the app has settled.
 using System.Collections;
-using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 
 namespace MobileTime.Phone
@@ -72,7 +71,7 @@ namespace MobileTime.Phone
         /// <summary>
         /// Taps what shows text (first match, exact before contains): a Button; a tab; a toolbar item;
         /// an element with a tap gesture; a list row (selected, ItemTapped/ItemSelected raised);
-        /// a Switch/CheckBox/ImageButton by x:Name.
+        /// a Switch by x:Name.
         /// </summary>
         public void Tap(string text) => Act(() =>
         {
@@ -133,10 +132,7 @@ namespace MobileTime.Phone
                     picker.SelectedIndex = index;
                     break;
                 case ListView list:
-                    list.SelectedItem = ItemAt(list.ItemsSource, index, list.IsGroupingEnabled, xName);
-                    break;
-                case SelectableItemsView items:
-                    items.SelectedItem = ItemAt(items.ItemsSource, index, false, xName);
+                    list.SelectedItem = ItemAt(list.ItemsSource, index, xName);
                     break;
             }
         });
@@ -160,11 +156,9 @@ namespace MobileTime.Phone
             WaitIdle();
         }
 
-        static object ItemAt(IEnumerable source, int index, bool grouped, string name)
+        static object ItemAt(IEnumerable source, int index, string name)
         {
             var items = (source ?? Array.Empty<object>()).Cast<object>();
-            if (grouped)
-                items = items.SelectMany(g => ((IEnumerable)g).Cast<object>());
             return items.ElementAtOrDefault(index) ?? throw new ArgumentOutOfRangeException(nameof(index), "\"" + name + "\" has no item " + index);
         }
 
@@ -183,7 +177,6 @@ namespace MobileTime.Phone
                 {
                     NavigationPage navigation => navigation.CurrentPage,
                     TabbedPage tabs => tabs.CurrentPage,
-                    FlyoutPage flyout => flyout.IsPresented ? flyout.Flyout : flyout.Detail,
                     _ => null
                 };
             }
@@ -203,8 +196,6 @@ namespace MobileTime.Phone
                 page.SendAppearing();
             }
         }
-
-        static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
 
         /// <summary>The screen read once: its lines and what can be tapped, typed into and picked.</summary>
         class Screen
@@ -265,17 +256,12 @@ namespace MobileTime.Phone
             switch (element)
             {
                 case Label label:
-                    var text = label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
-                    if (!string.IsNullOrEmpty(text))
-                        own.Add(text);
+                    if (!string.IsNullOrEmpty(label.Text))
+                        own.Add(label.Text);
                     break;
                 case Button button:
                     own.Add("[" + button.Text + "]" + (button.IsEnabled ? "" : " (disabled)"));
                     screen.Taps.Add((0, button.Text, () => { Enabled(button.IsEnabled, button.Text); button.SendClicked(); }));
-                    break;
-                case ImageButton imageButton:
-                    own.Add("[" + Name("image", imageButton) + "]" + (imageButton.IsEnabled ? "" : " (disabled)"));
-                    screen.Taps.Add((4, imageButton.StyleId, () => { Enabled(imageButton.IsEnabled, imageButton.StyleId); imageButton.SendClicked(); }));
                     break;
                 case Entry entry:
                     own.Add(Name("entry", entry, entry.Placeholder) + ": " + (entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text) + Disabled(entry));
@@ -306,10 +292,6 @@ namespace MobileTime.Phone
                     own.Add(Name("switch", toggle) + ": " + (toggle.IsToggled ? "on" : "off") + Disabled(toggle));
                     screen.Taps.Add((4, toggle.StyleId, () => { Enabled(toggle.IsEnabled, toggle.StyleId); toggle.IsToggled = !toggle.IsToggled; }));
                     break;
-                case CheckBox check:
-                    own.Add(Name("checkbox", check) + ": " + (check.IsChecked ? "[x]" : "[ ]") + Disabled(check));
-                    screen.Taps.Add((4, check.StyleId, () => { Enabled(check.IsEnabled, check.StyleId); check.IsChecked = !check.IsChecked; }));
-                    break;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
                         own.Add("(busy)");
@@ -320,9 +302,6 @@ namespace MobileTime.Phone
                     break;
                 case ListView list:
                     WalkList(list, screen, own);
-                    break;
-                case ItemsView items:
-                    WalkItems(items, screen, own);
                     break;
                 default:
                     foreach (var child in ((IElementController)element).LogicalChildren)
@@ -343,53 +322,28 @@ namespace MobileTime.Phone
         {
             lines.Add(Name("list", list) + ":" + (list.IsRefreshing ? " (refreshing)" : ""));
             screen.Pickables.Add(list);
-            WalkHeader(list.Header, screen, lines);
             var templated = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-            int groups = list.IsGroupingEnabled ? templated.Count : 1;
-            int rows = 0;
-            for (int g = 0; g < groups; g++)
+            for (int i = 0; i < ((IReadOnlyCollection<Cell>)templated).Count; i++)
             {
-                var group = list.IsGroupingEnabled ? templated.GetGroup(g) : templated;
-                if (list.IsGroupingEnabled)
-                    lines.Add(" " + CellText(group.HeaderContent, screen));
-                for (int i = 0; i < ((IReadOnlyCollection<Cell>)group).Count; i++)
-                {
-                    var cell = ((IReadOnlyList<Cell>)group)[i];
-                    var line = CellText(cell, screen);
-                    bool selected = cell.BindingContext != null && Equals(cell.BindingContext, list.SelectedItem);
-                    // A row's long-press menu shows after it; "tap <menu text> <row text>" picks from it.
-                    var menu = cell.ContextActions.Count == 0 ? "" : "  {" + string.Join(" | ", cell.ContextActions.Select(m => m.Text)) + "}";
-                    lines.Add((selected ? "  * " : "  - ") + line + menu);
-                    int groupIndex = list.IsGroupingEnabled ? g : -1, row = i;
-                    screen.Taps.Add((3, line, () => { if (groupIndex < 0) list.NotifyRowTapped(row, cell); else list.NotifyRowTapped(groupIndex, row, cell); }));
-                    foreach (var action in cell.ContextActions)
-                        screen.Taps.Add((3, action.Text + " " + line, () => ((IMenuItemController)action).Activate()));
-                    rows++;
-                }
+                var cell = ((IReadOnlyList<Cell>)templated)[i];
+                var line = CellText(cell, screen);
+                bool selected = cell.BindingContext != null && Equals(cell.BindingContext, list.SelectedItem);
+                // A row's long-press menu shows after it; "tap <menu text> <row text>" picks from it.
+                var menu = cell.ContextActions.Count == 0 ? "" : "  {" + string.Join(" | ", cell.ContextActions.Select(m => m.Text)) + "}";
+                lines.Add((selected ? "  * " : "  - ") + line + menu);
+                int row = i;
+                screen.Taps.Add((3, line, () => list.NotifyRowTapped(row, cell)));
+                foreach (var action in cell.ContextActions)
+                    screen.Taps.Add((3, action.Text + " " + line, () => ((IMenuItemController)action).Activate()));
             }
-            if (rows == 0)
+            if (((IReadOnlyCollection<Cell>)templated).Count == 0)
                 lines.Add("  (empty)");
-            WalkHeader(list.Footer, screen, lines);
-        }
-
-        static void WalkHeader(object header, Screen screen, List<string> lines)
-        {
-            if (header is Element element)
-                Walk(element, screen, lines);
-            else if (header != null)
-                lines.Add(header.ToString());
         }
 
         static string CellText(Cell cell, Screen screen)
         {
             switch (cell)
             {
-                case null:
-                    return "";
-                case SwitchCell toggle:
-                    return toggle.Text + ": " + (toggle.On ? "on" : "off");
-                case EntryCell entry:
-                    return entry.Label + ": " + entry.Text;
                 case TextCell text:
                     return string.IsNullOrEmpty(text.Detail) ? text.Text : text.Text + " | " + text.Detail;
                 case ViewCell view when view.View != null:
@@ -398,49 +352,6 @@ namespace MobileTime.Phone
                     return string.Join(" | ", parts);
                 default:
                     return cell.BindingContext?.ToString() ?? "";
-            }
-        }
-
-        static void WalkItems(ItemsView items, Screen screen, List<string> lines)
-        {
-            lines.Add(Name("list", items) + ":");
-            var selectable = items as SelectableItemsView;
-            if (selectable != null)
-                screen.Pickables.Add(items);
-            var views = itemViews.GetValue(items, _ => new Dictionary<object, View>(ReferenceEqualityComparer.Instance));
-            int rows = 0;
-            foreach (var item in (items.ItemsSource ?? Array.Empty<object>()).Cast<object>())
-            {
-                string line;
-                var template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
-                if (template == null || item == null)
-                    line = item?.ToString() ?? "";
-                else
-                {
-                    if (!views.TryGetValue(item, out var view))
-                    {
-                        var content = template.CreateContent();
-                        view = content as View ?? (content as ViewCell)?.View;
-                        view.BindingContext = item;
-                        view.Parent = items;
-                        views[item] = view;
-                    }
-                    var parts = new List<string>();
-                    Walk(view, screen, parts);
-                    line = string.Join(" | ", parts);
-                }
-                bool selected = selectable != null && Equals(item, selectable.SelectedItem);
-                lines.Add((selected ? "  * " : "  - ") + line);
-                if (selectable != null)
-                    screen.Taps.Add((3, line, () => selectable.SelectedItem = item));
-                rows++;
-            }
-            if (rows == 0)
-            {
-                if (items.EmptyView is Element empty)
-                    Walk(empty, screen, lines);
-                else
-                    lines.Add("  " + (items.EmptyView?.ToString() ?? "(empty)"));
             }
         }
     }

@@ -3,8 +3,6 @@
 // resources, Application.Properties kept in a JSON file under the app's data folder, and the
 // alert / action sheet dialogs (printed, recorded, answered).
 using System.Reflection;
-using System.Security.Cryptography;
-using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
@@ -70,7 +68,6 @@ namespace MobileTime.Phone
 
         class PlatformServices : IPlatformServices
         {
-            static readonly HttpClient http = new HttpClient();
             readonly HashSet<Timer> timers = new HashSet<Timer>();
 
             public bool IsInvokeRequired => !Ui.IsCurrent;
@@ -79,13 +76,13 @@ namespace MobileTime.Phone
 
             public void BeginInvokeOnMainThread(Action action) => Ui.Post(_ => action(), null);
 
-            public Ticker CreateTicker() => new PhoneTicker();
+            public Ticker CreateTicker() => throw new NotSupportedException();
 
             public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
 
-            public string GetHash(string input) => Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
+            public string GetHash(string input) => throw new NotSupportedException();
 
-            public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
+            public string GetMD5Hash(string input) => throw new NotSupportedException();
 
             public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
             {
@@ -101,16 +98,11 @@ namespace MobileTime.Phone
                 _ => 17
             };
 
-            public Color GetNamedColor(string name) => Color.Default;
+            public Color GetNamedColor(string name) => throw new NotSupportedException();
 
-            public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
-            {
-                var reply = await http.GetAsync(uri, cancellationToken);
-                reply.EnsureSuccessStatusCode();
-                return await reply.Content.ReadAsStreamAsync(cancellationToken);
-            }
+            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
 
-            public IIsolatedStorageFile GetUserStoreForApplication() => new AppStorage();
+            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
 
             /// <summary>Device.OpenUri: the phone would hand the address to the dialer, mail or browser.</summary>
             public void OpenUriAction(Uri uri)
@@ -136,22 +128,7 @@ namespace MobileTime.Phone
 
             public void QuitApplication() => Console.WriteLine("QUIT requested by the app");
 
-            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(100, 20));
-        }
-
-        /// <summary>Drives Xamarin.Forms animations: signals on the UI thread every 16 ms while any runs.</summary>
-        class PhoneTicker : Ticker
-        {
-            Timer timer;
-
-            protected override void EnableTimer() =>
-                timer = new Timer(_ => Ui.Post(__ => SendSignals(-1), null), null, 16, 16);
-
-            protected override void DisableTimer()
-            {
-                timer?.Dispose();
-                timer = null;
-            }
+            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => throw new NotSupportedException();
         }
 
         /// <summary>An iPhone 8's screen.</summary>
@@ -165,24 +142,6 @@ namespace MobileTime.Phone
         public class SystemResources : ISystemResourcesProvider
         {
             public IResourceDictionary GetSystemResources() => new ResourceDictionary();
-        }
-
-        /// <summary>Xamarin.Forms' image cache and other files of the app's own (a folder under the data folder).</summary>
-        class AppStorage : IIsolatedStorageFile
-        {
-            static string Full(string path) => Path.Combine(DataFolder, "IsolatedStorage", path);
-
-            public Task CreateDirectoryAsync(string path) { Directory.CreateDirectory(Full(path)); return Task.CompletedTask; }
-            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
-            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
-            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
-            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
-
-            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(Full(path)));
-                return Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
-            }
         }
 
         /// <summary>
