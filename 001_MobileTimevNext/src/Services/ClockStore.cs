@@ -116,9 +116,9 @@ namespace MobileTime_vNext.Services
                 return 0;
             }
         }
-            public long PunchOutTime(string AuthToken, DateTime? ActionDateTime, string PunchinSource, string Early, string NeedsApproval, string ShiftStart, string ShiftEnd) => PunchOutTimeAsync(AuthToken, ActionDateTime, PunchinSource, Early, NeedsApproval, ShiftStart, ShiftEnd).Result;
+        public long PunchOutTime(string AuthToken, DateTime? ActionDateTime, string PunchinSource, string Early, string NeedsApproval, string ShiftStart, string ShiftEnd) => PunchOutTimeAsync(AuthToken, ActionDateTime, PunchinSource, Early, NeedsApproval, ShiftStart, ShiftEnd).Result;
         public long PunchInTime(string AuthToken, DateTime? ActionDateTime, string PunchinSource, string LaborCode, string Late, string NeedsApproval, string ShiftStart, string ShiftEnd) => PunchInTimeAsync(AuthToken, ActionDateTime, PunchinSource, LaborCode, Late, NeedsApproval, ShiftStart, ShiftEnd).Result;
         public long PunchOutTask(string AuthToken, string TimeID, DateTime? StartTime, DateTime? EndTime, string WorkDone, string Rate, string Completed, string Odometer, string VehicleID) => PunchOutTaskAsync(AuthToken, TimeID, StartTime, EndTime, WorkDone, Rate, Completed, Odometer, VehicleID, null, null).Result;
         public long PunchInTask(string AuthToken, DateTime? ActionDateTime, string TaskID, string customerName, string TaskDescription, string Odometer, string VehicleID) => PunchInTaskAsync(AuthToken, ActionDateTime, TaskID, customerName, TaskDescription, Odometer, VehicleID).Result;
-}
+    }
 }

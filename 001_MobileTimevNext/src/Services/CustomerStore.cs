@@ -59,10 +59,10 @@ namespace MobileTime_vNext.Services
             }
             return Customers;
         }
-            public List<Customer> GetCustomers(string AuthCode, string Name) => GetCustomersAsync(AuthCode, Name).Result;
+        public List<Customer> GetCustomers(string AuthCode, string Name) => GetCustomersAsync(AuthCode, Name).Result;
         public Task<List<Customer>> GetCustomersAsync(string AuthCode, string Name) => GetCustomersAsync(AuthCode, Name, 0, 0);
         public List<Customer> GetCustomers(string AuthCode, string Name, double Lng, double Lat) => GetCustomersAsync(AuthCode, Name, Lng, Lat).Result;
-}
+    }
 
 
 }

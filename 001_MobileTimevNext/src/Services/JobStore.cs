@@ -169,7 +169,7 @@ namespace MobileTime_vNext.Services
 			}
 		}
         
-            public List<Job> GetJobs(string AuthCode, string Customer, string ProjectID, string Description) => GetJobsAsync(AuthCode, Customer, ProjectID, Description).Result;
+        public List<Job> GetJobs(string AuthCode, string Customer, string ProjectID, string Description) => GetJobsAsync(AuthCode, Customer, ProjectID, Description).Result;
         public bool CreateLocation(string AuthToken, string Customer, double Lng, double Lat) => CreateLocationAsync(AuthToken, Customer, Lng, Lat).Result;
-}
+    }
 }

@@ -163,5 +163,5 @@ namespace MobileTime_vNext.Services
                 ? JsonConvert.DeserializeObject<Dictionary<string, string>>((string)json)
                 : new Dictionary<string, string>();
         }
-}
+    }
 }

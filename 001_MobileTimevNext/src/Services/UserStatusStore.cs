@@ -110,7 +110,7 @@ namespace MobileTime_vNext.Services
 			}
         }
 
-            public List<UserStatus> GetPunchinStatus(string AuthToken, double Lng, double Lat) => GetPunchinStatusAsync(AuthToken, Lng, Lat).Result;
+        public List<UserStatus> GetPunchinStatus(string AuthToken, double Lng, double Lat) => GetPunchinStatusAsync(AuthToken, Lng, Lat).Result;
         public Task<List<UserStatus>> GetPunchinStatusAsyncTest(string AuthToken, double Lng, double Lat) => GetPunchinStatusAsync(AuthToken, Lng, Lat);
-}
+    }
 }

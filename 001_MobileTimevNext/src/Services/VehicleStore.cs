@@ -238,8 +238,8 @@ namespace MobileTime_vNext.Services
             }
 
         }
-            public List<Vehicle> GetVehicles(string AuthToken) => GetVehiclesAsync(AuthToken).Result;
+        public List<Vehicle> GetVehicles(string AuthToken) => GetVehiclesAsync(AuthToken).Result;
         public int GetVehicleMileage(string AuthToken, int ID) => GetVehicleMileageAsync(AuthToken, ID).Result;
         public bool SaveVehicleMileage(string AuthToken, int ID, string Odometer, string Location, string Reimburse) => SaveVehicleMileageAsync(AuthToken, ID, Odometer, Location, Reimburse).Result;
-}
+    }
 }
