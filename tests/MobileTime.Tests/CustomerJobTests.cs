@@ -134,8 +134,7 @@ public class CustomerJobTests
     public void MaterialsOfTheClockedInTaskLoadAndPullToRefreshShowsNewOnes()
     {
         using var t = SignedIn();
-        t.JobInAt("Acme Corp");
-        t.Phone.Tap("Save");
+        t.ClockInAt("Acme Corp");
         var card = t.State.TimeCards.Single(c => c.User == "jdoe" && c.TimeEnd == null);
         t.State.Materials.Add(new MobileTime.Server.Material { TaskID = card.TaskID, ItemNbr = 5003, Description = "Coil cleaner", Unit = "CAN", PQty = 2 });
 

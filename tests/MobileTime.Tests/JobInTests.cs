@@ -7,18 +7,12 @@ public class JobInTests
 {
     static string Today => DateTime.Today.ToString("yyyy-MM-dd");
 
-    static void ClockInAtAcme(TestPhone t)
-    {
-        t.JobInAt("Acme Corp");
-        t.Phone.Tap("Save");
-    }
-
     [Fact]
     public void ClockInForASeedCustomerOpensATimeCardAndTheDashboardShowsInJob()
     {
         using var t = new TestPhone();
         t.SignIn();
-        ClockInAtAcme(t);
+        t.ClockInAt("Acme Corp");
 
         var card = Assert.Single(t.State.TimeCards, c => c.User == "jdoe" && c.TimeEnd == null);
         Assert.Equal("Acme Corp", t.State.CustomerOf(t.State.Task(card.TaskID)).Name);
@@ -59,7 +53,7 @@ public class JobInTests
     {
         using var t = new TestPhone();
         t.SignIn();
-        ClockInAtAcme(t);
+        t.ClockInAt("Acme Corp");
         var card = t.State.TimeCards.Single(c => c.User == "jdoe" && c.TimeEnd == null);
 
         t.Phone.Tap("Job: In Job");

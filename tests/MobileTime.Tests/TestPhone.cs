@@ -59,6 +59,14 @@ public sealed class TestPhone : IDisposable
         Phone.Tap(customer);
     }
 
+    /// <summary>Clocks in at the customer; the dashboard shows it once the sync that follows the save has run.</summary>
+    public void ClockInAt(string customer)
+    {
+        JobInAt(customer);
+        Phone.Tap("Save");
+        SpinWait.SpinUntil(() => Phone.Show().Contains("[Job: In Job]"), 10000);
+    }
+
     public static ISecurityStore Security => DependencyService.Get<ISecurityStore>();
 
     public bool OnMainPage => Ui(() => Application.Current.MainPage is NavigationPage nav && nav.RootPage is MobileTime_vNext.Views.MainPage);
