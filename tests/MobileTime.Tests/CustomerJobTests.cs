@@ -44,7 +44,7 @@ public class CustomerJobTests
     }
 
     [Fact]
-    public void JobPickerListsOnlyTheCustomersJobsFiltersByJobNumberAndHandsThePickBack()
+    public void JobPickerListsOnlyTheCustomersJobsFiltersByJobNumberClearsTheFilterAndHandsThePickBack()
     {
         using var t = SignedIn();
         t.State.Projects.Add(new MobileTime.Server.Project { ID = 20, CustKey = 1, Description = "Boiler check" });
@@ -54,6 +54,9 @@ public class CustomerJobTests
 
         t.Phone.Type("searchEntry", "2");
         Assert.Equal(new[] { "Job 20 | Boiler check" }, Rows(t));
+        t.Phone.Type("searchEntry", "");
+        Assert.Equal(new[] { "Job 10 | HVAC maintenance", "Job 20 | Boiler check" }, Rows(t));
+        t.Phone.Type("searchEntry", "2");
 
         t.Phone.Tap("Job 20");
         Assert.Contains("entry \"Job\": Boiler check", t.Phone.Show());
@@ -82,6 +85,7 @@ public class CustomerJobTests
         t.Phone.Tap("Add job");
         t.Phone.Tap("Search customer");
         t.Phone.Tap("Globex Inc");
+        Assert.Contains("entry \"Customer\": Globex Inc", t.Phone.Show());
         t.Phone.Type("Job description", "Belt replacement");
         t.Phone.Tap("Create");
 
@@ -131,7 +135,7 @@ public class CustomerJobTests
     }
 
     [Fact]
-    public void MaterialsOfTheClockedInTaskLoadAndPullToRefreshShowsNewOnes()
+    public void MaterialsOfTheClockedInTaskLoadAndPullToRefreshShowsTheCurrentOnes()
     {
         using var t = SignedIn();
         t.ClockInAt("Acme Corp");
@@ -145,5 +149,9 @@ public class CustomerJobTests
         t.State.Materials.Add(new MobileTime.Server.Material { TaskID = card.TaskID, ItemNbr = 5004, Description = "Gloves", Unit = "PR", PQty = 1 });
         t.Ui(() => { ((ListView)((ContentPage)((NavigationPage)Application.Current.MainPage).CurrentPage).Content).BeginRefresh(); return 0; });
         Assert.Equal(new[] { "Coil cleaner | Quantity 2", "Gloves | Quantity 1" }, Rows(t));
+
+        t.State.Materials.RemoveAll(m => m.TaskID == card.TaskID);
+        t.Ui(() => { ((ListView)((ContentPage)((NavigationPage)Application.Current.MainPage).CurrentPage).Content).BeginRefresh(); return 0; });
+        Assert.Empty(Rows(t));
     }
 }

@@ -17,6 +17,7 @@ namespace MobileTime_vNext.ViewModels
         public event EventHandler<Customer> CustomerSelected;
         List<Customer> _CustomerSearchCache;
         Customer _SelectedCustomer;
+        int _searchCount;
         public ICommand CommandFilterCompany;
         public ICommand CommandSelectCustomer;
         public ICommand CommandRefreshCustomer;
@@ -71,12 +72,16 @@ namespace MobileTime_vNext.ViewModels
             //This function will fire when the user taps Search button on the Search tab and filter the companies that match your criteria
             int maxBitAllowed = (1 << 16) - 1;
             IsBusy = true;
+            var search = ++_searchCount;
             var _dataRequestStopWatch = StopWatchLogging.GetNewStopWatch();
             try
             {
 
                 var _CustomerManager                = new CustomerManager();
                 var searchResult                    = await _CustomerManager.LoadCustomersCurrentLocationAsync(filter);
+                // A search that a newer one overtook shows nothing.
+                if (search != _searchCount)
+                    return;
                 // A new collection is assigned each search rather than filling the existing one.
                 Customers                           = new ObservableCollection<Customer>(searchResult);
 
@@ -95,8 +100,9 @@ namespace MobileTime_vNext.ViewModels
             }
             finally
             {
-                // Runs on success or failure so the busy indicator is always cleared.
-                IsBusy = false;
+                // Runs on success or failure so the busy indicator is cleared once the newest search ends.
+                if (search == _searchCount)
+                    IsBusy = false;
                 _dataRequestStopWatch = null;
             }
         }
@@ -109,8 +115,8 @@ namespace MobileTime_vNext.ViewModels
 
         #region RefresCustomers
         /// <summary>
-        /// Not awaited: the refresh returns before the reload finishes, and overlapping calls each
-        /// replace Customers when they complete.
+        /// Not awaited: the refresh returns before the reload finishes; of overlapping calls only the
+        /// newest replaces Customers.
         /// </summary>
         private void RefreshCustomerCommand(string filter)
         {

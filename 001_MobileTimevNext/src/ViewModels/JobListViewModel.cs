@@ -259,8 +259,18 @@ namespace MobileTime_vNext.ViewModels
                 // Display a loader until customers are fetched
                 ShowLoader();
                 // The server call runs on a worker thread so the UI stays responsive. If it
-                // throws, the loader stays shown and the exception escapes the command lambda.
-                _CustomerSearchCache = await Task.Run(() => CommonMethods.GetCustomerAPIDataFromServer());
+                // throws, the loader is hidden and the error alert shown.
+                try
+                {
+                    _CustomerSearchCache = await Task.Run(() => CommonMethods.GetCustomerAPIDataFromServer());
+                }
+                catch
+                {
+                    HideLoader();
+                    LogWriter.AppendText(Logger + ": An error occurred while fetching customer. Time: " + DateTime.Now);
+                    await App.Current.MainPage.DisplayAlert("Error!", "An error occurred. Please try again.\nMessage: Not able to find record", "OK");
+                    return;
+                }
                 HideLoader();
                 _isDataLoaded = true;
             }

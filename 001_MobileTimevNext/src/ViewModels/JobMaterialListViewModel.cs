@@ -96,11 +96,8 @@ namespace MobileTime_vNext.ViewModels
                 // Fetch the materials of the task from the server
                 List<Material> materials = await Task.Run(() => CommonMethods.GetSelectedTaskMaterialsFromServer(_taskID));
 
-                // Only replace the list when materials were returned
-                if (materials.Count > 0)
-                {
-                    MaterialList = new ObservableCollection<Material>(materials);
-                }
+                // Replace the list, also when the task has no materials
+                MaterialList = new ObservableCollection<Material>(materials);
 
                 // Hide loader
                 HideLoader();

@@ -12,7 +12,7 @@ using Xamarin.Forms;
 namespace MobileTime_vNext.ViewModels
 {
     /// <summary>
-    /// Job search for one customer, backed by an in-memory cache of the last result set; the server
+    /// Job search for one customer, backed by an in-memory cache of the last unfiltered result set; the server
     /// is queried only when the cache is empty or a filter finds no local match.
     /// </summary>
     public class JobsSearchViewModel : BaseViewModel
@@ -89,8 +89,8 @@ namespace MobileTime_vNext.ViewModels
         }
 
         /// <summary>
-        /// Rebuilds Jobs from the cache or the server. Exceptions are only written to debug output,
-        /// so a failed load leaves Jobs empty and IsBusy reset by the finally block.
+        /// Rebuilds Jobs from the cache or the server. Exceptions are written to debug output and
+        /// shown in an alert; IsBusy is reset by the finally block.
         /// </summary>
         async Task LoadJobsAsync(string filter)
         {
@@ -158,13 +158,15 @@ namespace MobileTime_vNext.ViewModels
                     }
                 }
                 IsNotEmptyData = Jobs.Count > 0;
-                // The cache is replaced with the current result, so a filtered search
-                // narrows the cache. A later empty filter then shows only the narrowed set.
-                _JobSearchCache = job_data;
+                // Only an unfiltered result replaces the cache, so a later empty filter shows
+                // every job again.
+                if (filter == "")
+                    _JobSearchCache = job_data;
             }
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                await _pageService.DisplayAlert("Error!", "An error occurred. Please try again.\nMessage: Not able to find record", "OK");
             }
             finally
             {
@@ -179,10 +181,11 @@ namespace MobileTime_vNext.ViewModels
         void OnAddFavourite(object source, JobListViewDetailModel job)
         {
             var MyArray = _CL.GetStringArray(_CL.User.UserEnvironment.FunctionSetting.General.ListValues.DefaultValues);
-            // If "Favourite" is absent from the configured list, IndexOf returns -1 and the
-            // assignment below throws.
+            // If "Favourite" is absent from the configured list, IndexOf returns -1 and no entry
+            // is renamed.
             var IndexOf = Array.IndexOf(MyArray, "Favourite");
-            MyArray[IndexOf] = _CL.ValidateNullEmpty(_CL.User.UserEnvironment.FunctionSetting.JobListFunction.PageButtons.FavouriteButtonName);
+            if (IndexOf >= 0)
+                MyArray[IndexOf] = _CL.ValidateNullEmpty(_CL.User.UserEnvironment.FunctionSetting.JobListFunction.PageButtons.FavouriteButtonName);
 
             AlertActionSheetModel actionSheetModel = new AlertActionSheetModel()
             {
