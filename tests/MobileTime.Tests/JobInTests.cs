@@ -68,4 +68,47 @@ public class JobInTests
         Assert.Equal("30", card.Lunch);
         Assert.Contains("[Job: N/A]", t.Phone.Show());
     }
+
+    [Fact]
+    public void ClockInAndOutOnTheScreensOwnDatesWhereTheUtcDateIsAnotherDay()
+    {
+        // A zone whose date differs from the UTC date now: UTC+14 from 10:00 UTC, UTC-12 before 12:00 UTC.
+        string tz = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", DateTime.UtcNow.Hour >= 12 ? "Etc/GMT-14" : "Etc/GMT+12");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            using var t = new TestPhone();
+            t.SignIn();
+            t.ClockInAt("Acme Corp");
+            var card = Assert.Single(t.State.TimeCards, c => c.User == "jdoe" && c.TimeEnd == null);
+            Assert.Equal(DateTime.Today, card.TimeBegin);
+
+            t.Phone.Tap("Job: In Job");
+            t.Phone.Type("EndTime", "01:30");
+            t.Phone.Tap("Save");
+            Assert.Equal(DateTime.Today.AddHours(1.5), card.TimeEnd);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", tz);
+            TimeZoneInfo.ClearCachedData();
+        }
+    }
+
+    [Fact]
+    public void ChangingTheCustomerAfterPickingAJobClocksInForTheNewCustomer()
+    {
+        using var t = new TestPhone();
+        t.SignIn();
+        t.JobInAt("Acme Corp");
+        t.Phone.Tap("Search Job");
+        t.Phone.Tap("HVAC maintenance");
+        t.Phone.Tap("Search Customer");
+        t.Phone.Tap("Globex Inc");
+        t.Phone.Tap("Save");
+
+        var card = Assert.Single(t.State.TimeCards, c => c.User == "jdoe" && c.TimeEnd == null);
+        Assert.Equal("Globex Inc", t.State.CustomerOf(t.State.Task(card.TaskID)).Name);
+    }
 }

@@ -198,12 +198,14 @@ namespace MobileTime_vNext.ViewModels
                     UseCurrentPosition = distance >= 1;
                 }
 
-                JobStartDate = DateTime.UtcNow.Date;
+                JobStartDate = DateTime.Today;
             }
             else
             {
-                JobStartDate = DateTime.UtcNow.Date;
+                JobStartDate = DateTime.Today;
             }
+
+            JobEndDate = DateTime.Today;
 
             // Customer and job stay editable only for a new entry, or for an edited task that has
             // neither a customer nor a job yet.
@@ -332,7 +334,7 @@ namespace MobileTime_vNext.ViewModels
                 {
                     _SelectedCustomer = value;
 
-                    JobName = "";
+                    SelectedJob = null;
                     CustomerName = _SelectedCustomer.Name;
                 }
             }
@@ -415,7 +417,8 @@ namespace MobileTime_vNext.ViewModels
                         return;
                     }
 
-                    location = await CrossGeolocator.Current.GetPositionAsync(TimeSpan.FromSeconds(10));
+                    try { location = await CrossGeolocator.Current.GetPositionAsync(TimeSpan.FromSeconds(10)); }
+                    catch (Exception) { await _PageService.DisplayAlert("Can't Find your Location", "Please check connectivity of GPS", "Ok"); IsLoading = false; AreButtonsEnabled = true; return; }
 
                 } else {
                     location.Latitude = App.Latitude;
@@ -508,6 +511,10 @@ namespace MobileTime_vNext.ViewModels
 
                             Trace.WriteLine("End user task (SaveJobIn): Latitude: " + location.Latitude + ", Longitude: " + location.Longitude + ", CustomerId: " + _SelectedCustomer?.NameID + ", JobId: " + _SelectedJob?.ID);
                         }
+                        else
+                        {
+                            AreButtonsEnabled = true;
+                        }
 
                     }
                 }
@@ -567,7 +574,7 @@ namespace MobileTime_vNext.ViewModels
         private void OnCustomerSaved(Object source, Customer customer)
         {
             _SelectedCustomer = customer;
-            JobName = "";
+            SelectedJob = null;
             CustomerName = customer.Name;
         }
 
