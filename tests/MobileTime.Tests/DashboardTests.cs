@@ -147,4 +147,16 @@ public class DashboardTests
         t.Restart();
         Assert.False(t.OnMainPage);
     }
+
+    [Fact]
+    public void AStatusHeldForWeeksShowsItsMinutes()
+    {
+        using var t = new TestPhone();
+        var jdoe = t.State.Users.First(u => u.UserName == "jdoe");
+        jdoe.WorkStatus = (int)Status.Available;
+        t.State.Contacts.First(c => c.Name == jdoe.Name).StatusChangeTime = DateTime.Now.AddDays(-30);
+        t.SignIn();
+        SyncNow();
+        Assert.True(Shows(t, " - 4320"));
+    }
 }

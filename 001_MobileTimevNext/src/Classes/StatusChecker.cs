@@ -61,7 +61,7 @@ namespace MobileTime_vNext.Classes
             {
                 try
                 {
-                    SyncCurrentStatus();
+                    SyncCurrentStatus().Wait();
                 }
                 catch (Exception) { StatusChecker.SyncTime = StatusChecker.SyncTime.AddMinutes(15); }
             }
@@ -73,9 +73,9 @@ namespace MobileTime_vNext.Classes
         public static Task ProcessGPSNoMove() => App.DataManager.StartSync(true);
 
         /// <summary>
-        /// Async void, so exceptions after the first await do not reach the try in CheckStatus.
+        /// CheckStatus waits for it, so its exceptions reach the try there.
         /// </summary>
-        public async static void SyncCurrentStatus()
+        public async static Task SyncCurrentStatus()
         {
             ILoggingStore fLog;
             fLog = DependencyService.Get<ILoggingStore>();
@@ -108,11 +108,10 @@ namespace MobileTime_vNext.Classes
 
                 // Raised on every detected status change, whichever direction.
                 StatusChecker.PunchedInSinceChanged?.Invoke(null, EventArgs.Empty);
-                StatusChecker.SyncTime = StatusChecker.SyncTime.AddMinutes(Settings.SyncFrequency);
             }
 
-            // This runs on every call, so after a detected change SyncTime advances by twice
-            // SyncFrequency, e.g. 10 minutes when the frequency is 5.
+            // This runs on every call, so SyncTime advances by SyncFrequency once per sync,
+            // whether or not a change was detected.
             StatusChecker.SyncTime = StatusChecker.SyncTime.AddMinutes(Settings.SyncFrequency);
         }
     }

@@ -228,11 +228,10 @@ namespace MobileTime_vNext.ViewModels
                 int cds = ct.CurrentStatusDuration;
                 TimeSpan otimeSpan = TimeSpan.FromSeconds(cds);
                 DM.Log(Logger, "My Contact duration: " + cds + " " + otimeSpan.TotalMinutes);
-                // The seconds are shown in whole minutes, rounded by Convert.ToInt16; for example
+                // The seconds are shown in whole minutes, rounded by Convert.ToInt32; for example
                 // 150 seconds is 2.5 minutes, which rounds to 2, and 89 seconds is about 1.48,
                 // which rounds to 1. Anything under 30 seconds becomes 0 and adds no suffix.
-                // Convert.ToInt16 throws OverflowException above 32767 minutes, roughly 22.7 days.
-                int minutes = Convert.ToInt16(otimeSpan.TotalMinutes);
+                int minutes = Convert.ToInt32(otimeSpan.TotalMinutes);
                 if (minutes >= 1)
                 {
                     // This builds on the user name set a few lines above, so the "min(s) ago"

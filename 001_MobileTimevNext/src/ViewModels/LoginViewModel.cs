@@ -136,6 +136,7 @@ namespace MobileTime_vNext.ViewModels
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                AuthFailed?.Invoke(this, EventArgs.Empty);
             }
             finally
             {

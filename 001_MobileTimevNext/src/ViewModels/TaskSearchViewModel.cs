@@ -130,9 +130,8 @@ namespace MobileTime_vNext.ViewModels
                {
                   if (await mgr.DeleteTask(task))
                   {
-                     // Reloads using the full stored search date, which keeps the time of day it
-                     // was picked with.
-                     Task<List<UserTask>> ts = mgr.GetTasksForDay(_TaskSearchDate);
+                     // Reloads the stored search date's whole day, as the setter's lookup does.
+                     Task<List<UserTask>> ts = mgr.GetTasksForDay(_TaskSearchDate.Date);
                      List<UserTask> tasks = await ts;
                      Tasks = new ObservableCollection<UserTask>(tasks);
                   }
