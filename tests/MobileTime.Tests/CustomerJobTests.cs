@@ -146,4 +146,16 @@ public class CustomerJobTests
         t.Ui(() => { ((ListView)((ContentPage)((NavigationPage)Application.Current.MainPage).CurrentPage).Content).BeginRefresh(); return 0; });
         Assert.Equal(new[] { "Coil cleaner | Quantity 2", "Gloves | Quantity 1" }, Rows(t));
     }
+
+    [Fact]
+    public void AMaterialsFractionalQuantityReadsTheSameOnAGermanPhone()
+    {
+        using var t = SignedIn();
+        t.ClockInAt("Acme Corp");
+        var card = t.State.TimeCards.Single(c => c.User == "jdoe" && c.TimeEnd == null);
+        t.State.Materials.Add(new MobileTime.Server.Material { TaskID = card.TaskID, ItemNbr = 5003, Description = "Coil cleaner", Unit = "CAN", PQty = 1.5m });
+        t.Phone.Tap("Job: In Job");
+        TestPhone.InCulture("de-DE", () => t.Phone.Tap("Materials"));
+        Assert.Matches(@"^Coil cleaner \| Quantity 1[.,]5$", Assert.Single(Rows(t)));
+    }
 }

@@ -115,6 +115,11 @@ public class DashboardTests
         {
             t.Phone.Tap("Send GPS");
             Assert.True(SpinWait.SpinUntil(() => jdoe.Lat == 35.25 && jdoe.Lng == -80.75, 10000));
+
+            // A Swedish phone writes "−80,5" (a Unicode minus); the service still gets the position.
+            Environment.SetEnvironmentVariable("MOBILETIME_POSITION", "35.5,-80.5");
+            TestPhone.InCulture("sv-SE", () => { t.Phone.Tap("Send GPS"); Assert.True(SpinWait.SpinUntil(() => jdoe.Lat == 35.5, 10000)); });
+            Assert.Equal(-80.5, jdoe.Lng);
         }
         finally { Environment.SetEnvironmentVariable("MOBILETIME_POSITION", null); }
     }

@@ -1,3 +1,5 @@
+using Plugin.Geolocator;
+using Plugin.Geolocator.Abstractions;
 using Plugin.Media;
 using Xunit;
 
@@ -110,6 +112,23 @@ public class ExpenseTests
         t.Phone.Type("Vendor name", "bob");
         t.Phone.Tap("Bob's Hardware");
         Assert.Contains("entry vendor \"Vendor\": Bob's Hardware", t.Phone.Show());
+    }
+
+    [Fact]
+    public void AVendorCreatedAtThePositionOfASwedishPhoneIsRegisteredThere()
+    {
+        using var t = OnExpensePage();
+        t.Ui(() => CrossGeolocator.DevicePosition = new Position { Latitude = 35.25, Longitude = -80.75 });
+        try
+        {
+            t.Phone.Type("Vendor", "");
+            t.Phone.Tap("Create vendor");
+            t.Phone.Type("Vendor name", "Bob's Hardware");
+            t.Phone.Tap("useCurrentPosition");
+            TestPhone.InCulture("sv-SE", () => t.Phone.Tap("Save"));
+            Assert.Contains(t.State.Vendors, v => v.Name == "Bob's Hardware" && v.Lat == 35.25 && v.Lng == -80.75);
+        }
+        finally { t.Ui(() => CrossGeolocator.DevicePosition = null); }
     }
 
     [Fact]

@@ -29,6 +29,18 @@ public class TaskSearchTests
     }
 
     [Fact]
+    public void OnAGermanPhoneThePickedDayIsSearchedAndItsHoursRead()
+    {
+        using var t = new TestPhone();
+        var card = t.State.TimeCards.Single(c => c.ID == 1002);
+        (card.TimeBegin, card.TimeEnd) = (new DateTime(2024, 3, 5, 8, 0, 0), new DateTime(2024, 3, 5, 10, 30, 0));
+        t.SignIn();
+        t.Phone.Tap("Task Search");
+        TestPhone.InCulture("de-DE", () => t.Phone.Type("SearchDate", "2024-03-05"));
+        Assert.Matches(@"Conveyor repair \| Globex Inc \| 08:00 \| 2[.,]5 h", t.Phone.Show());
+    }
+
+    [Fact]
     public void DeletingATaskWithoutTimeRemovesIt()
     {
         using var t = OpenDayWithTwoTasks();

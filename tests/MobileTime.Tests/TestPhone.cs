@@ -67,6 +67,15 @@ public sealed class TestPhone : IDisposable
         SpinWait.SpinUntil(() => Phone.Show().Contains("[Job: In Job]"), 10000);
     }
 
+    /// <summary>Runs the steps with the phone set to a culture (e.g. "de-DE"), then sets it back. The
+    /// culture is the threads' default, so it also reaches the app's timer and pool threads.</summary>
+    public static void InCulture(string name, Action steps)
+    {
+        System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo(name);
+        try { steps(); }
+        finally { System.Globalization.CultureInfo.DefaultThreadCurrentCulture = null; }
+    }
+
     public static ISecurityStore Security => DependencyService.Get<ISecurityStore>();
 
     public bool OnMainPage => Ui(() => Application.Current.MainPage is NavigationPage nav && nav.RootPage is MobileTime_vNext.Views.MainPage);

@@ -34,7 +34,7 @@ namespace MobileTime_vNext.Security
             // A missing resource yields an empty string, not an exception.
             if (resourceFullname == null) return string.Empty;
 
-            var stream = assembly.GetManifestResourceStream(resourceFullname);
+            using var stream = assembly.GetManifestResourceStream(resourceFullname);
 
             // Android reads with StreamReader, which detects a BOM. Other platforms decode the raw
             // bytes as UTF-8.

@@ -3,6 +3,7 @@ using MobileTime_vNext.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Net.Http;
 using System.Xml;
@@ -53,25 +54,24 @@ namespace MobileTime_vNext.Services
 
             var timetaskUrl = App.MobileTimeSvc + "AddExpense"; //Local
 
-            HttpClient myClient = null;
+            using HttpClient myClient = new HttpClient();
 
             var parameters = new Dictionary<string, string>();
 
-            myClient = new HttpClient();
 
             parameters.Add("authtoken", PWDToken);
             parameters.Add("taskid", TaskID.ToString());
             parameters.Add("vendorname", VendorName);
             parameters.Add("vendorInvoiceNbr", VendorInvoiceNbr);
-            // Doubles are formatted with the current culture, so a comma decimal separator reaches
-            // the service as "12,5" rather than "12.5".
-            parameters.Add("receiptamt", ReceiptAmt.ToString());
-            parameters.Add("gallons", Gallons.ToString());
+            // Doubles are formatted with the invariant culture, so the service gets "12.5" on every
+            // device, whatever its decimal separator.
+            parameters.Add("receiptamt", ReceiptAmt.ToString(CultureInfo.InvariantCulture));
+            parameters.Add("gallons", Gallons.ToString(CultureInfo.InvariantCulture));
             parameters.Add("mileage", Mileage.ToString());
             parameters.Add("expensetype", Expensetype.ToString());
 
             var formContent = new FormUrlEncodedContent(parameters);
-            var postResponse = await myClient.PostAsync(timetaskUrl, formContent);
+            using var postResponse = await myClient.PostAsync(timetaskUrl, formContent);
 
             var postResult = await postResponse.Content.ReadAsStringAsync();
 
@@ -104,18 +104,17 @@ namespace MobileTime_vNext.Services
 
             var timetaskUrl = App.MobileTimeSvc + "AddExpenseImage"; //Local
 
-            HttpClient myClient = null;
+            using HttpClient myClient = new HttpClient();
 
             var parameters = new Dictionary<string, string>();
 
-            myClient = new HttpClient();
 
             parameters.Add("authtoken", PWDToken);
             parameters.Add("expenseID", ExpenseID.ToString());
             parameters.Add("expenseimage", Convert.ToBase64String(ExpenseImage));
 
             var formContent = new FormUrlEncodedContent(parameters);
-            var postResponse = await myClient.PostAsync(timetaskUrl, formContent);
+            using var postResponse = await myClient.PostAsync(timetaskUrl, formContent);
 
             var postResult = await postResponse.Content.ReadAsStringAsync();
 			XmlDocument doc = new XmlDocument();
@@ -136,7 +135,8 @@ namespace MobileTime_vNext.Services
         public async Task<long> DeleteExpense(string PWDToken, long ExpenseID)
         {
             var parameters = new Dictionary<string, string> { { "authtoken", PWDToken }, { "expenseID", ExpenseID.ToString() } };
-            var postResponse = await new HttpClient().PostAsync(App.MobileTimeSvc + "DeleteExpense", new FormUrlEncodedContent(parameters));
+            using HttpClient myClient = new HttpClient();
+            using var postResponse = await myClient.PostAsync(App.MobileTimeSvc + "DeleteExpense", new FormUrlEncodedContent(parameters));
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
             doc.LoadXml(await postResponse.Content.ReadAsStringAsync());

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Net.Http;
 using System.Xml;
@@ -44,22 +45,21 @@ namespace MobileTime_vNext.Services
         {
             try
             {
-                HttpClient myClient = null;
+                using HttpClient myClient = new HttpClient();
 
                 var timeappUrl = App.MobileTimeSvc + "AddBatchApproval";
 
                 var parameters = new Dictionary<string, string>();
-                myClient = new HttpClient();
 
                 parameters.Add("authtoken", AuthToken);
                 // The customer argument is sent under the field name "projectName".
                 parameters.Add("projectName", Customer);
-                // Coordinates use the current culture's decimal separator.
-                parameters.Add("lng", Lng.ToString());
-                parameters.Add("lat", Lat.ToString());
+                // Coordinates are sent in the invariant culture ('.' decimals) on every device.
+                parameters.Add("lng", Lng.ToString(CultureInfo.InvariantCulture));
+                parameters.Add("lat", Lat.ToString(CultureInfo.InvariantCulture));
                 
                 var formContent = new FormUrlEncodedContent(parameters);
-                var postResponse = await myClient.PostAsync(timeappUrl, formContent);
+                using var postResponse = await myClient.PostAsync(timeappUrl, formContent);
 
                 var postResult = await postResponse.Content.ReadAsStringAsync();
 				XmlDocument doc = new XmlDocument();
@@ -94,11 +94,10 @@ namespace MobileTime_vNext.Services
             {
 				var timetaskUrl = App.MobileTimeSvc + "GetCustomerSearch"; //Local
 
-				HttpClient myClient = null;
+				using HttpClient myClient = new HttpClient();
 
 				var parameters = new Dictionary<string, string>();
 
-				myClient = new HttpClient();
 
 				parameters.Add("authtoken", AuthCode);
 				parameters.Add("customer", Customer);
@@ -107,7 +106,7 @@ namespace MobileTime_vNext.Services
 
 
 				var formContent = new FormUrlEncodedContent(parameters);
-				var postResponse = await myClient.PostAsync(timetaskUrl, formContent);
+				using var postResponse = await myClient.PostAsync(timetaskUrl, formContent);
 
 
 

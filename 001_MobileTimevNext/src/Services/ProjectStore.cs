@@ -38,7 +38,7 @@ namespace MobileTime_vNext.Services
 
         /// <summary>
         /// Returns the new project id, or 0 on any failure, including a service error text; the
-        /// exception is not reported.
+        /// exception's message goes to Messages.
         /// </summary>
         public async Task<long> CreateProjectAsync(string AuthToken, string CustomerName, string Description)
         {
@@ -46,11 +46,10 @@ namespace MobileTime_vNext.Services
 			{
 				var addProjectUrl = App.MobileTimeSvc + "AddProject"; //Local
 
-				HttpClient myClient = null;
+				using HttpClient myClient = new HttpClient();
 
 				var parameters = new Dictionary<string, string>();
 
-				myClient = new HttpClient();
 
 				parameters.Add("authtoken", AuthToken);
 				parameters.Add("customer", CustomerName);
@@ -59,7 +58,7 @@ namespace MobileTime_vNext.Services
 
 
 				var formContent = new FormUrlEncodedContent(parameters);
-				var postResponse = await myClient.PostAsync(addProjectUrl, formContent);
+				using var postResponse = await myClient.PostAsync(addProjectUrl, formContent);
 
 				var postResult = await postResponse.Content.ReadAsStringAsync();
 
@@ -80,6 +79,8 @@ namespace MobileTime_vNext.Services
 			}
 			catch (Exception ex)
 			{
+				Messages.Instance.ErrorMessage = ex.Message;
+				Messages.Instance.WriteDebugMessage("AddProject", ex.Message);
 				return 0;
 			}
         }

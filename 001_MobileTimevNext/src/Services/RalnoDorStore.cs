@@ -27,13 +27,13 @@ namespace MobileTime_vNext.Services
         {
             string requestUrl = App.RALNODORSERVERPATH + "/GetMobileTimeData/" + "/" + Constants.GetRalnoDorWithOrderString(contact);
 
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
 
             httpClient.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", MobileTime_vNext.Constants.AuthToken);
 
             var task = httpClient.GetAsync(requestUrl);
-            var response = await task;
+            using var response = await task;
 
             List<Contact> L = new List<Contact>();
 
@@ -92,13 +92,13 @@ namespace MobileTime_vNext.Services
         {
             string requestUrl = App.RALNODORSERVERPATH + "/GetMobileTimeData/" + "/" + Constants.GetRalnoDorWithOrderString(contact);
 
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
 
             httpClient.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", MobileTime_vNext.Constants.AuthToken);
 
             var task = httpClient.GetAsync(requestUrl);
-            var response = await task;
+            using var response = await task;
 
             List<Contact> L = new List<Contact>();
 
@@ -154,7 +154,7 @@ namespace MobileTime_vNext.Services
         {
             string requestUrl = App.RALNODORSERVERPATH + "/GetMobileTimeData/" + "/UpdateSubscriber";
 
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
 
             httpClient.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", MobileTime_vNext.Constants.AuthToken);
@@ -169,7 +169,7 @@ namespace MobileTime_vNext.Services
                                 { "TimeZone", contact.TimeZone }
                             };
 
-            var response = await httpClient.PostAsync(requestUrl, new FormUrlEncodedContent(values));
+            using var response = await httpClient.PostAsync(requestUrl, new FormUrlEncodedContent(values));
             if (response.StatusCode != System.Net.HttpStatusCode.OK)
                 return null;
 

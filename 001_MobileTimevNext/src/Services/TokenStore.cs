@@ -39,13 +39,12 @@ namespace MobileTime_vNext.Services
         {
 			try
 			{
-				HttpClient myClient = null;
+				using HttpClient myClient = new HttpClient();
 
 				var Auth = App.MobileTimeSvc + "Auth";
 
 				var parameters = new Dictionary<string, string>();
 
-				myClient = new HttpClient();
 
 				parameters.Add("username", UserName);
 				parameters.Add("guid", GUID);
@@ -53,7 +52,7 @@ namespace MobileTime_vNext.Services
 
 
 				var formContent = new FormUrlEncodedContent(parameters);
-				var postResponse = await myClient.PostAsync(Auth, formContent);
+				using var postResponse = await myClient.PostAsync(Auth, formContent);
 
 
 				var postResult = await postResponse.Content.ReadAsStringAsync();
@@ -68,6 +67,8 @@ namespace MobileTime_vNext.Services
 			}
 			catch (Exception ex)
 			{
+				Messages.Instance.ErrorMessage = ex.Message;
+				Messages.Instance.WriteDebugMessage("Auth", ex.Message);
 				return null;
 			}
         }
@@ -81,19 +82,18 @@ namespace MobileTime_vNext.Services
 
 			try
 			{
-				HttpClient myClient = null;
+				using HttpClient myClient = new HttpClient();
 
 				//Read addr from properties
 				var addClaim = App.MobileTimeSvc + "GetClaims";
 
 				var parameters = new Dictionary<string, string>();
 
-				myClient = new HttpClient();
 
 				parameters.Add("application", application);
 
 				var formContent = new FormUrlEncodedContent(parameters);
-				var postResponse = await myClient.PostAsync(addClaim, formContent);
+				using var postResponse = await myClient.PostAsync(addClaim, formContent);
 
 
 				var postResult = await postResponse.Content.ReadAsStringAsync();
@@ -128,6 +128,8 @@ namespace MobileTime_vNext.Services
 			}
 			catch (Exception ex)
 			{
+				Messages.Instance.ErrorMessage = ex.Message;
+				Messages.Instance.WriteDebugMessage("GetAppClaimsAsync", ex.Message);
 				return null;
 			}
         }

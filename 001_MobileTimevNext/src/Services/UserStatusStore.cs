@@ -3,6 +3,7 @@ using MobileTime_vNext.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Net.Http;
 using System.Xml;
@@ -43,23 +44,22 @@ namespace MobileTime_vNext.Services
 			try {
 				var timetaskUrl = App.MobileTimeSvc + "GetUserStatus"; //Local
 
-				HttpClient myClient = null;
+				using HttpClient myClient = new HttpClient();
 
 
 				var parameters = new Dictionary<string, string>();
 
-				myClient = new HttpClient();
 
 
 				parameters.Add("authtoken", AuthToken);
 
-				// Coordinates use the current culture's decimal separator.
-				parameters.Add("lng", Lng.ToString());
+				// Coordinates are sent in the invariant culture ('.' decimals) on every device.
+				parameters.Add("lng", Lng.ToString(CultureInfo.InvariantCulture));
 
-				parameters.Add("lat", Lat.ToString());
+				parameters.Add("lat", Lat.ToString(CultureInfo.InvariantCulture));
 
 				var formContent = new FormUrlEncodedContent(parameters);
-				var postResponse = await myClient.PostAsync(timetaskUrl, formContent);
+				using var postResponse = await myClient.PostAsync(timetaskUrl, formContent);
 
 
 
@@ -94,7 +94,7 @@ namespace MobileTime_vNext.Services
 							TaskDescription = newrow["TaskDescription"].ToString(),
 							TaskPunchInDateTime = Convert.ToDateTime(newrow["TaskPunchInDateTime"]),
 							PunchedInMinutes = Convert.ToInt32(newrow["PunchedInMinutes"]),
-							WeeklyHoursWorked = Convert.ToDecimal(newrow["WeeklyHoursWorked"])
+							WeeklyHoursWorked = Convert.ToDecimal(newrow["WeeklyHoursWorked"], CultureInfo.InvariantCulture)
 
 						};
 
@@ -106,6 +106,8 @@ namespace MobileTime_vNext.Services
 			}
 			catch (Exception ex)
 			{
+				Messages.Instance.ErrorMessage = ex.Message;
+				Messages.Instance.WriteDebugMessage("GetUserStatusAsync", ex.Message);
 				return null;
 			}
         }

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Net.Http;
 using System.Xml;
@@ -42,21 +43,20 @@ namespace MobileTime_vNext.Services
                                             long ProjectID, 
                                             string Description)
         {
-            HttpClient myClient = null;
+            using HttpClient myClient = new HttpClient();
 
 			try{
 				var addtaskUrl = App.MobileTimeSvc  + "AddTask"; //Local
 
 				var parameters = new Dictionary<string, string>();
 
-				myClient = new HttpClient();
 
 				parameters.Add("authtoken", AuthToken);
 				parameters.Add("projectid", ProjectID.ToString());
 				parameters.Add("description", Description);
 
 				var formContent = new FormUrlEncodedContent(parameters);
-				var postResponse = await myClient.PostAsync(addtaskUrl, formContent);
+				using var postResponse = await myClient.PostAsync(addtaskUrl, formContent);
 
 				var postResult = await postResponse.Content.ReadAsStringAsync();
 
@@ -77,6 +77,8 @@ namespace MobileTime_vNext.Services
 			}
 			catch(Exception ex)
 			{
+				Messages.Instance.ErrorMessage = ex.Message;
+				Messages.Instance.WriteDebugMessage("AddUserTask", ex.Message);
 				return 0;
 			}
         }
@@ -89,21 +91,20 @@ namespace MobileTime_vNext.Services
         {
 			try
 			{
-				HttpClient myClient = null;
+				using HttpClient myClient = new HttpClient();
 
 				//Read addr from properties
 				var addClaim = App.MobileTimeSvc + "AddTaskStatus";
 
 				var parameters = new Dictionary<string, string>();
 
-				myClient = new HttpClient();
 
 				parameters.Add("authtoken", AuthToken);
 				parameters.Add("id", ID.ToString());
 
 
 				var formContent = new FormUrlEncodedContent(parameters);
-				var postResponse = await myClient.PostAsync(addClaim, formContent);
+				using var postResponse = await myClient.PostAsync(addClaim, formContent);
 
 
 				var postResult = await postResponse.Content.ReadAsStringAsync();
@@ -140,11 +141,10 @@ namespace MobileTime_vNext.Services
 			{
 				var timeTaskMaterialUrl = App.MobileTimeSvc + "GetTaskDetails"; //Local
 
-				HttpClient myClient = null;
+				using HttpClient myClient = new HttpClient();
 
 				var parameters = new Dictionary<string, string>();
 
-				myClient = new HttpClient();
 
 				parameters.Add("authtoken", AuthToken);
 				parameters.Add("taskid", TaskID.ToString());
@@ -152,7 +152,7 @@ namespace MobileTime_vNext.Services
 
 				var formContent = new FormUrlEncodedContent(parameters);
 
-				var postResponse = await myClient.PostAsync(timeTaskMaterialUrl, formContent);
+				using var postResponse = await myClient.PostAsync(timeTaskMaterialUrl, formContent);
 
 				var postResult = await postResponse.Content.ReadAsStringAsync();
 				//*** Load XML ***
@@ -189,9 +189,9 @@ namespace MobileTime_vNext.Services
 									VEND_NBR = Convert.ToInt32(myDataSet.Tables[k].Rows[cntItem]["Vend_Nbr"]),
 									WH_NBR = Convert.ToInt32(myDataSet.Tables[k].Rows[cntItem]["Wh_nbr"]),
 									UNIT = myDataSet.Tables[k].Rows[cntItem]["Unit"].ToString(),
-									PQTY = Convert.ToDecimal(myDataSet.Tables[k].Rows[cntItem]["PQty"]),
-									PCOST = Convert.ToDecimal(myDataSet.Tables[k].Rows[cntItem]["PCost"]),
-									PPRICE = Convert.ToDecimal(myDataSet.Tables[k].Rows[cntItem]["pPrice"]),
+									PQTY = Convert.ToDecimal(myDataSet.Tables[k].Rows[cntItem]["PQty"], CultureInfo.InvariantCulture),
+									PCOST = Convert.ToDecimal(myDataSet.Tables[k].Rows[cntItem]["PCost"], CultureInfo.InvariantCulture),
+									PPRICE = Convert.ToDecimal(myDataSet.Tables[k].Rows[cntItem]["pPrice"], CultureInfo.InvariantCulture),
 									tm_type = Convert.ToInt32(myDataSet.Tables[k].Rows[cntItem]["tm_type"])
 
 								};
@@ -214,7 +214,7 @@ namespace MobileTime_vNext.Services
         }
 
         /// <summary>
-        /// Returns null on any failure; the date is sent in the device's short date format.
+        /// Returns null on any failure; the date is sent as an invariant short date (MM/dd/yyyy).
         /// </summary>
         public async Task<List<UserTask>> SearchTasksAsync(string AuthToken, DateTime SearchDate)
         {
@@ -222,18 +222,17 @@ namespace MobileTime_vNext.Services
 			{
 				var timetaskUrl = App.MobileTimeSvc  + "GetTasks"; //Local
 
-				HttpClient myClient = null;
+				using HttpClient myClient = new HttpClient();
 
 				var parameters = new Dictionary<string, string>();
 
-				myClient = new HttpClient();
 
 				parameters.Add("authtoken", AuthToken);
-				parameters.Add("date", SearchDate.ToShortDateString());
+				parameters.Add("date", SearchDate.ToString("d", CultureInfo.InvariantCulture));
 
 
 				var formContent = new FormUrlEncodedContent(parameters);
-				var postResponse = await myClient.PostAsync(timetaskUrl, formContent);
+				using var postResponse = await myClient.PostAsync(timetaskUrl, formContent);
 
 
 
@@ -287,7 +286,7 @@ namespace MobileTime_vNext.Services
 							TimeCardID = Convert.ToInt32(newrow["TimeCardID"]),
 							StartTime = Convert.ToDateTime(newrow["TimeBegin"]),
 							EndTime = Convert.ToDateTime(newrow["TimeEnd"]),
-							Total = Convert.ToDouble(newrow["TotalHrs"])
+							Total = Convert.ToDouble(newrow["TotalHrs"], CultureInfo.InvariantCulture)
 
 						};
 

@@ -32,13 +32,13 @@ namespace MobileTime_vNext.Services
             // to accept it.
             string requestUrl = MobileTime_vNext.Constants.RestUrl + "/GetMobileTimeData/" + "/GetOdometerReading/" + ID.ToString();
 
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
 
             httpClient.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", AuthToken);
 
             var task = httpClient.GetAsync(requestUrl);
-            var response = await task;
+            using var response = await task;
 
             // A 404 is treated the same as no response at all, meaning the service is taken to be
             // unreachable.
@@ -81,13 +81,13 @@ namespace MobileTime_vNext.Services
         {
             string requestUrl = MobileTime_vNext.Constants.RestUrl + "/GetMobileTimeData/" + "/GetAvailableVehicles";
 
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
 
             httpClient.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", AuthToken);
 
             var task = httpClient.GetAsync(requestUrl);
-            var response = await task;
+            using var response = await task;
 
             List<Vehicle> L = new List<Vehicle>();
 
@@ -142,7 +142,7 @@ namespace MobileTime_vNext.Services
         {
             string requestUrl = MobileTime_vNext.Constants.RestUrl + "/GetMobileTimeData/" + "/ReturnVehicle";
 
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
 
             httpClient.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", AuthToken);
@@ -155,14 +155,14 @@ namespace MobileTime_vNext.Services
                                 { "Reimburse", Reimburse }
                             };
 
-            var content = new FormUrlEncodedContent(values);
+            using var content = new FormUrlEncodedContent(values);
             var task = httpClient.PostAsync(requestUrl, content);
-            var response = await task;
+            using var response = await task;
 
-            if ((response != null) && (response.StatusCode) != System.Net.HttpStatusCode.NotFound)
+            if ((response != null) && response.IsSuccessStatusCode)
             {
-                // Any non-404 status is parsed, so an error page that is not XML makes LoadXml
-                // throw.
+                // Only a success status is parsed; a 404 or an error status (whose page need not
+                // be XML) gives false.
                 var T = await response.Content.ReadAsStringAsync();
 
                 XmlDocument doc = new XmlDocument();
@@ -196,7 +196,7 @@ namespace MobileTime_vNext.Services
 
             string requestUrl = MobileTime_vNext.Constants.RestUrl + "/GetMobileTimeData/" + "/RentVehicle";
 
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
 
             httpClient.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", AuthToken);
@@ -210,11 +210,11 @@ namespace MobileTime_vNext.Services
                                 { "Location", Location }
                             };
 
-            var content = new FormUrlEncodedContent(values);
+            using var content = new FormUrlEncodedContent(values);
             var task = httpClient.PostAsync(requestUrl, content);
-            var response = await task;
+            using var response = await task;
 
-            if ((response != null) && (response.StatusCode) != System.Net.HttpStatusCode.NotFound)
+            if ((response != null) && response.IsSuccessStatusCode)
             {
                 var T = await response.Content.ReadAsStringAsync();
 

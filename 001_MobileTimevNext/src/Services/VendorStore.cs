@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Net.Http;
 using System.Threading.Tasks;
 using MobileTime_vNext.Models;
@@ -22,34 +23,35 @@ namespace MobileTime_vNext.Services
 
         /// <summary>
         /// Registers a vendor and returns its new ID. It returns -1 when the service rejects it and
-        /// -99999 when there is no response or a 404, so callers can tell the two failures apart.
+        /// -99999 when there is no response, a 404 or another error status, so callers can tell the
+        /// two failures apart.
         /// </summary>
         public async Task<long> CreateVendor(string AuthToken, string Name, double Longitude, double Latitude)
         {
             string requestUrl = MobileTime_vNext.Constants.RestUrl + "/GetMobileTimeData/" + "/RegisterVendor";
 
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
 
             httpClient.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", AuthToken);
 
-            // The coordinates use the device's current culture when formatted, so a comma decimal
-            // separator may reach the service.
+            // The coordinates are formatted in the invariant culture, so the service gets '.'
+            // decimals whatever the device's culture.
             var values = new Dictionary<string, string>
                             {
                                 { "Name", Name },
-                                { "Latitude", Latitude.ToString() }, //we have to pass as string as the REST service will not accept numbers as part of HTMLcontent
-                                { "Longitude", Longitude.ToString() }
+                                { "Latitude", Latitude.ToString(CultureInfo.InvariantCulture) }, //we have to pass as string as the REST service will not accept numbers as part of HTMLcontent
+                                { "Longitude", Longitude.ToString(CultureInfo.InvariantCulture) }
                             };
 
             var content = new FormUrlEncodedContent(values);
             var task = httpClient.PostAsync(requestUrl, content);
-            var response = await task;
+            using var response = await task;
 
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
 
-            if ((response != null) && (response.StatusCode) != System.Net.HttpStatusCode.NotFound)
+            if ((response != null) && response.IsSuccessStatusCode)
             {
                 var T = await response.Content.ReadAsStringAsync();
                 doc.LoadXml(T);
@@ -72,20 +74,20 @@ namespace MobileTime_vNext.Services
         }
 
         /// <summary>
-        /// Searches vendors by name near the given point. The filter and coordinates are placed raw
-        /// into the URL path, so characters such as '/' or '?' change the route.
+        /// Searches vendors by name near the given point. The filter is escaped into its URL path
+        /// segment and the coordinates are formatted in the invariant culture.
         /// </summary>
         public async Task<List<Vendor>> GetVendors(string AuthToken, string filter, double Longitude, double Latitude)
         {
-            string requestUrl = MobileTime_vNext.Constants.RestUrl + "/GetMobileTimeData/" + "/FilterVendorListByName/" + filter.ToString() + "/" + Longitude.ToString() + "/" + Latitude.ToString();
+            string requestUrl = MobileTime_vNext.Constants.RestUrl + "/GetMobileTimeData/" + "/FilterVendorListByName/" + Uri.EscapeDataString(filter) + "/" + Longitude.ToString(CultureInfo.InvariantCulture) + "/" + Latitude.ToString(CultureInfo.InvariantCulture);
 
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
 
             httpClient.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", AuthToken);
 
             var task = httpClient.GetAsync(requestUrl);
-            var response = await task;
+            using var response = await task;
 
             List<Vendor> L = new List<Vendor>();
 
