@@ -22,7 +22,7 @@ public class CustomerJobTests
     static List<string> Rows(TestPhone t) => t.Phone.Show().Split(Environment.NewLine).Where(l => l.StartsWith("  - ")).Select(l => l.Substring(4)).ToList();
 
     [Fact]
-    public void CustomerPickerListsTheNearestFirstFiltersByNameAndHandsThePickBackToJobIn()
+    public void CustomerPickerListsTheNearestFirstInAnyCultureFiltersByNameAndHandsThePickBackToJobIn()
     {
         using var t = SignedIn();
         try
@@ -31,6 +31,9 @@ public class CustomerJobTests
             t.Phone.Tap("Job:");
             t.Phone.Tap("Search Customer");
             Assert.Equal(new[] { "Initech | 5 Office Park", "Acme Corp | 100 Main St", "Globex Inc | 22 Industrial Rd" }, Rows(t));
+
+            TestPhone.InCulture("sv-SE", () => t.Phone.Type("customerSearch", ""));
+            Assert.Equal("Initech | 5 Office Park", Rows(t)[0]);
 
             t.Phone.Type("customerSearch", "glob");
             Assert.Equal(new[] { "Globex Inc | 22 Industrial Rd" }, Rows(t));

@@ -97,6 +97,24 @@ public class JobInTests
     }
 
     [Fact]
+    public void OnAThaiPhoneTheClockInAndOutReachTheServerOnTheirDay()
+    {
+        using var t = new TestPhone();
+        t.SignIn();
+        TestPhone.InCulture("th-TH", () =>
+        {
+            t.ClockInAt("Acme Corp");
+            var card = Assert.Single(t.State.TimeCards, c => c.User == "jdoe" && c.TimeEnd == null);
+            Assert.Equal(DateTime.Today, card.TimeBegin);
+
+            t.Phone.Tap("Job: In Job");
+            t.Phone.Type("EndTime", "01:30");
+            t.Phone.Tap("Save");
+            Assert.Equal(DateTime.Today.AddHours(1.5), card.TimeEnd);
+        });
+    }
+
+    [Fact]
     public void ChangingTheCustomerAfterPickingAJobClocksInForTheNewCustomer()
     {
         using var t = new TestPhone();

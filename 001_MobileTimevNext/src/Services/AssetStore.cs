@@ -87,7 +87,8 @@ namespace MobileTime_vNext.Services
                 parameters.Add("location", Location);
                 parameters.Add("jobid", JobID.ToString());
 
-                var postResponse = await new HttpClient().PostAsync(App.MobileTimeSvc + "UpdateAsset", new FormUrlEncodedContent(parameters));
+                using var client = new HttpClient();
+                var postResponse = await client.PostAsync(App.MobileTimeSvc + "UpdateAsset", new FormUrlEncodedContent(parameters));
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
                 doc.LoadXml(await postResponse.Content.ReadAsStringAsync());
@@ -110,7 +111,8 @@ namespace MobileTime_vNext.Services
         /// </summary>
         async Task<DataTable> PostForTable(string name, Dictionary<string, string> parameters)
         {
-            var postResponse = await new HttpClient().PostAsync(App.MobileTimeSvc + name, new FormUrlEncodedContent(parameters));
+            using var client = new HttpClient();
+            var postResponse = await client.PostAsync(App.MobileTimeSvc + name, new FormUrlEncodedContent(parameters));
             var postResult = await postResponse.Content.ReadAsStringAsync();
             var myDataSet = new DataSet();
             myDataSet.ReadXml(System.Xml.XmlReader.Create(new System.IO.StringReader(postResult)));

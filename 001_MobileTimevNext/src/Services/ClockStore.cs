@@ -2,6 +2,7 @@ using MobileTime_vNext.Models;
 using MobileTime_vNext.ViewModels;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Net.Http;
 using System.Xml;
@@ -25,7 +26,7 @@ namespace MobileTime_vNext.Services
         {
             var parameters = new Dictionary<string, string>();
             parameters.Add("authtoken", AuthToken);
-            parameters.Add("actiondatetime", ActionDateTime.ToString());
+            parameters.Add("actiondatetime", ActionDateTime?.ToString(CultureInfo.InvariantCulture));
             parameters.Add("taskid", TaskID);
             parameters.Add("customername", customerName);
             parameters.Add("taskdescription", TaskDescription);
@@ -41,7 +42,7 @@ namespace MobileTime_vNext.Services
         {
             var parameters = new Dictionary<string, string>();
             parameters.Add("authtoken", AuthToken);
-            parameters.Add("actiondatetime", ActionDateTime.ToString());
+            parameters.Add("actiondatetime", ActionDateTime?.ToString(CultureInfo.InvariantCulture));
             parameters.Add("punchinsource", PunchinSource);
             parameters.Add("laborcode", LaborCode);
             parameters.Add("late", Late);
@@ -59,8 +60,8 @@ namespace MobileTime_vNext.Services
             var parameters = new Dictionary<string, string>();
             parameters.Add("authtoken", AuthToken);
             parameters.Add("timeid", TimeID);
-            parameters.Add("starttime", StartTime.ToString());
-            parameters.Add("endtime", EndTime.ToString());
+            parameters.Add("starttime", StartTime?.ToString(CultureInfo.InvariantCulture));
+            parameters.Add("endtime", EndTime?.ToString(CultureInfo.InvariantCulture));
             parameters.Add("workdone", WorkDone);
             parameters.Add("rate", Rate);
             parameters.Add("completed", Completed);
@@ -78,7 +79,7 @@ namespace MobileTime_vNext.Services
         {
             var parameters = new Dictionary<string, string>();
             parameters.Add("authtoken", AuthToken);
-            parameters.Add("actiondatetime", ActionDateTime.ToString());
+            parameters.Add("actiondatetime", ActionDateTime?.ToString(CultureInfo.InvariantCulture));
             parameters.Add("punchinsource", PunchinSource);
             parameters.Add("early", Early);
             parameters.Add("needsapproval", NeedsApproval);
@@ -94,7 +95,7 @@ namespace MobileTime_vNext.Services
         {
             try
             {
-                HttpClient myClient = new HttpClient();
+                using HttpClient myClient = new HttpClient();
                 var postResponse = await myClient.PostAsync(App.MobileTimeSvc + name, new FormUrlEncodedContent(parameters));
                 var postResult = await postResponse.Content.ReadAsStringAsync();
 

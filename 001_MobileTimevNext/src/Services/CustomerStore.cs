@@ -27,10 +27,11 @@ namespace MobileTime_vNext.Services
                 var parameters = new Dictionary<string, string>();
                 parameters.Add("authtoken", AuthCode);
                 parameters.Add("name", Name);
-                parameters.Add("lng", Lng.ToString());
-                parameters.Add("lat", Lat.ToString());
+                parameters.Add("lng", Lng.ToString(CultureInfo.InvariantCulture));
+                parameters.Add("lat", Lat.ToString(CultureInfo.InvariantCulture));
 
-                var postResponse = await new HttpClient().PostAsync(App.MobileTimeSvc + "GetCustomers", new FormUrlEncodedContent(parameters));
+                using var client = new HttpClient();
+                var postResponse = await client.PostAsync(App.MobileTimeSvc + "GetCustomers", new FormUrlEncodedContent(parameters));
                 var myDataSet = new DataSet();
                 myDataSet.ReadXml(XmlReader.Create(new StringReader(await postResponse.Content.ReadAsStringAsync())));
 

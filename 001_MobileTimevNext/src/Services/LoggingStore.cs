@@ -36,7 +36,7 @@ namespace MobileTime_vNext.Services
         {
             try
             {
-                HttpClient myClient = new HttpClient();
+                using HttpClient myClient = new HttpClient();
                 var postResponse = await myClient.PostAsync(App.MobileTimeSvc + name, new FormUrlEncodedContent(parameters));
                 postResponse.EnsureSuccessStatusCode();
             }

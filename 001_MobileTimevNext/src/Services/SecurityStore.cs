@@ -40,13 +40,12 @@ namespace MobileTime_vNext.Services
 		public async Task<DateTime?> GetPunchinTimeResultAsync(string AuthToken)
 		{
 			try {
-				HttpClient myClient = null;
+				using HttpClient myClient = new HttpClient();
 
 				var addClaim = App.MobileTimeSvc + "CheckLastLog";
 
 				var parameters = new Dictionary<string, string>();
 
-				myClient = new HttpClient();
 
 				parameters.Add("authtoken", AuthToken);
 
@@ -86,14 +85,13 @@ namespace MobileTime_vNext.Services
         {
 			try
 			{
-				HttpClient myClient = null;
+				using HttpClient myClient = new HttpClient();
 
 				//Read addr from properties
 				var loginUrl = App.MobileTimeSvc + "Login";
 
 				var parameters = new Dictionary<string, string>();
 
-				myClient = new HttpClient();
 
 				parameters.Add("username", UserName);
 				parameters.Add("password", Password);
