@@ -1,3 +1,6 @@
+using MobileTime_vNext.ViewModels;
+using MobileTime_vNext.Views;
+using Xamarin.Forms;
 using Xunit;
 
 namespace MobileTime.Tests;
@@ -73,5 +76,20 @@ public class AssetTests
 
         Assert.Contains("Error: The asset was not moved. [Close]", t.Phone.Alerts);
         Assert.Contains("(AssetDetailView)", t.Phone.Show());
+    }
+
+    [Fact]
+    public void SelectingAnAssetThroughItsCommandOpensOneDetailPage()
+    {
+        using var t = OnAssets(0);
+        t.Ui(() =>
+        {
+            var vm = (AssetViewModel)((MainPage)((NavigationPage)Application.Current.MainPage).RootPage).Children.OfType<AssetView>().Single().BindingContext;
+            vm.CommandSelectAsset.Execute(vm.Assets[0]);
+            return 0;
+        });
+
+        Assert.Contains("(AssetDetailView)", t.Phone.Show());
+        Assert.Equal(2, t.Ui(() => Application.Current.MainPage.Navigation.NavigationStack.Count));
     }
 }

@@ -169,9 +169,9 @@ namespace MobileTime_vNext.ViewModels
         {
             try
             {
-                // When called from the setter this assignment is a no-op; when called from the
-                // command it also runs the setter, which can push the page a second time.
-                SelectedAsset = asset;
+                // Stores the selection without running the setter, so a call from the command
+                // pushes the page once, as a call from the setter does.
+                SetProperty(ref _SelectedAsset, asset, nameof(SelectedAsset));
                 var detail = new AssetDetailViewModel(_pageService);
                 detail.SelectedAsset = asset;
 
