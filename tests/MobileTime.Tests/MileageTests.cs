@@ -1,4 +1,6 @@
+using MobileTime_vNext.ViewModels;
 using Plugin.Connectivity;
+using Xamarin.Forms;
 using Xunit;
 
 namespace MobileTime.Tests;
@@ -73,5 +75,22 @@ public class MileageTests
             Assert.Empty(t.State.Rentals.Where(r => r.User == "jdoe"));
         }
         finally { t.Ui(() => CrossConnectivity.DeviceConnected = true); }
+    }
+
+    [Fact]
+    public void LoadedVehiclesAreAddedOnTheUiThread()
+    {
+        using var t = OnMileage();
+        var offUi = false;
+        t.Ui(() =>
+        {
+            var vm = (VehicleMileageViewModel)((NavigationPage)Application.Current.MainPage).CurrentPage.BindingContext;
+            vm.PropertyChanged += (s, e) => { if (e.PropertyName == "Vehicles") vm.Vehicles.CollectionChanged += (c, a) => offUi |= Device.IsInvokeRequired; };
+            return 0;
+        });
+        t.Phone.Tap("Vehicles");
+
+        Assert.True(SpinWait.SpinUntil(() => t.Phone.Show().Contains("0: Ford Transit | 1: Chevrolet Silverado}"), 10000));
+        Assert.False(offUi);
     }
 }

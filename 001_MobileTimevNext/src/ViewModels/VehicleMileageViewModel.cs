@@ -546,13 +546,29 @@ public partial class VehicleMileageViewModel : BaseViewModel
         try
         {
             Vehicles = new ObservableCollection<Vehicle>();
+            var vehicles = Vehicles;
             // Vehicles is replaced with an empty collection first, so the UI shows no stale
-            // entries while the fetch runs. The continuation adds vehicles without marshalling to
-            // the main thread. Exceptions thrown inside it are not caught by this try block.
+            // entries while the fetch runs. The continuation adds vehicles on the main thread.
+            // It is not caught by this try block, so it logs a failed fetch itself.
             this.GetLocationVehicles().ContinueWith(
-            async v =>
+            v => Device.BeginInvokeOnMainThread(async () =>
             {
-                List<Vehicle> _resultsDT = await v;
+                List<Vehicle> _resultsDT;
+                try
+                {
+                    _resultsDT = await v;
+                }
+                catch (Exception ex)
+                {
+                    ActivityLogger.WriteError("Error", Logger, ex.Message, ex.StackTrace);
+                    return;
+                }
+
+                // A newer load has replaced the list; its own continuation fills that one.
+                if (Vehicles != vehicles)
+                {
+                    return;
+                }
 
                 foreach (Vehicle vehicle in _resultsDT)
                 {
@@ -568,7 +584,7 @@ public partial class VehicleMileageViewModel : BaseViewModel
                 {
                     SelectVehicle(Vehicles[0]);
                 }
-            }).ConfigureAwait(false);
+            })).ConfigureAwait(false);
         }
         catch (Exception ex)
         {
