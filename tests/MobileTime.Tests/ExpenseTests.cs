@@ -94,6 +94,21 @@ public class ExpenseTests
     }
 
     [Fact]
+    public void AGasReceiptWithoutAnAmountIsSaved()
+    {
+        using var t = OnExpensePage();
+        PickVendor(t, "Shell", "Shell Station");
+        t.Phone.Pick("expenseType", 0);
+        t.Phone.Type("Receipt number", "R-103");
+        t.Phone.Type("Gallons", "12");
+        t.Phone.Tap("Save");
+
+        var expense = Assert.Single(t.State.Expenses);
+        Assert.Equal((1, 12.0, 0.0), (expense.ExpenseType, expense.Gallons, expense.ReceiptAmt));
+        Assert.Empty(t.Phone.Alerts);
+    }
+
+    [Fact]
     public void VendorSearchFindsASeedVendorAndAVendorCreatedFromIt()
     {
         using var t = OnExpensePage();

@@ -304,7 +304,8 @@ namespace MobileTime_vNext.ViewModels
                         _payload.TotalMiles = _totalMiles;
                         _payload.CustomerEmployeeId = responseStatus.apEmplid;
                         _payload.ExpenseType = _expenseTypeId; 
-                        _payload.ReceiptAmt = this.Amount.Value;
+                        // A gas receipt may come without an amount; it sends 0.
+                        _payload.ReceiptAmt = this.Amount ?? 0;
                         // A receipt without gallons sends 0.
                         _payload.Gallons = this.Gallons??0; //Gas Reciept
                         _payload.IsBillable = _IsBillable;
@@ -663,7 +664,7 @@ namespace MobileTime_vNext.ViewModels
                             this.SelectedExpenseType = x;
                             if (this.SelectedCustomer.IsMultipleJobs)
                             {
-                                if (this.SelectedCustomer.jobs.Length <= 1)
+                                if (this.SelectedCustomer.jobs.Length > 1)
                                 {
                                     await ExecuteShowCustomerSearch(); //Customer has multiple jobs. Redirect to Job Selection Page. Do not Inclide Bypass 
                                 }
@@ -752,6 +753,7 @@ namespace MobileTime_vNext.ViewModels
             catch (Exception ex)
             {                
                 IsLoading = false;
+                await _pageService.DisplayAlert("Error", "An error occurred while selecting the job.", "Ok");
             }
         }
         private async Task ExecuteRefreshJobSelection()
@@ -860,12 +862,13 @@ namespace MobileTime_vNext.ViewModels
 
 
                 // The job takes the selected customer's id, and its name when it has none, so the
-                // save resolves the customer through the job.
-                job.CustomerId = SelectedCustomer.NameID;
+                // save resolves the customer through the job. With no customer selected the job
+                // keeps its own.
+                job.CustomerId = SelectedCustomer?.NameID ?? job.CustomerId;
 
                 if (job.Name == null)
                 {
-                    job.Name = SelectedCustomer.Name;
+                    job.Name = SelectedCustomer?.Name;
                 }
 
                 if (SelectedCustomer!=null)
@@ -896,6 +899,7 @@ namespace MobileTime_vNext.ViewModels
             {
                 
                 IsLoading = false;
+                await _pageService.DisplayAlert("Error", "An error occurred while selecting the job.", "Ok");
             }
         }
           

@@ -134,7 +134,8 @@ namespace MobileTime_vNext.Views
             {
                 if (photo != null)
                 {
-                    Stream stream = photo.GetStream();
+                    // Disposed once the photo is read, so no file handle stays open per photo.
+                    using Stream stream = photo.GetStream();
                     byte[] photoData;
                     using (var memoryStream = new MemoryStream())
                     {
@@ -245,12 +246,15 @@ namespace MobileTime_vNext.Views
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Amount_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // Empty text is ignored, so clearing the field keeps the last amount in the view
-            // model.
+            // Empty text clears the amount in the view model, so a cleared field is not saved.
             if (amount.Text != "" && amount.Text != null)
             {
                 if (double.TryParse(amount.Text, out var amountValue))
                     viewModel.Amount = amountValue;
+            }
+            else
+            {
+                viewModel.Amount = null;
             }
         }
 
@@ -263,6 +267,10 @@ namespace MobileTime_vNext.Views
                 // previous count remains.
                 if (int.TryParse(gallons.Text, out var gallonCount))
                     viewModel.Gallons = gallonCount;
+            }
+            else
+            {
+                viewModel.Gallons = null;
             }
         }
 
@@ -319,15 +327,15 @@ namespace MobileTime_vNext.Views
                 PopupAutoComplete.IsEnabled = true;
                 PopupAutoComplete.RefreshCommand.Execute(null);
             }
-            // The vendor popup flag then overrides the popup shown above, so it can hide the
-            // autocomplete just opened.
+            // The vendor popup flag then shows the popup; without it the popup stays hidden in job
+            // mode, and the account-code popup just opened above stays open.
             if (viewModel.ShowVendorPopup == true)
             {
                 PopupAutoComplete.IsVisible = viewModel.ShowVendorPopup;
                 PopupAutoComplete.IsEnabled = viewModel.ShowVendorPopup;
 
             }
-            else
+            else if (ExpenseSession.Job)
             {
                 PopupAutoComplete.IsVisible = viewModel.ShowVendorPopup;
                 PopupAutoComplete.IsEnabled = viewModel.ShowVendorPopup;
@@ -350,7 +358,7 @@ namespace MobileTime_vNext.Views
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void RefreshJob_Clicked(object sender, EventArgs e)
+        private async void RefreshJob_Clicked(object sender, EventArgs e)
         {
             // Refreshes the job list or the account codes, depending on the session flag. Neither
             // refresh runs while offline.
@@ -376,7 +384,16 @@ namespace MobileTime_vNext.Views
                 }
                 else
                 {
-                    viewModel.GetAccountCode();
+                    // Awaited, so "Updated" shows once the account codes are in, or the failure instead.
+                    try
+                    {
+                        await viewModel.GetAccountCode();
+                    }
+                    catch (Exception ex)
+                    {
+                        await DisplayAlert("Error", ex.Message, "OK");
+                        return;
+                    }
 
                     DisplayAlert("Refresh Account Code", "Updated", "OK");
                 }
