@@ -80,14 +80,7 @@ public class JobInTests
         {
             using var t = new TestPhone();
             t.SignIn();
-            t.ClockInAt("Acme Corp");
-            var card = Assert.Single(t.State.TimeCards, c => c.User == "jdoe" && c.TimeEnd == null);
-            Assert.Equal(DateTime.Today, card.TimeBegin);
-
-            t.Phone.Tap("Job: In Job");
-            t.Phone.Type("EndTime", "01:30");
-            t.Phone.Tap("Save");
-            Assert.Equal(DateTime.Today.AddHours(1.5), card.TimeEnd);
+            ClockInAndOutOnTheLocalToday(t);
         }
         finally
         {
@@ -101,17 +94,20 @@ public class JobInTests
     {
         using var t = new TestPhone();
         t.SignIn();
-        TestPhone.InCulture("th-TH", () =>
-        {
-            t.ClockInAt("Acme Corp");
-            var card = Assert.Single(t.State.TimeCards, c => c.User == "jdoe" && c.TimeEnd == null);
-            Assert.Equal(DateTime.Today, card.TimeBegin);
+        TestPhone.InCulture("th-TH", () => ClockInAndOutOnTheLocalToday(t));
+    }
 
-            t.Phone.Tap("Job: In Job");
-            t.Phone.Type("EndTime", "01:30");
-            t.Phone.Tap("Save");
-            Assert.Equal(DateTime.Today.AddHours(1.5), card.TimeEnd);
-        });
+    /// <summary>Clocks in at Acme Corp and out at 01:30 on the dates the screen offers; the card holds the local today.</summary>
+    static void ClockInAndOutOnTheLocalToday(TestPhone t)
+    {
+        t.ClockInAt("Acme Corp");
+        var card = Assert.Single(t.State.TimeCards, c => c.User == "jdoe" && c.TimeEnd == null);
+        Assert.Equal(DateTime.Today, card.TimeBegin);
+
+        t.Phone.Tap("Job: In Job");
+        t.Phone.Type("EndTime", "01:30");
+        t.Phone.Tap("Save");
+        Assert.Equal(DateTime.Today.AddHours(1.5), card.TimeEnd);
     }
 
     [Fact]
