@@ -13,7 +13,6 @@ namespace MobileTime_vNext.iOS
         /// Main entry point for IOS
         /// </summary>
         //----------------------------------------------------------------------------------
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static void Main(string[] args)
         {
             // The name "AppDelegate" must match the Register attribute on AppDelegate. Passing

@@ -9,13 +9,10 @@ namespace MobileTime_vNext.Services
     /// </summary>
     public interface IRalnoDorStore<Contact>
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         Task<Contact> UpdateSubscriber(Contact contact);
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         Task<List<Contact>> GetSubscriber(Contact contact);
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         Task<List<Contact>> GetPhoneBook(Contact contact);
     }
 }

@@ -9,7 +9,6 @@ namespace MobileTime_vNext.Services
     /// </summary>
     public interface IVendorStore<Vendor>
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         Task<List<Vendor>> GetVendors(string AuthToken, string filter, double Longitude, double Latitude);
 
 
@@ -17,7 +16,6 @@ namespace MobileTime_vNext.Services
         /// <summary>
         /// Returns the new vendor's identifier as a long.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         Task<long> CreateVendor(string AuthToken, string Name, double Longitude, double Latitude);
 
     }

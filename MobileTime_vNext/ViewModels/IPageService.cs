@@ -8,19 +8,15 @@ namespace MobileTime_vNext.ViewModels
     /// </summary>
     public interface IPageService : INavigation
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         Task PopAsync();
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         Task PopModalAsync();
 
         /// <summary>
         /// Resolves true when the user picks the ok button, false for cancel.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         Task<bool> DisplayAlert(string title, string message, string ok, string cancel);
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         Task DisplayAlert(string title, string message, string ok);
 
         Page CurrentPage { get; }

@@ -18,7 +18,6 @@ namespace MobileTime_vNext.Views
         IGeolocationService GeolocationService => DependencyService.Get<IGeolocationService>();
 
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public AssetDetailView(AssetDetailViewModel viewModel)
         {
             InitializeComponent();
@@ -29,7 +28,6 @@ namespace MobileTime_vNext.Views
         /// Starts the geolocation service every time the page shows, after the view model has run
         /// its own appearing logic.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void OnAppearing()
         {
             viewModel.OnAppearing();
@@ -38,7 +36,6 @@ namespace MobileTime_vNext.Views
 
         public AssetDetailViewModel ViewModel
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
                 viewModel = value;
@@ -46,7 +43,6 @@ namespace MobileTime_vNext.Views
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void Save_Clicked(object sender, EventArgs e)
         {
 
@@ -60,7 +56,6 @@ namespace MobileTime_vNext.Views
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void TxtDestinLocationName_Focused(object sender, FocusEventArgs e)
         {
             // Focusing the destination refreshes the vendor list and shows the view model's
@@ -76,26 +71,22 @@ namespace MobileTime_vNext.Views
         /// Clears the typed text first, then the selected vendor, so the text-changed filter runs
         /// on an empty string.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ResetLocation_Clicked(object sender, EventArgs e)
         {
             txtLocation.Text = "";
             viewModel.UpdateVendor(null);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void TxtLocation_TextChanged(object sender, TextChangedEventArgs e)
         {
             viewModel.FilterVendors(txtLocation.Text);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void SearchJob_Clicked(object sender, EventArgs e)
         {
             viewModel.CommandJobSearchView.Execute(null);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void TxtJob_Focused(object sender, FocusEventArgs e)
         {
             viewModel.CommandJobSearchView.Execute(null);

@@ -15,7 +15,6 @@ namespace MobileTime_vNext.Views
         /// </summary>
         AssetViewModel viewModel;
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public AssetView()
         {
             InitializeComponent();
@@ -25,7 +24,6 @@ namespace MobileTime_vNext.Views
         /// <summary>
         /// Fetches data again each time the page appears, not only on first load.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void OnAppearing()
         {
             viewModel.FetchData();
@@ -36,7 +34,6 @@ namespace MobileTime_vNext.Views
         /// </summary>
         public AssetViewModel ViewModel
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
                 viewModel = value;
@@ -44,33 +41,28 @@ namespace MobileTime_vNext.Views
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void AssetList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             viewModel.SelectedAsset = e.SelectedItem as Asset;
             ((ListView)sender).SelectedItem = null;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void EditMenuItem_Clicked(object sender, EventArgs e)
         {
             viewModel.CommandEditAsset.Execute(((MenuItem)sender).CommandParameter);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void PickerAssets_Focused(object sender, FocusEventArgs e)
         {
             if (viewModel.AssetTypes.Count == 0)
                 viewModel.CommandLoadAssetTypes.Execute(null);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void PickerAssets_SelectedIndexChanged(object sender, EventArgs e)
         {
             viewModel.SelectedAssetType = ((Picker)sender).SelectedItem as AssetType;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void AssetList_Refreshing(object sender, EventArgs e)
         {
             viewModel.CommandRefreshAssetsByType.Execute(null);

@@ -16,14 +16,12 @@ namespace MobileTime_vNext.Views
         /// </summary>
         ContactViewModel viewModel;
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ContactListView()
         {
             InitializeComponent();
             BindingContext = viewModel = new ContactViewModel(new PageService());
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void OnAppearing()
         {
             viewModel.FilterList(txtContact.Text);
@@ -34,7 +32,6 @@ namespace MobileTime_vNext.Views
         /// </summary>
         public ContactViewModel ViewModel
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
                 viewModel = value;
@@ -46,38 +43,32 @@ namespace MobileTime_vNext.Views
         /// Reads the entry's text instead of the event's new value. Each keystroke filters the list
         /// again.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnContact_TextChanged(object sender, TextChangedEventArgs e)
         {
 
             viewModel.FilterList(txtContact.Text);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ContactList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             viewModel.OnSelectContactCommand.Execute(e.SelectedItem);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Call_Clicked(object sender, EventArgs e)
         {
             viewModel.OnCallCommand.Execute(null);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Message_Clicked(object sender, EventArgs e)
         {
             viewModel.OnMessageCommand.Execute(null);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Email_Clicked(object sender, EventArgs e)
         {
             viewModel.OnEmailCommand.Execute(null);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected void ListItems_Refreshing(object sender, EventArgs e)
         {
             viewModel.OnRefershCommnd.Execute(null);

@@ -16,7 +16,6 @@ namespace MobileTime_vNext.Views
         /// </summary>
         CustomerSearchViewModel viewModel;
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public CustomerSearchView(CustomerSearchViewModel _viewModel, IPageService pageService)
         {
             InitializeComponent();
@@ -26,7 +25,6 @@ namespace MobileTime_vNext.Views
             viewModel.PageService = pageService;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void OnAppearing()
         {
             viewModel.CommandFilterCompany.Execute(customerSearch.Text ?? "");
@@ -38,7 +36,6 @@ namespace MobileTime_vNext.Views
         /// </summary>
         public CustomerSearchViewModel ViewModel
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
                 viewModel = value;
@@ -46,7 +43,6 @@ namespace MobileTime_vNext.Views
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void CustomerList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             // The picker closes once the opener has the customer, unless the opener closed it.
@@ -58,19 +54,16 @@ namespace MobileTime_vNext.Views
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnCustomerSearch(object sender, TextChangedEventArgs e)
         {
             viewModel.CommandFilterCompany.Execute(e.NewTextValue ?? "");
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void OnCancelClick(object sender, EventArgs e)
         {
             await Navigation.PopAsync();
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnCustomerList_Refreshing(object sender, EventArgs e)
         {
             viewModel.CommandRefreshCustomer.Execute(customerSearch.Text ?? "");

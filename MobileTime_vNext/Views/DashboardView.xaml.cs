@@ -24,7 +24,6 @@ namespace MobileTime_vNext.Views
         /// </summary>
         public static DashboardView _self;
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DashboardView()
         {
             InitializeComponent();
@@ -43,7 +42,6 @@ namespace MobileTime_vNext.Views
         /// </summary>
         public DashboardViewModel ViewModel
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
 
@@ -52,50 +50,42 @@ namespace MobileTime_vNext.Views
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnJobListView_Clicked(object sender, EventArgs e)
         {
             viewModel.CommandViewJobList.Execute(null);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void UserStatus_Clicked(object sender, EventArgs e)
         {
             viewModel.CommandUserStatusChange.Execute(null);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void JobStatus_Clicked(object sender, EventArgs e)
         {
             viewModel.CommandViewJobInView.Execute(null);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void MileageLog_Clicked(object sender, EventArgs e)
         {
             viewModel.CommandViewVehicelMileage.Execute(null);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void TaskSearch_Clicked(object sender, EventArgs e)
         {
             viewModel.CommandViewTaskSearch.Execute(null);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void WriteLog_Clicked(object sender, EventArgs e)
         {
             viewModel.CommandWriteLoggs.Execute(null);
 
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void CallStatus_Clicked(object sender, EventArgs e)
         {
             viewModel.OnCallStatusCommand.Execute(null);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnLogout_Clicked(object sender, EventArgs e)
         {
             App.SignOut();

@@ -21,13 +21,11 @@ namespace MobileTime_vNext.Views
 
         IMediaPickerService mediaPicker => DependencyService.Get<IMediaPickerService>();
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ExpenseView()
         {
             InitializeComponent();
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ExpenseView(ExpenseViewModel viewModel)
         {
             InitializeComponent();
@@ -43,7 +41,6 @@ namespace MobileTime_vNext.Views
             };
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void OnAppearing()
         {
 
@@ -80,7 +77,6 @@ namespace MobileTime_vNext.Views
 
         public ExpenseViewModel ViewModel
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
                 viewModel = value;
@@ -88,12 +84,10 @@ namespace MobileTime_vNext.Views
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void OnDisappearing()
         {
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void OnTakePhoto_Clicked(object sender, EventArgs e)
         {
             viewModel.ValidateField();
@@ -160,7 +154,6 @@ namespace MobileTime_vNext.Views
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void OnPickPhoto_Clicked(object sender, EventArgs e)
         {
             // Here, unlike the camera path, picker failures are caught and shown as an alert.
@@ -210,7 +203,6 @@ namespace MobileTime_vNext.Views
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnVendor_Focused(object sender, EventArgs e)
         {
             // Mirrors the destination focus handler in the asset page: refreshes vendors, then
@@ -226,7 +218,6 @@ namespace MobileTime_vNext.Views
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnSave_Clicked(object sender, EventArgs e)
         {
             if (viewModel.CommandSaveExpense.CanExecute(null))
@@ -243,7 +234,6 @@ namespace MobileTime_vNext.Views
             Photo.Source = null;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Amount_TextChanged(object sender, TextChangedEventArgs e)
         {
             // Empty text clears the amount in the view model, so a cleared field is not saved.
@@ -258,7 +248,6 @@ namespace MobileTime_vNext.Views
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Gallons_TextChanged(object sender, TextChangedEventArgs e)
         {
             if (gallons.Text != "" && gallons.Text != null)
@@ -274,13 +263,11 @@ namespace MobileTime_vNext.Views
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void OnExpenseType_Focused(object sender, FocusEventArgs e)
         {
             await viewModel.FetchStringData();
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnPickerExpenseType_SelectedIndexChanged(object sender, EventArgs e)
         {
             // A type the user picked goes to the view model, which takes it or refuses it (a customer
@@ -305,14 +292,12 @@ namespace MobileTime_vNext.Views
             PickPhotoButton.IsEnabled = !(viewModel.SelectedExpenseType?.IsFuel ?? true);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void TxtEndMiles_TextChanged(object sender, TextChangedEventArgs e)
         {
             if (int.TryParse(e.NewTextValue, out var miles))
                 viewModel.EndMiles = miles;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void Job_Focused(object sender, FocusEventArgs e)
         {
             // The session flag picks job search over the account-code autocomplete popup.
@@ -342,7 +327,6 @@ namespace MobileTime_vNext.Views
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void SearchJob_Clicked(object sender, EventArgs e)
         {
             if (ExpenseSession.Job)
@@ -357,7 +341,6 @@ namespace MobileTime_vNext.Views
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void RefreshJob_Clicked(object sender, EventArgs e)
         {
             // Refreshes the job list or the account codes, depending on the session flag. Neither

@@ -19,7 +19,6 @@ namespace MobileTime_vNext.Views
         JobInViewModel viewModel;
         #endregion
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public JobInView(JobInViewModel viewModel, IPageService pageService)
         {
             InitializeComponent();
@@ -32,7 +31,6 @@ namespace MobileTime_vNext.Views
 
         public JobInViewModel ViewModel
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
                 viewModel = value;
@@ -41,25 +39,21 @@ namespace MobileTime_vNext.Views
         }
 
         #region Event Handlers
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Logout_Clicked(object sender, EventArgs e)
         {
             viewModel.Logout();
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Customer_Focused(object sender, FocusEventArgs e)
         {
             viewModel.CommandCustomerSearchView.Execute(null);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void Job_Focused(object sender, FocusEventArgs e)
         {
             viewModel.CommandJobSearchView.Execute(null);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void Save_Clicked(object sender, EventArgs e)
         {
             // The connection check comes first; the view model's save validates and punches.
@@ -79,25 +73,21 @@ namespace MobileTime_vNext.Views
         }
         #endregion
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void OnJobExpense_Clicked(object sender, EventArgs e)
         {
             viewModel.CommandJobExpense.Execute(null);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void OnMaterialList_Clicked(object sender, EventArgs e)
         {
             viewModel.CommandMaterialListView.Execute(null);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void SearchCustomer_Clicked(object sender, EventArgs e)
         {
             viewModel.CommandCustomerSearchView.Execute(null);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void SearchJob_Clicked(object sender, EventArgs e)
         {
             viewModel.CommandJobSearchView.Execute(null);
