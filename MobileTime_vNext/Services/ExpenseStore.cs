@@ -79,11 +79,10 @@ namespace MobileTime_vNext.Services
             XmlDocument doc = new XmlDocument();
             // No resolver, so external entities and DTDs in the reply are never fetched.
             doc.XmlResolver = null;
-            var arg_content = postResult;
             // ReadAsStringAsync yields an empty string rather than null for an empty body, and
             // LoadXml then throws on it.
-            if (arg_content != null)
-                doc.LoadXml(arg_content);
+            if (postResult != null)
+                doc.LoadXml(postResult);
 
             // InnerText joins all text in the document, so the reply must hold one bare value or
             // an error text.
@@ -119,9 +118,8 @@ namespace MobileTime_vNext.Services
             var postResult = await postResponse.Content.ReadAsStringAsync();
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;
-			var arg_content = postResult;
-			if (arg_content != null)
-				doc.LoadXml(arg_content);
+			if (postResult != null)
+				doc.LoadXml(postResult);
 			//*** Load Values from XML ***
 			string svcMsg = doc.InnerText;
 			// The reply must read "True" or "False" (any case); anything else throws

@@ -64,9 +64,8 @@ namespace MobileTime_vNext.Services
                 var postResult = await postResponse.Content.ReadAsStringAsync();
 				XmlDocument doc = new XmlDocument();
 				doc.XmlResolver = null;
-				var arg_content = postResult;
-				if (arg_content != null)
-					doc.LoadXml(arg_content);
+				if (postResult != null)
+					doc.LoadXml(postResult);
 
 				//*** Load Values from XML ***
 				string svcMsg = doc.InnerText;
@@ -123,7 +122,7 @@ namespace MobileTime_vNext.Services
 
                 myDataSet.ReadXml(xmlReader);
 
-                var custList = new List<Job>();
+                var jobList = new List<Job>();
 
                 if (myDataSet.Tables.Count > 0)
                 {
@@ -133,7 +132,7 @@ namespace MobileTime_vNext.Services
                     foreach (DataRow newrow in myDataSet.Tables[0].Rows)
                     {
 
-                        var newCust = new Job()
+                        var newJob = new Job()
                         {
                             ID = Convert.ToInt32(newrow["ProjectID"]),
                             ShortDescription = newrow["Description"].ToString(),
@@ -154,11 +153,11 @@ namespace MobileTime_vNext.Services
 
                         };
 
-                        custList.Add(newCust);
+                        jobList.Add(newJob);
                     }
                 }
 
-                return custList;
+                return jobList;
             }
             catch (Exception ex)
 			{

@@ -65,9 +65,8 @@ namespace MobileTime_vNext.Services
 				//*** Load XML ***
 				XmlDocument doc = new XmlDocument();
 				doc.XmlResolver = null;
-				var arg_content = postResult;
-				if (arg_content != null)
-					doc.LoadXml(arg_content);
+				if (postResult != null)
+					doc.LoadXml(postResult);
 
 				//*** Load Values from XML ***
 				string svcMsg = doc.InnerText;

@@ -32,8 +32,7 @@ namespace MobileTime_vNext.Services
             httpClient.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", MobileTime_vNext.Constants.AuthToken);
 
-            var task = httpClient.GetAsync(requestUrl);
-            using var response = await task;
+            using var response = await httpClient.GetAsync(requestUrl);
 
             List<Contact> L = new List<Contact>();
 
@@ -97,8 +96,7 @@ namespace MobileTime_vNext.Services
             httpClient.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", MobileTime_vNext.Constants.AuthToken);
 
-            var task = httpClient.GetAsync(requestUrl);
-            using var response = await task;
+            using var response = await httpClient.GetAsync(requestUrl);
 
             List<Contact> L = new List<Contact>();
 

@@ -42,7 +42,7 @@ namespace MobileTime_vNext.Services
 			try {
 				using HttpClient myClient = new HttpClient();
 
-				var addClaim = App.MobileTimeSvc + "CheckLastLog";
+				var checkLastLogUrl = App.MobileTimeSvc + "CheckLastLog";
 
 				var parameters = new Dictionary<string, string>();
 
@@ -51,15 +51,14 @@ namespace MobileTime_vNext.Services
 
 
 				var formContent = new FormUrlEncodedContent(parameters);
-				var postResponse = await myClient.PostAsync(addClaim, formContent);
+				var postResponse = await myClient.PostAsync(checkLastLogUrl, formContent);
 
 				var postResult = await postResponse.Content.ReadAsStringAsync();
 				//*** Load XML ***
 				XmlDocument doc = new XmlDocument();
 				doc.XmlResolver = null;
-				var arg_content  = postResult;
-				if (arg_content != null)
-					doc.LoadXml(arg_content);
+				if (postResult != null)
+					doc.LoadXml(postResult);
 
 				//*** Load Values from XML ***
 				string svcMsg = doc.InnerText;
@@ -105,9 +104,8 @@ namespace MobileTime_vNext.Services
 				//*** Load XML ***
 				XmlDocument doc = new XmlDocument();
 				doc.XmlResolver = null;
-				var arg_content = postResult;
-				if (arg_content != null)
-					doc.LoadXml(arg_content);
+				if (postResult != null)
+					doc.LoadXml(postResult);
 
 				//*** Load Values from XML ***
 				string svcMsg = doc.InnerText;
@@ -115,7 +113,7 @@ namespace MobileTime_vNext.Services
 				if (svcMsg.Contains("error"))
 					throw new System.Exception(svcMsg);
 				else
-					return Convert.ToString(svcMsg);
+					return svcMsg;
 			}
 			catch(Exception ex)
 			{

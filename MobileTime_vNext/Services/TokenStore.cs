@@ -58,12 +58,11 @@ namespace MobileTime_vNext.Services
 				var postResult = await postResponse.Content.ReadAsStringAsync();
 				XmlDocument doc = new XmlDocument();
 				doc.XmlResolver = null;
-				var arg_content = postResult;
-				if (arg_content != null)
-					doc.LoadXml(arg_content);
+				if (postResult != null)
+					doc.LoadXml(postResult);
 				//*** Load Values from XML ***
 				string svcMsg = doc.SelectSingleNode("Token").InnerText;
-				return Convert.ToString(svcMsg);
+				return svcMsg;
 			}
 			catch (Exception ex)
 			{
@@ -85,7 +84,7 @@ namespace MobileTime_vNext.Services
 				using HttpClient myClient = new HttpClient();
 
 				//Read addr from properties
-				var addClaim = App.MobileTimeSvc + "GetClaims";
+				var getClaimsUrl = App.MobileTimeSvc + "GetClaims";
 
 				var parameters = new Dictionary<string, string>();
 
@@ -93,7 +92,7 @@ namespace MobileTime_vNext.Services
 				parameters.Add("application", application);
 
 				var formContent = new FormUrlEncodedContent(parameters);
-				using var postResponse = await myClient.PostAsync(addClaim, formContent);
+				using var postResponse = await myClient.PostAsync(getClaimsUrl, formContent);
 
 
 				var postResult = await postResponse.Content.ReadAsStringAsync();
@@ -101,9 +100,8 @@ namespace MobileTime_vNext.Services
 				//*** Load XML ***
 				XmlDocument doc = new XmlDocument();
 				doc.XmlResolver = null;
-				var arg_content = postResult;
-				if (arg_content != null)
-					doc.LoadXml(arg_content);
+				if (postResult != null)
+					doc.LoadXml(postResult);
 
 				//*** Load Values from XML ***
 				string svcMsg = doc.SelectSingleNode("Token").InnerText;

@@ -63,9 +63,8 @@ namespace MobileTime_vNext.Services
 				//*** Load XML ***
 				XmlDocument doc = new XmlDocument();
 				doc.XmlResolver = null;
-				var arg_content = postResult;
-				if (arg_content != null)
-					doc.LoadXml(arg_content);
+				if (postResult != null)
+					doc.LoadXml(postResult);
 
 
 				string svcMsg = doc.InnerText;
@@ -94,7 +93,7 @@ namespace MobileTime_vNext.Services
 				using HttpClient myClient = new HttpClient();
 
 				//Read addr from properties
-				var addClaim = App.MobileTimeSvc + "AddTaskStatus";
+				var addTaskStatusUrl = App.MobileTimeSvc + "AddTaskStatus";
 
 				var parameters = new Dictionary<string, string>();
 
@@ -104,7 +103,7 @@ namespace MobileTime_vNext.Services
 
 
 				var formContent = new FormUrlEncodedContent(parameters);
-				using var postResponse = await myClient.PostAsync(addClaim, formContent);
+				using var postResponse = await myClient.PostAsync(addTaskStatusUrl, formContent);
 
 
 				var postResult = await postResponse.Content.ReadAsStringAsync();
@@ -112,9 +111,8 @@ namespace MobileTime_vNext.Services
 				//*** Load XML ***
 				XmlDocument doc = new XmlDocument();
 				doc.XmlResolver = null;
-				var arg_content = postResult;
-				if (arg_content != null)
-					doc.LoadXml(arg_content);
+				if (postResult != null)
+					doc.LoadXml(postResult);
 
 				//*** Load Values from XML ***
 				string svcMsg = doc.InnerText;

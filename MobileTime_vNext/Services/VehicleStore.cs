@@ -37,8 +37,7 @@ namespace MobileTime_vNext.Services
             httpClient.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", AuthToken);
 
-            var task = httpClient.GetAsync(requestUrl);
-            using var response = await task;
+            using var response = await httpClient.GetAsync(requestUrl);
 
             // A 404 is treated the same as no response at all, meaning the service is taken to be
             // unreachable.
@@ -86,8 +85,7 @@ namespace MobileTime_vNext.Services
             httpClient.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", AuthToken);
 
-            var task = httpClient.GetAsync(requestUrl);
-            using var response = await task;
+            using var response = await httpClient.GetAsync(requestUrl);
 
             List<Vehicle> L = new List<Vehicle>();
 
@@ -156,8 +154,7 @@ namespace MobileTime_vNext.Services
                             };
 
             using var content = new FormUrlEncodedContent(values);
-            var task = httpClient.PostAsync(requestUrl, content);
-            using var response = await task;
+            using var response = await httpClient.PostAsync(requestUrl, content);
 
             if ((response != null) && response.IsSuccessStatusCode)
             {
@@ -211,8 +208,7 @@ namespace MobileTime_vNext.Services
                             };
 
             using var content = new FormUrlEncodedContent(values);
-            var task = httpClient.PostAsync(requestUrl, content);
-            using var response = await task;
+            using var response = await httpClient.PostAsync(requestUrl, content);
 
             if ((response != null) && response.IsSuccessStatusCode)
             {

@@ -45,8 +45,7 @@ namespace MobileTime_vNext.Services
                             };
 
             var content = new FormUrlEncodedContent(values);
-            var task = httpClient.PostAsync(requestUrl, content);
-            using var response = await task;
+            using var response = await httpClient.PostAsync(requestUrl, content);
 
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
@@ -86,8 +85,7 @@ namespace MobileTime_vNext.Services
             httpClient.DefaultRequestHeaders.Accept.TryParseAdd("application/json");
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", AuthToken);
 
-            var task = httpClient.GetAsync(requestUrl);
-            using var response = await task;
+            using var response = await httpClient.GetAsync(requestUrl);
 
             List<Vendor> L = new List<Vendor>();
 
