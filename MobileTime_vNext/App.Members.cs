@@ -85,7 +85,7 @@ namespace MobileTime_vNext
         /// <summary>
         /// Loads the user id, auth header and token kept from the last sign-in.
         /// </summary>
-        static void ApplyBicycleToken()
+        static void LoadStoredCredentials()
         {
             var credentials = Security.GetCredentials(APPNAME);
             UID = credentials.TryGetValue("UID", out string uid) ? uid : "";

@@ -84,8 +84,7 @@ namespace MobileTime_vNext
             RegisterServices();
 
             bool isAuth = false;
-            bool current = CrossConnectivity.Current.IsConnected;
-            if (current)
+            if (CrossConnectivity.Current.IsConnected)
             {
                 // The sign-in is async but the constructor must set MainPage before returning, so
                 // it runs on a worker thread and blocks until done; awaiting here directly would
@@ -100,7 +99,7 @@ namespace MobileTime_vNext
             // is the only route to signing in without a network.
             if (!isAuth)
             {
-                ApplyBicycleToken();
+                LoadStoredCredentials();
                 // A refresh needs both a user id and an auth header; if either is blank the
                 // refresh is skipped and isAuth stays false.
                 if (!string.IsNullOrWhiteSpace(UID) && !string.IsNullOrWhiteSpace(_AuthHeader))
@@ -141,7 +140,7 @@ null, 1000, Timeout.Infinite);
             // fail if t were still null.
             StartSyncTimer();
             
-            var location = CrossGeolocator.Current; location.PositionChanged += Location_PositionChanged;
+            CrossGeolocator.Current.PositionChanged += Location_PositionChanged;
 
             CrossConnectivity.Current.ConnectivityChanged += Current_ConnectivityChanged;
         }

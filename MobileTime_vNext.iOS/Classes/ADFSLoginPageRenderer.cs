@@ -7,7 +7,6 @@ using MobileTime_vNext.Classes;
 
 using Xamarin.Auth.Presenters;
 using UIKit;
-using MigratorAuth = MobileTime_vNext.Classes.OAuth2AuthenticatorADFS;
 using Xamarin.Auth.iOS;
 
 [assembly: ExportRenderer(typeof(MobileTime_vNext.Views.LoginView), typeof(MobileTime_vNext.iOS.Classes.ADFSLoginPageRenderer))]
@@ -24,7 +23,7 @@ namespace MobileTime_vNext.iOS.Classes
     public class ADFSLoginPageRenderer : PageRenderer
     {
         //----------------------------------------------------------------------------------
-        MigratorAuth auth;
+        OAuth2AuthenticatorADFS auth;
         bool IsShown;
         //----------------------------------------------------------------------------------
 
@@ -52,7 +51,7 @@ namespace MobileTime_vNext.iOS.Classes
 
             //-------------------------------------
             var login = new AppLogin();
-            auth = new MigratorAuth(login.ClientId, login.Scope, new Uri(ClientLibrary.Current.User.UserEnvironment.APISettings.AuthURL), new Uri(login.RedirectUrl));
+            auth = new OAuth2AuthenticatorADFS(login.ClientId, login.Scope, new Uri(ClientLibrary.Current.User.UserEnvironment.APISettings.AuthURL), new Uri(login.RedirectUrl));
             AuthenticationState.Authenticator = auth;
             auth.Completed += OnAuthCompleted;
             auth.Error += Auth_Error;
@@ -80,9 +79,9 @@ namespace MobileTime_vNext.iOS.Classes
         //----------------------------------------------------------------------------------
         async void OnAuthCompleted(object sender, AuthenticatorCompletedEventArgs e)
         {
-            // Only handlers on a MigratorAuth sender are detached. Any other sender leaves them
+            // Only handlers on an OAuth2AuthenticatorADFS sender are detached. Any other sender leaves them
             // attached.
-            MigratorAuth authenticator = sender as MigratorAuth;
+            OAuth2AuthenticatorADFS authenticator = sender as OAuth2AuthenticatorADFS;
 
             if (authenticator != null)
             {

@@ -1,7 +1,7 @@
 namespace MobileTime_vNext.Models
 {
     /// <summary>
-    /// A customer address record with setter-only properties.
+    /// A customer address record.
     /// </summary>
     public class Customer
     {

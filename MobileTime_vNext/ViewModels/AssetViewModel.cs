@@ -70,7 +70,6 @@ namespace MobileTime_vNext.ViewModels
 
             // The subscription below is keyed to this instance and never removed here, so each new
             // view model adds another subscriber that can push its own page.
-            var local_context = this;
             EventHandler<Customer> CustomerSelectedEventHandler = async (object source, Customer customer) =>
             {
                 var detail = new AssetDetailViewModel(_pageService);
@@ -83,7 +82,7 @@ namespace MobileTime_vNext.ViewModels
 
             // Any sender may publish this message; every Customer it carries opens a "New Asset"
             // page.
-            MessagingCenter.Subscribe<object, Customer>(local_context, Constants.MessagingCenterCustomerSelected, (sender, customer) => CustomerSelectedEventHandler(sender, customer));
+            MessagingCenter.Subscribe<object, Customer>(this, Constants.MessagingCenterCustomerSelected, (sender, customer) => CustomerSelectedEventHandler(sender, customer));
 
             #endregion
         }

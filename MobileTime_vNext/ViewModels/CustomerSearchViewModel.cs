@@ -70,7 +70,6 @@ namespace MobileTime_vNext.ViewModels
         {
             //Load the company that matches your filter 
             //This function will fire when the user taps Search button on the Search tab and filter the companies that match your criteria
-            int maxBitAllowed = (1 << 16) - 1;
             IsBusy = true;
             var search = ++_searchCount;
             var _dataRequestStopWatch = StopWatchLogging.GetNewStopWatch();

@@ -161,7 +161,7 @@ namespace MobileTime_vNext.ViewModels
             // Subscribing to static events keeps this view model alive as long as those
             // publishers. No unsubscribe is shown. The status sync raises them off the UI thread,
             // so the handlers refresh on it.
-            StatusChecker.UserStatusUpdated += MainPageViewModel_UserStatusUpdated;
+            StatusChecker.UserStatusUpdated += StatusChecker_UserStatusUpdated;
             StatusChecker.ContactRefreshed += StatusChecker_ContactRefreshed;
             StatusChecker.PunchedInSinceChanged += StatusChecker_PunchedInSinceChanged;
 
@@ -183,7 +183,7 @@ namespace MobileTime_vNext.ViewModels
             Device.BeginInvokeOnMainThread(UpdateCurrentStatus);
         }
 
-        private void MainPageViewModel_UserStatusUpdated(object sender, EventArgs e)
+        private void StatusChecker_UserStatusUpdated(object sender, EventArgs e)
         {
             Device.BeginInvokeOnMainThread(UpdateCurrentStatus);
         }
@@ -396,7 +396,7 @@ namespace MobileTime_vNext.ViewModels
         /// <summary>
         /// Opens Job In for a task picked in the task search.
         /// </summary>
-        public async void EditingTrue(UserTask task, object unused1, object unused2) => await PushJobIn(task);
+        public async void EditTask(UserTask task, object unused1, object unused2) => await PushJobIn(task);
 
         /// <summary>
         /// Opens Job In (for a task, or a new one); a clock-out there refreshes the dashboard.

@@ -48,7 +48,7 @@ namespace MobileTime_vNext.ViewModels
         private MobileTime_vNext.Models.Customer _selectedCustomer;
         private MobileTime_vNext.Models.Job _selectedJob;
         private Models.Image _Photo;
-        private MobileTime_vNext.Models.Job _customerPageJob;
+        private MobileTime_vNext.Models.Job _jobSearchJob;
         #endregion
    
         #region setter getter
@@ -95,7 +95,7 @@ namespace MobileTime_vNext.ViewModels
         /// <summary>
         /// Kept so the job search's selection can be detached from this view model.
         /// </summary>
-        public JobsSearchViewModel CustomerPage { get; set; }
+        public JobsSearchViewModel JobSearch { get; set; }
         #endregion
         private string Logger;
         private IPageService _pageService;
@@ -333,7 +333,7 @@ namespace MobileTime_vNext.ViewModels
                             // the value the server returned. A failed save leaves no file; the
                             // receipt also went to the server with the expense.
                             ExpenseID = Convert.ToInt64(dataObject.Value);
-                            string _filename = await _fileHandler.SaveImage(dataObject.Value.ToString(), _imageData);
+                            await _fileHandler.SaveImage(dataObject.Value.ToString(), _imageData);
                           
 
                             //Network call sucessful. Process the response
@@ -700,19 +700,19 @@ namespace MobileTime_vNext.ViewModels
 
             await Task.Delay(100);
 
-            // Kept in CustomerPage so the selection handlers can later detach from this instance.
+            // Kept in JobSearch so the selection handlers can later detach from this instance.
             // With only a job, the search lists the jobs of the job's customer.
-            this.CustomerPage = new JobsSearchViewModel(this.SelectedCustomer ?? new MobileTime_vNext.Models.Customer { NameID = _selectedJob.CustomerId ?? 0, Name = _selectedJob.Name }, _pageService);
+            this.JobSearch = new JobsSearchViewModel(this.SelectedCustomer ?? new MobileTime_vNext.Models.Customer { NameID = _selectedJob.CustomerId ?? 0, Name = _selectedJob.Name }, _pageService);
                      
-            this.CustomerPage.JobSelected += CustomerPage_JobSelectionEvent;
+            this.JobSearch.JobSelected += JobSearch_JobSelected;
 
             if (DependencyService.Get<ISystemHelper>().GetTargetDeviceIdiom() == TargetIdiom.Phone)
             {
-                await Navigation.PushModalAsync(new NavigationPage(new JobSearchView(this.CustomerPage, _pageService)));
+                await Navigation.PushModalAsync(new NavigationPage(new JobSearchView(this.JobSearch, _pageService)));
             }
             else
             {
-                await Navigation.PushAsync(new JobSearchView(this.CustomerPage, _pageService));
+                await Navigation.PushAsync(new JobSearchView(this.JobSearch, _pageService));
             }
 
             IsLoading = false;
@@ -720,7 +720,7 @@ namespace MobileTime_vNext.ViewModels
             
         }
 
-        private async void CustomerPage_JobSelectionEvent(object source, MobileTime_vNext.Models.Job job)
+        private async void JobSearch_JobSelected(object source, MobileTime_vNext.Models.Job job)
         {
            
             try
@@ -734,11 +734,11 @@ namespace MobileTime_vNext.ViewModels
                     SelectedJob = job;
                 }
 
-                if (this.CustomerPage != null)
+                if (this.JobSearch != null)
                 {
                     // Detaching stops the same page instance from delivering another selection to
                     // this view model.
-                    this.CustomerPage.JobSelected -= CustomerPage_JobSelectionEvent;
+                    this.JobSearch.JobSelected -= JobSearch_JobSelected;
                 }
                                          
 
@@ -763,9 +763,9 @@ namespace MobileTime_vNext.ViewModels
 
                 // Only a job already chosen on the page is taken. Otherwise SelectedJob stays as
                 // it is.
-                if (this.CustomerPage != null && _customerPageJob != null)
+                if (this.JobSearch != null && _jobSearchJob != null)
                 {
-                    this.SelectedJob = _customerPageJob;
+                    this.SelectedJob = _jobSearchJob;
 
                 }
                
@@ -779,7 +779,7 @@ namespace MobileTime_vNext.ViewModels
             IsLoading = true;
             await Task.Delay(100);
 
-            // This instance is held only in the local variable, not in CustomerPage.
+            // This instance is held only in the local variable, not in JobSearch.
             var _customerPage = new CustomerSearchViewModel(_pageService);
 
             _customerPage.Title = "Customers";
@@ -884,10 +884,10 @@ namespace MobileTime_vNext.ViewModels
                 SelectedJob = job;
                
                    
-                    if (this.CustomerPage != null)
+                    if (this.JobSearch != null)
                     {
                         // Kept with the page so ExecuteRefreshJobSelection can read it.
-                        _customerPageJob = job;
+                        _jobSearchJob = job;
                     }
 
 

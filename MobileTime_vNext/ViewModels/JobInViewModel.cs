@@ -168,11 +168,11 @@ namespace MobileTime_vNext.ViewModels
 
             // A negative result sends the screen down the first-time path. That path offers the
             // current-position controls and defaults UseCurrentPosition to true.
-            int daysFromLunch = App.IsPastTime(System.TimeSpan.FromDays(1));
-            ShowCurrentPositionControls = daysFromLunch < 0;
+            int daysSinceLastJob = App.IsPastTime(System.TimeSpan.FromDays(1));
+            ShowCurrentPositionControls = daysSinceLastJob < 0;
 
             // First time logging In
-            if (daysFromLunch < 0 || _editTask != null)
+            if (daysSinceLastJob < 0 || _editTask != null)
             {
                 UseCurrentPosition = true;
 
@@ -538,7 +538,7 @@ namespace MobileTime_vNext.ViewModels
         private async void CustomerSearchView()
         {
             var customerSearch = new CustomerSearchViewModel(_PageService);
-            customerSearch.CustomerSelected += OnCustomerSaved;
+            customerSearch.CustomerSelected += OnCustomerSelected;
             await _PageService.PushNavigationAsync(new CustomerSearchView(customerSearch, _PageService));
         }
 
@@ -554,7 +554,7 @@ namespace MobileTime_vNext.ViewModels
             }
 
             var jobSearch = new JobsSearchViewModel(_SelectedCustomer, _PageService);
-            jobSearch.JobSelected += OnJobSaved;
+            jobSearch.JobSelected += OnJobSelected;
             await _PageService.PushNavigationAsync(new JobSearchView(jobSearch, _PageService));
         }
 
@@ -571,14 +571,14 @@ namespace MobileTime_vNext.ViewModels
         /// Sets the field directly and bypasses the SelectedCustomer setter, but repeats its effect
         /// of clearing the job name.
         /// </summary>
-        private void OnCustomerSaved(Object source, Customer customer)
+        private void OnCustomerSelected(Object source, Customer customer)
         {
             _SelectedCustomer = customer;
             SelectedJob = null;
             CustomerName = customer.Name;
         }
 
-        private void OnJobSaved(Object source, Job job)
+        private void OnJobSelected(Object source, Job job)
         {
             this.SelectedJob = job;
         }

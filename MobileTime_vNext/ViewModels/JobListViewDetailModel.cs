@@ -145,9 +145,7 @@ namespace MobileTime_vNext.ViewModels
                 if (App.Database.SaveJob(job).ID > 0)
                 {
 
-                    ISyncManager connManager = App.DataManager;
-
-                    await connManager.StartSync(true);
+                    await App.DataManager.StartSync(true);
 
                     await _PageService.PopAsync();
 

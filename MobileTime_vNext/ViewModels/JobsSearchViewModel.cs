@@ -71,10 +71,10 @@ namespace MobileTime_vNext.ViewModels
         void SelectJob(Job job)
         {
             _SelectedJob = job;
-            OnJobCreated(job);
+            OnJobSelected(job);
         }
         public Job SelectedJob { set { SetProperty(ref _SelectedJob, value, "SelectedJob"); } }
-        void OnJobCreated(Job job)
+        void OnJobSelected(Job job)
         {
             JobSelected?.Invoke(this, job);
         }

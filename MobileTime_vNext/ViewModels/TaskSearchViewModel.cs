@@ -131,9 +131,7 @@ namespace MobileTime_vNext.ViewModels
                   if (await mgr.DeleteTask(task))
                   {
                      // Reloads the stored search date's whole day, as the setter's lookup does.
-                     Task<List<UserTask>> ts = mgr.GetTasksForDay(_TaskSearchDate.Date);
-                     List<UserTask> tasks = await ts;
-                     Tasks = new ObservableCollection<UserTask>(tasks);
+                     Tasks = new ObservableCollection<UserTask>(await mgr.GetTasksForDay(_TaskSearchDate.Date));
                   }
                }
             }
@@ -151,7 +149,7 @@ namespace MobileTime_vNext.ViewModels
             UserTask task = await new DynamicDataManagerModel(Info.BUILD_MODE).GetTask(vm.ID);
             if (task != null && task.ID > 0)
             {
-               _viewModel.EditingTrue(task, null, null);
+               _viewModel.EditTask(task, null, null);
             }
          }
 

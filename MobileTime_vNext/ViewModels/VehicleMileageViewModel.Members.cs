@@ -19,7 +19,7 @@ namespace MobileTime_vNext.ViewModels
         /// <summary>
         /// Pushes what the phone holds to the server (the app's sync); true once it has run.
         /// </summary>
-        private async Task<bool> uploadspar()
+        private async Task<bool> UploadPendingRecords()
         {
             await App.DataManager.StartSync(true);
             return true;

@@ -245,7 +245,7 @@ public partial class VehicleMileageViewModel : BaseViewModel
                         //This call is here to push all upload activities to ensure that the database
                         //has no records in it before pulling down new data. This should help
                         //to prevent the database breaking when changing accounts on a single device.
-                        if ((await this.uploadspar()) && (Vehicles == null || Vehicles.Count == 0))
+                        if ((await this.UploadPendingRecords()) && (Vehicles == null || Vehicles.Count == 0))
                         {
                             CommandBindVehicleForm.Execute(null);
                         }

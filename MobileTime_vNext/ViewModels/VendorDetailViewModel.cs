@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System.Runtime.CompilerServices;
-using Location = MobileTime_vNext.Models.Vendor;
 
 namespace MobileTime_vNext.ViewModels
 {
@@ -69,15 +68,14 @@ namespace MobileTime_vNext.ViewModels
             CommandCreateVendor = new Command(() =>
             {
                 //Call the post API asynchronously. This is the HTTP POST call for creating a new vendor.
-                execute_async();
+                ExecuteCreateVendor();
             });
         }
 
         //Async call to create vendor
-        private async void execute_async()
+        private async void ExecuteCreateVendor()
         {
-            long vendorID = 0;
-            vendorID = await CreateLocation();
+            long vendorID = await CreateLocation();
             // The service's failures are negative IDs (-1 rejected, -99999 unreachable), and then the
             // user is not added. The page is closed whether or not creation succeeded.
             if (vendorID > 0)
