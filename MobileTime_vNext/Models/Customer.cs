@@ -1,7 +1,7 @@
 namespace MobileTime_vNext.Models
 {
     /// <summary>
-    /// A customer address record.
+    /// A customer address record with setter-only properties.
     /// </summary>
     public class Customer
     {

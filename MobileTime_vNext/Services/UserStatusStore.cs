@@ -73,7 +73,7 @@ namespace MobileTime_vNext.Services
 
 				myDataSet.ReadXml(xmlReader);
 
-				var statusList = new List<UserStatus>();
+				var tskList = new List<UserStatus>();
 
 				// Tables[0] throws rather than returning null when the reply holds no rows, so
 				// this ends up in the catch.
@@ -81,7 +81,7 @@ namespace MobileTime_vNext.Services
 				{
 					foreach (DataRow newrow in myDataSet.Tables[0].Rows)
 					{
-						var newStatus = new UserStatus()
+						var newtask = new UserStatus()
 						{
 							Customer = newrow["CUst_Name"].ToString(),
 							Name = newrow["Name"].ToString(),
@@ -98,11 +98,11 @@ namespace MobileTime_vNext.Services
 
 						};
 
-						statusList.Add(newStatus);
+						tskList.Add(newtask);
 					}
 				}
 
-				return statusList;
+				return tskList;
 			}
 			catch (Exception ex)
 			{
