@@ -1,4 +1,4 @@
-// Stand-in for the app's web services: sign-in, tokens, claims and the user's status (A1, A3–A5, the STS sign-in, C7).
+// Stand-in for the app's web services: sign-in, tokens, claims, the user's status, the STS sign-in and the signed-in user's record.
 using static MobileTime.Server.ServerState;
 
 namespace MobileTime.Server;
@@ -7,10 +7,10 @@ public static class AuthEndpoints
 {
     public static void Map(WebApplication app)
     {
-        // A1 Login: username, password → the session token.
-        app.Svc("Login", (s, f, _) => Replies.Xit(s.Login(f["username"], f["password"]) ?? "error: invalid user name or password"), anonymous: true);
+        // Login: username, password → the session token.
+        app.Svc("Login", (s, f, _) => Replies.XmlText(s.Login(f["username"], f["password"]) ?? "error: invalid user name or password"), anonymous: true);
 
-        // A3 Auth: username, guid, location → <Token> for a known user and an accepted app GUID.
+        // Auth: username, guid, location → <Token> for a known user and an accepted app GUID.
         app.Svc("Auth", (s, f, _) =>
         {
             var u = s.FindUser(f["username"]);
@@ -19,11 +19,11 @@ public static class AuthEndpoints
             return Replies.Token(s.Issue(u));
         }, anonymous: true);
 
-        // A4 GetClaims: application → <Token>[{"Description","Token"}]</Token>.
+        // GetClaims: application → <Token>[{"Description","Token"}]</Token>.
         app.Svc("GetClaims", (s, f, _) => Replies.Token(Replies.Json(
             (s.AppClaims.GetValueOrDefault(f["application"].ToString()) ?? new()).Select(c => (object)Replies.Obj("Description", c.Description, "Token", c.Token)).ToArray())), anonymous: true);
 
-        // A5 GetUserStatus: one row, the store's 8 columns + the UserStatus model's 12.
+        // GetUserStatus: one row, the store's 8 columns + the UserStatus model's 12.
         app.Svc("GetUserStatus", (s, f, u) =>
         {
             double lng = D(f["lng"]), lat = D(f["lat"]);
@@ -40,7 +40,7 @@ public static class AuthEndpoints
                 Math.Round(mine.Where(c => c.TimeBegin.Date == DateTime.Today).Sum(Hours), 2), 0,
                 u.Extension, u.Name, u.CellPhone, u.WorkStatus, u.Division, u.StatusDateTime == default ? None : u.StatusDateTime, u.TaskDescription, u.TaskID, u.Customer,
                 u.TaskPunchInDateTime ?? None, since == null ? 0 : (int)(DateTime.Now - since.Value).TotalMinutes, Math.Round(mine.Where(c => c.TimeBegin >= weekStart).Sum(Hours), 2) };
-            return Replies.Dsx(cols, new[] { row });
+            return Replies.DataSetXml(cols, new[] { row });
         });
 
         // Sign-in (the Xamarin.Auth presenter stand-in): form username, password, client_id → {"access_token","token_type"} or 401.
@@ -54,7 +54,7 @@ public static class AuthEndpoints
             }
         });
 
-        // C7 {APISettings.Link}/{ApiVersion}/Users, here /api/{version}/Users: the signed-in user (Bearer), 401 otherwise.
+        // {APISettings.Link}/{ApiVersion}/Users, here /api/{version}/Users: the signed-in user (Bearer), 401 otherwise.
         app.MapGet("/api/{version}/Users", (HttpContext ctx, ServerState s) =>
         {
             lock (s)

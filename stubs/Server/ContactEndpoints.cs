@@ -1,4 +1,4 @@
-// Stand-in for the app's web services: colleagues' availability (B7 contacts, I12 UpdateSubscriber),
+// Stand-in for the app's web services: colleagues' availability (GetPhoneBook, UpdateSubscriber),
 // under /ralnodor/api/GetMobileTimeData.
 namespace MobileTime.Server;
 
@@ -10,19 +10,19 @@ public static class ContactEndpoints
 
     public static void Map(WebApplication app)
     {
-        // B7 GET {Root}/GetPhoneBook/{name?}?$orderby=Name: the contacts whose Name or PIN holds name (empty = everyone), by Name.
+        // GET {Root}/GetPhoneBook/{name?}?$orderby=Name: the contacts whose Name or PIN holds name (empty = everyone), by Name.
         app.MapGet(Root + "/GetPhoneBook/{name?}", (string name, HttpContext ctx, ServerState s) =>
         {
             lock (s)
             {
                 if (s.Bearer(ctx) == null) return Results.StatusCode(401);
                 var filter = (name ?? "").Trim();
-                return Replies.Jds(Cols, s.Contacts.Where(c => c.Name.Contains(filter, StringComparison.OrdinalIgnoreCase) || c.PIN.Contains(filter, StringComparison.OrdinalIgnoreCase))
+                return Replies.JsonDataSet(Cols, s.Contacts.Where(c => c.Name.Contains(filter, StringComparison.OrdinalIgnoreCase) || c.PIN.Contains(filter, StringComparison.OrdinalIgnoreCase))
                     .OrderBy(c => c.Name).Select(Row));
             }
         });
 
-        // I12 POST {Root}/UpdateSubscriber: form PIN (required), Name, PhoneNumber, Status, Email, TimeZone (empty = unchanged) → the updated contact, one row.
+        // POST {Root}/UpdateSubscriber: form PIN (required), Name, PhoneNumber, Status, Email, TimeZone (empty = unchanged) → the updated contact, one row.
         app.MapPost(Root + "/UpdateSubscriber", async (HttpContext ctx, ServerState s) =>
         {
             var f = await ctx.Form();
@@ -35,7 +35,7 @@ public static class ContactEndpoints
                 c.Name = Or("Name", c.Name); c.PhoneNumber = Or("PhoneNumber", c.PhoneNumber); c.Email = Or("Email", c.Email); c.TimeZone = Or("TimeZone", c.TimeZone);
                 var status = Or("Status", c.Status);
                 if (status != c.Status) { c.Status = status; c.StatusChangeTime = DateTime.Now; c.Availability = status.Equals("Available", StringComparison.OrdinalIgnoreCase) ? "green" : "red"; }
-                return Replies.Jds(Cols, new[] { Row(c) });
+                return Replies.JsonDataSet(Cols, new[] { Row(c) });
             }
         });
     }

@@ -1,4 +1,4 @@
-// Stand-in for the app's web services: customers and projects (jobs) (A10, A12, I8, C3, C4/C5, C8).
+// Stand-in for the app's web services: customers and projects (jobs).
 using static MobileTime.Server.ServerState;
 
 namespace MobileTime.Server;
@@ -11,37 +11,37 @@ public static class CustomerEndpoints
 
     public static void Map(WebApplication app)
     {
-        // A10 AddProject: customer (name or code), Description → new project id.
+        // AddProject: customer (name or code), Description → new project id.
         app.Svc("AddProject", (s, f, u) =>
         {
             var c = s.FindCustomer(f["customer"]);
-            if (c == null) return Replies.Xit("error: unknown customer");
+            if (c == null) return Replies.XmlText("error: unknown customer");
             var p = new Project { ID = NextId(s.Projects.Select(x => x.ID)), CustKey = c.CustKey, Description = f["Description"], AddBy = u.UserName, AddDate = DateTime.Now };
             s.Projects.Add(p);
-            return Replies.Xit(p.ID);
+            return Replies.XmlText(p.ID);
         });
 
-        // A12 GetCustomerSearch (GetJobs): the projects (jobs) with their customer; customer, projectid,
+        // GetCustomerSearch (GetJobs): the projects (jobs) with their customer; customer, projectid,
         // name (customer, description or job number) filters (empty = none; substring, case-insensitive).
         app.Svc("GetCustomerSearch", (s, f, u) =>
         {
             var pid = L(f["projectid"]);
             var rows = s.Projects.Select(p => (p, c: s.CustomerOf(p))).Where(x => x.c != null && (Has(x.c.Name, f["customer"]) || Has(x.c.Code, f["customer"]))
                 && (pid == 0 || x.p.ID == pid) && (Has(x.c.Name, f["name"]) || Has(x.p.Description, f["name"]) || Has(x.p.ID.ToString(), f["name"])));
-            return Replies.Dsx(new[] { "ProjectID", "Description", "Address_1", "Address_2", "Address_3", "Address_4", "City", "State", "ADD_BY", "ADD_DATE", "Cust_Name", "customer", "email", "notes", "Zip", "cust_key" },
+            return Replies.DataSetXml(new[] { "ProjectID", "Description", "Address_1", "Address_2", "Address_3", "Address_4", "City", "State", "ADD_BY", "ADD_DATE", "Cust_Name", "customer", "email", "notes", "Zip", "cust_key" },
                 rows.Select(x => new object[] { x.p.ID, x.p.Description, x.c.Address1, x.c.Address2, x.c.Address3, x.c.Address4, x.c.City, x.c.State, x.p.AddBy, x.p.AddDate, x.c.Name, x.c.Code, x.c.Email, x.c.Notes, x.c.Zip, x.c.CustKey }));
         });
 
-        // I8 GetCustomers: name, lng, lat → customers whose name matches, nearest first.
+        // GetCustomers: name, lng, lat → customers whose name matches, nearest first.
         app.Svc("GetCustomers", (s, f, u) =>
         {
             double lng = D(f["lng"]), lat = D(f["lat"]);
-            return Replies.Dsx(new[] { "NameID", "Name", "LocationName", "Address1", "Address2", "City", "State", "Zip", "Country", "Latitude", "Longitude", "Distance" },
+            return Replies.DataSetXml(new[] { "NameID", "Name", "LocationName", "Address1", "Address2", "City", "State", "Zip", "Country", "Latitude", "Longitude", "Distance" },
                 s.Customers.Where(c => Has(c.Name, f["name"])).Select(c => (c, d: Math.Round(Miles(lat, lng, c.Lat, c.Lng), 2))).OrderBy(x => x.d)
                 .Select(x => new object[] { x.c.CustKey, x.c.Name, x.c.LocationName, x.c.Address1, x.c.Address2, x.c.City, x.c.State, x.c.Zip, x.c.Country, x.c.Lat, x.c.Lng, x.d }));
         });
 
-        // C3 GET /api/Customer/GetCustomerInfo/{id}: envelope whose Value is the customer with its jobs.
+        // GET /api/Customer/GetCustomerInfo/{id}: envelope whose Value is the customer with its jobs.
         app.MapGet("/api/Customer/GetCustomerInfo/{id}", (string id, ServerState s) =>
         {
             lock (s)
@@ -54,7 +54,7 @@ public static class CustomerEndpoints
             }
         });
 
-        // C4/C5 GET /api/Customer?$filter=VehicleID eq {vehicle id}&AssignedVendorID=..: JSON array (a DataTable; C4 takes row 0 or none)
+        // GET /api/Customer?$filter=VehicleID eq {vehicle id}&AssignedVendorID=..: JSON array (a DataTable; a read as one customer takes row 0 or none)
         // of the customers the vehicle is working for (the customer of its rentals' tasks, latest first).
         app.MapGet("/api/Customer", (HttpContext ctx, ServerState s) =>
         {
@@ -68,7 +68,7 @@ public static class CustomerEndpoints
             }
         });
 
-        // C8 GET /crm/customer-list/{page}/{size}/{filter?}?lat=&lng=: JSON array of customers (page, nearest first when a position is given).
+        // GET /crm/customer-list/{page}/{size}/{filter?}?lat=&lng=: JSON array of customers (page, nearest first when a position is given).
         app.MapGet("/crm/customer-list/{page:int}/{size:int}/{filter?}", (int page, int size, string filter, HttpContext ctx, ServerState s) =>
         {
             lock (s)

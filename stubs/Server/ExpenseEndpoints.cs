@@ -1,4 +1,4 @@
-// Stand-in for the app's web services: expenses, their images and types, vendors (C1, C2, B5, B6).
+// Stand-in for the app's web services: expenses, their images and types, vendors.
 using System.Text.Json;
 using static MobileTime.Server.ServerState;
 
@@ -8,7 +8,7 @@ public static class ExpenseEndpoints
 {
     public static void Map(WebApplication app)
     {
-        // C1 POST /api/Expense/SaveExpense: JSON Expense (auth optional) → envelope with Value = the new expense id.
+        // POST /api/Expense/SaveExpense: JSON Expense (auth optional) → envelope with Value = the new expense id.
         app.MapPost("/api/Expense/SaveExpense", async (HttpContext ctx, ServerState s) =>
         {
             var body = await new StreamReader(ctx.Request.Body).ReadToEndAsync();
@@ -26,7 +26,7 @@ public static class ExpenseEndpoints
             }
         });
 
-        // C2 GET /api/Expense/GetExpenseType/{taskId}/null/{checkMaster}/null/{vendorTypeCode}: the types of that vendor type (0 = all).
+        // GET /api/Expense/GetExpenseType/{taskId}/null/{checkMaster}/null/{vendorTypeCode}: the types of that vendor type (0 = all).
         app.MapGet("/api/Expense/GetExpenseType/{taskId}/{a}/{checkMaster}/{b}/{vendorTypeCode:int}", (int vendorTypeCode, ServerState s) =>
         {
             lock (s)
@@ -34,7 +34,7 @@ public static class ExpenseEndpoints
                     "etcl_reimbursable", t.Reimbursable, "etcl_customerlabel", t.CustomerLabel, "IX_ExpenseType", t.Id, "Name", t.Name, "ExpenseTypeName", t.Name, "IsFuel", t.IsFuel)).ToArray());
         });
 
-        // B5 POST /api/GetMobileTimeData/RegisterVendor: form Name, Latitude, Longitude → <string>new id</string>, -1 on failure.
+        // POST /api/GetMobileTimeData/RegisterVendor: form Name, Latitude, Longitude → <string>new id</string>, -1 on failure.
         app.MapPost("/api/GetMobileTimeData/RegisterVendor", async (HttpContext ctx, ServerState s) =>
         {
             var f = await ctx.Form();
@@ -47,7 +47,7 @@ public static class ExpenseEndpoints
             }
         });
 
-        // B6 GET /api/GetMobileTimeData/FilterVendorListByName/{filter}/{lng}/{lat}: by position IX_Vendor, Name, DateCreated, DateModified, Longitude, Latitude,
+        // GET /api/GetMobileTimeData/FilterVendorListByName/{filter}/{lng}/{lat}: by position IX_Vendor, Name, DateCreated, DateModified, Longitude, Latitude,
         // MiFromCurrent, then RelationType, apCustomerId, byPass. The filter may be empty (the collapsed "//" leaves two segments). Nearest first.
         app.MapGet("/api/GetMobileTimeData/FilterVendorListByName/{**rest}", (string rest, HttpContext ctx, ServerState s) =>
         {
@@ -58,7 +58,7 @@ public static class ExpenseEndpoints
                 if (seg.Length < 2) return Results.NotFound();
                 var filter = seg.Length > 2 ? seg[^3] : "";
                 double lng = D(seg[^2]), lat = D(seg[^1]);
-                return Replies.Jds(new[] { "IX_Vendor", "Name", "DateCreated", "DateModified", "Longitude", "Latitude", "MiFromCurrent", "RelationType", "apCustomerId", "byPass" },
+                return Replies.JsonDataSet(new[] { "IX_Vendor", "Name", "DateCreated", "DateModified", "Longitude", "Latitude", "MiFromCurrent", "RelationType", "apCustomerId", "byPass" },
                     s.Vendors.Where(v => v.Name.Contains(filter.Trim(), StringComparison.OrdinalIgnoreCase)).Select(v => (v, d: Math.Round(Miles(lat, lng, v.Lat, v.Lng), 2))).OrderBy(x => x.d)
                     .Select(x => new object[] { x.v.ID, x.v.Name, x.v.DateCreated, x.v.DateModified, x.v.Lng, x.v.Lat, x.d, x.v.RelationType, x.v.ApCustomerId, x.v.ByPass }));
             }

@@ -1,11 +1,11 @@
-// Stand-in for the app's web services: the app's error and trace logs, kept in ServerState.Logs (I10, I11, D6).
+// Stand-in for the app's web services: the app's error and trace logs, kept in ServerState.Logs.
 namespace MobileTime.Server;
 
 public static class LogEndpoints
 {
     public static void Map(WebApplication app)
     {
-        // I10 WriteError: level, logger, message, stacktrace; I11 WriteTrace: level, logger, message. No token needed.
+        // WriteError: level, logger, message, stacktrace; WriteTrace: level, logger, message. No token needed.
         foreach (var kind in new[] { "WriteError", "WriteTrace" })
             app.Svc(kind, (s, f, u) =>
             {
@@ -13,7 +13,7 @@ public static class LogEndpoints
                 return Results.Text("<?xml version=\"1.0\" encoding=\"utf-8\"?><boolean xmlns=\"http://tempuri.org/\">true</boolean>", "text/xml; charset=utf-8");
             }, anonymous: true);
 
-        // D6 POST /api/Log/{kind}: any body (form field "message", else the raw text) kept as a log entry of that kind.
+        // POST /api/Log/{kind}: any body (form field "message", else the raw text) kept as a log entry of that kind.
         app.MapPost("/api/Log/{kind}", async (string kind, HttpContext ctx, ServerState s) =>
         {
             string msg = ctx.Request.HasFormContentType ? (await ctx.Request.ReadFormAsync())["message"] : await new StreamReader(ctx.Request.Body).ReadToEndAsync();

@@ -1,4 +1,4 @@
-// Stand-in for the app's web services: the reply shapes the app's parsers read (gaps/server-spec.md §0.2).
+// Stand-in for the app's web services: the reply shapes the app's parsers read.
 using System.Globalization;
 using System.Security;
 using System.Text;
@@ -21,16 +21,16 @@ public static class Replies
     };
 
     /// <summary>XML-InnerText reply (ASMX style); failures carry the word "error".</summary>
-    public static IResult Xit(object v) => Results.Text($"<?xml version=\"1.0\" encoding=\"utf-8\"?><string xmlns=\"http://tempuri.org/\">{SecurityElement.Escape(Fmt(v))}</string>", XmlType);
+    public static IResult XmlText(object v) => Results.Text($"<?xml version=\"1.0\" encoding=\"utf-8\"?><string xmlns=\"http://tempuri.org/\">{SecurityElement.Escape(Fmt(v))}</string>", XmlType);
 
-    /// <summary>Root &lt;Token&gt; with no namespace (A3, A4).</summary>
+    /// <summary>Root &lt;Token&gt; with no namespace (Auth, GetClaims).</summary>
     public static IResult Token(string v) => Results.Text($"<?xml version=\"1.0\" encoding=\"utf-8\"?><Token>{SecurityElement.Escape(v)}</Token>", XmlType);
 
-    /// <summary>Web API style &lt;string&gt; reply (B4, B5); "-1" means failure.</summary>
+    /// <summary>Web API style &lt;string&gt; reply (RentVehicle, RegisterVendor); "-1" means failure.</summary>
     public static IResult Str(object v) => Results.Text($"<string xmlns=\"http://schemas.microsoft.com/2003/10/Serialization/\">{SecurityElement.Escape(Fmt(v))}</string>", XmlType);
 
     /// <summary>DataSet XML: one table "Table", every column in every row, with an inline schema so 0 rows still make a table.</summary>
-    public static IResult Dsx(string[] cols, IEnumerable<object[]> rows)
+    public static IResult DataSetXml(string[] cols, IEnumerable<object[]> rows)
     {
         var sb = new StringBuilder("<?xml version=\"1.0\" encoding=\"utf-8\"?><NewDataSet><xs:schema id=\"NewDataSet\" xmlns=\"\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" xmlns:msdata=\"urn:schemas-microsoft-com:xml-msdata\">"
             + "<xs:element name=\"NewDataSet\" msdata:IsDataSet=\"true\"><xs:complexType><xs:choice minOccurs=\"0\" maxOccurs=\"unbounded\"><xs:element name=\"Table\"><xs:complexType><xs:sequence>");
@@ -46,7 +46,7 @@ public static class Replies
     }
 
     /// <summary>JSON DataSet {"Table":[...]}: property order as given, doubles always with a decimal point, dates ISO, no nulls.</summary>
-    public static IResult Jds(string[] cols, IEnumerable<object[]> rows) => Results.Text("{\"Table\":" + JsonRows(cols, rows) + "}", "application/json; charset=utf-8");
+    public static IResult JsonDataSet(string[] cols, IEnumerable<object[]> rows) => Results.Text("{\"Table\":" + JsonRows(cols, rows) + "}", "application/json; charset=utf-8");
 
     /// <summary>A JSON array of row objects (a DataTable for Newtonsoft).</summary>
     public static string JsonRows(string[] cols, IEnumerable<object[]> rows)

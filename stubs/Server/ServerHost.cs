@@ -43,7 +43,7 @@ public static class ServerHost
     }
 
     /// <summary>Maps a form post of the time service at /MobileTimeSvc/{name}. Unless anonymous,
-    /// the authtoken field must resolve to a user, else the reply is an "error" XIT.</summary>
+    /// the authtoken field must resolve to a user, else the reply is an "error" XML text reply.</summary>
     public static void Svc(this WebApplication app, string name, Func<ServerState, IFormCollection, User, IResult> handler, bool anonymous = false)
     {
         app.MapPost("/MobileTimeSvc/" + name, async (HttpContext ctx, ServerState s) =>
@@ -52,7 +52,7 @@ public static class ServerHost
             lock (s)
             {
                 var u = s.UserOf(f["authtoken"]);
-                return u == null && !anonymous ? Replies.Xit("error: invalid token") : handler(s, f, u);
+                return u == null && !anonymous ? Replies.XmlText("error: invalid token") : handler(s, f, u);
             }
         });
     }

@@ -1,5 +1,5 @@
 // Stand-in for the app's web services: the in-memory state every reply is computed from,
-// seeded from seed.json, and the rules that keep the calls consistent (gaps/server-spec.md §7).
+// seeded from seed.json, and the rules that keep the calls consistent.
 using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Serialization;
@@ -44,7 +44,7 @@ public class ServerState
         return JsonSerializer.Deserialize<ServerState>(File.ReadAllText(path), Opts);
     }
 
-    // Sessions: A1 Login, A3 Auth and the sign-in endpoint issue tokens; every authtoken field and Bearer header resolves here.
+    // Sessions: Login, Auth and the sign-in endpoint issue tokens; every authtoken field and Bearer header resolves here.
     public string Login(string userName, string password)
     {
         var u = Users.FirstOrDefault(x => string.Equals(x.UserName, userName, StringComparison.OrdinalIgnoreCase) && x.Password == password);
@@ -68,12 +68,12 @@ public class ServerState
     public ShiftPunch OpenShift(User u) { var p = ShiftPunches.Where(x => x.User == u.UserName).MaxBy(x => x.Time); return p is { In: true } ? p : null; }
     public static long NextId(IEnumerable<long> ids) => ids.DefaultIfEmpty(0).Max() + 1;
 
-    /// <summary>A9: the user's open tasks added on that date or with a time card beginning on it.</summary>
+    /// <summary>GetTasks: the user's open tasks added on that date or with a time card beginning on it.</summary>
     public IEnumerable<TaskItem> TasksOn(User u, DateTime day) => Tasks.Where(t => t.TaskStatus == 0
         && (t.AddBy == u.UserName || TimeCards.Any(c => c.TaskID == t.ID && c.User == u.UserName))
         && (t.AddDate.Date == day.Date || TimeCards.Any(c => c.TaskID == t.ID && c.TimeBegin.Date == day.Date)));
 
-    /// <summary>I4: opens a time card and puts the user to work on its task.</summary>
+    /// <summary>ClockIn: opens a time card and puts the user to work on its task.</summary>
     public TimeCard ClockIn(User u, DateTime at, int taskId, string customer, string description, string odometer, string vehicleId)
     {
         var t = Task(taskId);
@@ -84,7 +84,7 @@ public class ServerState
         return c;
     }
 
-    /// <summary>I5: closes the time card; the user stays available only while a shift is open.</summary>
+    /// <summary>ClockOut: closes the time card; the user stays available only while a shift is open.</summary>
     public void ClockOut(User u, TimeCard c, DateTime? begin, DateTime end)
     {
         if (begin != null) c.TimeBegin = begin.Value;
@@ -100,7 +100,7 @@ public class ServerState
         return 3958.8 * 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
     }
 
-    // Culture-tolerant parsing of what the device sends (server-spec §0.2 "Culture").
+    // Culture-tolerant parsing of what the device sends.
     public static double D(string s) => double.TryParse((s ?? "").Trim().Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 0;
     public static long L(string s) => long.TryParse((s ?? "").Trim(), out var l) ? l : (long)D(s);
     static readonly CultureInfo[] DateCultures = { new("en-US"), CultureInfo.InvariantCulture, new("de-DE"), new("en-GB") };

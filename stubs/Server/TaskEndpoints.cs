@@ -1,4 +1,4 @@
-// Stand-in for the app's web services: tasks, their time cards, shift punches and materials (A6–A9, I4–I7).
+// Stand-in for the app's web services: tasks, their time cards, shift punches and materials.
 using static MobileTime.Server.ServerState;
 
 namespace MobileTime.Server;
@@ -12,35 +12,35 @@ public static class TaskEndpoints
 
     public static void Map(WebApplication app)
     {
-        // A6 AddTask: projectid, description → new task id (found by A9 for today).
+        // AddTask: projectid, description → new task id (found by GetTasks for today).
         app.Svc("AddTask", (s, f, u) =>
         {
             var p = s.Projects.FirstOrDefault(x => x.ID == L(f["projectid"]));
-            if (p == null) return Replies.Xit("error: unknown project");
+            if (p == null) return Replies.XmlText("error: unknown project");
             var t = new TaskItem { ID = (int)NextId(s.Tasks.Select(x => (long)x.ID)), ProjectID = p.ID, Description = f["description"], AddBy = u.UserName, AddDate = DateTime.Now };
             s.Tasks.Add(t);
-            return Replies.Xit(t.ID);
+            return Replies.XmlText(t.ID);
         });
 
-        // A7 AddTaskStatus: id → closes the user's task (it drops out of A9).
+        // AddTaskStatus: id → closes the user's task (it drops out of GetTasks).
         app.Svc("AddTaskStatus", (s, f, u) =>
         {
             var t = s.Task(L(f["id"]));
             var ok = t != null && (t.AddBy == u.UserName || s.TimeCards.Any(c => c.TaskID == t.ID && c.User == u.UserName));
             if (ok) t.TaskStatus = 1;
-            return Replies.Xit(ok);
+            return Replies.XmlText(ok);
         });
 
-        // A8 GetTaskDetails: taskid → its materials, one table.
-        app.Svc("GetTaskDetails", (s, f, u) => Replies.Dsx(MaterialCols, s.Materials.Where(m => m.TaskID == L(f["taskid"]))
+        // GetTaskDetails: taskid → its materials, one table.
+        app.Svc("GetTaskDetails", (s, f, u) => Replies.DataSetXml(MaterialCols, s.Materials.Where(m => m.TaskID == L(f["taskid"]))
             .Select(m => new object[] { m.ItemNbr, m.Description, m.MatlType, m.SrcType, m.VendNbr, m.WhNbr, m.Unit, m.PQty, m.PCost, m.PPrice, m.TmType })));
 
-        // A9 GetTasks: date (device short date) → the user's open tasks of that day.
+        // GetTasks: date (device short date) → the user's open tasks of that day.
         app.Svc("GetTasks", (s, f, u) =>
         {
             var day = Date(f["date"]);
-            if (day == null) return Replies.Xit("error: bad date");
-            return Replies.Dsx(TaskCols, s.TasksOn(u, day.Value).OrderBy(t => t.ID).Select(t =>
+            if (day == null) return Replies.XmlText("error: bad date");
+            return Replies.DataSetXml(TaskCols, s.TasksOn(u, day.Value).OrderBy(t => t.ID).Select(t =>
             {
                 var p = s.Projects.FirstOrDefault(x => x.ID == t.ProjectID);
                 var c = s.CustomerOf(p);
@@ -54,28 +54,28 @@ public static class TaskEndpoints
             }));
         });
 
-        // I4 ClockIn: opens a time card → its id.
+        // ClockIn: opens a time card → its id.
         app.Svc("ClockIn", (s, f, u) =>
         {
             var id = (int)L(f["taskid"]);
-            if (s.Task(id) == null) return Replies.Xit("error: unknown task");
-            return Replies.Xit(s.ClockIn(u, Date(f["actiondatetime"]) ?? DateTime.Now, id, f["customername"], f["taskdescription"], f["odometer"], f["vehicleid"]).ID);
+            if (s.Task(id) == null) return Replies.XmlText("error: unknown task");
+            return Replies.XmlText(s.ClockIn(u, Date(f["actiondatetime"]) ?? DateTime.Now, id, f["customername"], f["taskdescription"], f["odometer"], f["vehicleid"]).ID);
         });
 
-        // I5 ClockOut: closes time card timeid → its id; "materials" text is added to the task's materials.
+        // ClockOut: closes time card timeid → its id; "materials" text is added to the task's materials.
         app.Svc("ClockOut", (s, f, u) =>
         {
             var c = s.TimeCards.FirstOrDefault(x => x.ID == L(f["timeid"]) && x.User == u.UserName);
-            if (c == null) return Replies.Xit("error: unknown time card");
+            if (c == null) return Replies.XmlText("error: unknown time card");
             c.WorkDone = f["workdone"]; c.Rate = f["rate"]; c.Completed = f["completed"]; c.Materials = f["materials"]; c.Lunch = f["lunch"];
             if (!string.IsNullOrEmpty(f["odometer"])) c.Odometer = f["odometer"];
             if (!string.IsNullOrEmpty(f["vehicleid"])) c.VehicleID = f["vehicleid"];
             if (!string.IsNullOrWhiteSpace(c.Materials)) s.Materials.Add(new Material { TaskID = c.TaskID, Description = c.Materials, PQty = 1 });
             s.ClockOut(u, c, Date(f["starttime"]), Date(f["endtime"]) ?? DateTime.Now);
-            return Replies.Xit(c.ID);
+            return Replies.XmlText(c.ID);
         });
 
-        // I6 ClockInScheduled / I7 ClockOutScheduled: shift punches → punch id.
+        // ClockInScheduled / ClockOutScheduled: shift punches → punch id.
         foreach (var (name, isIn) in new[] { ("ClockInScheduled", true), ("ClockOutScheduled", false) })
             app.Svc(name, (s, f, u) =>
             {
@@ -84,7 +84,7 @@ public static class TaskEndpoints
                     NeedsApproval = f["needsapproval"], ShiftStart = f["shiftstart"], ShiftEnd = f["shiftend"] };
                 s.ShiftPunches.Add(p);
                 u.WorkStatus = isIn || s.OpenCard(u) != null ? 1 : 0; u.StatusDateTime = DateTime.Now;
-                return Replies.Xit(p.ID);
+                return Replies.XmlText(p.ID);
             });
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the app's web services: vehicles, their rentals and odometers (B1, B2, B4, C6; C4/C5 are in CustomerEndpoints).
+// Stand-in for the app's web services: vehicles, their rentals and odometers (the customers of a vehicle are in CustomerEndpoints).
 using System.Text.RegularExpressions;
 using static MobileTime.Server.ServerState;
 
@@ -16,30 +16,30 @@ public static class VehicleEndpoints
 
     public static void Map(WebApplication app)
     {
-        // B1 GET /api/GetMobileTimeData/GetOdometerReading/{ID} → {"Table":[{"Odometer":n}]}.
+        // GET /api/GetMobileTimeData/GetOdometerReading/{ID} → {"Table":[{"Odometer":n}]}.
         app.MapGet("/api/GetMobileTimeData/GetOdometerReading/{id:int}", (int id, HttpContext ctx, ServerState s) =>
         {
             lock (s)
             {
                 if (s.Bearer(ctx) == null) return Results.StatusCode(401);
                 var v = s.Vehicles.FirstOrDefault(x => x.ID == id);
-                return v == null ? Results.NotFound() : Replies.Jds(new[] { "Odometer" }, new[] { new object[] { v.Odometer } });
+                return v == null ? Results.NotFound() : Replies.JsonDataSet(new[] { "Odometer" }, new[] { new object[] { v.Odometer } });
             }
         });
 
-        // B2 GET /api/GetMobileTimeData/GetAvailableVehicles → the vehicles not in use by someone else.
+        // GET /api/GetMobileTimeData/GetAvailableVehicles → the vehicles not in use by someone else.
         app.MapGet("/api/GetMobileTimeData/GetAvailableVehicles", (HttpContext ctx, ServerState s) =>
         {
             lock (s)
             {
                 var u = s.Bearer(ctx);
                 if (u == null) return Results.StatusCode(401);
-                return Replies.Jds(new[] { "ID", "Make", "Model", "Status", "User", "Odometer", "VehicleName", "Description" },
+                return Replies.JsonDataSet(new[] { "ID", "Make", "Model", "Status", "User", "Odometer", "VehicleName", "Description" },
                     s.Vehicles.Where(v => v.User == "" || v.User == u.UserName).Select(v => new object[] { v.ID, v.Make, v.Model, v.Status, v.User, v.Odometer, v.VehicleName, $"{v.Make} {v.Model}" }));
             }
         });
 
-        // B4 POST /api/GetMobileTimeData/RentVehicle: form TaskID, VehicleID, StartingOdometer, EndingOdometer, Location → <string>rental id</string>, -1 on failure.
+        // POST /api/GetMobileTimeData/RentVehicle: form TaskID, VehicleID, StartingOdometer, EndingOdometer, Location → <string>rental id</string>, -1 on failure.
         app.MapPost("/api/GetMobileTimeData/RentVehicle", async (HttpContext ctx, ServerState s) =>
         {
             var f = await ctx.Form();
@@ -57,7 +57,7 @@ public static class VehicleEndpoints
             }
         });
 
-        // C6 GET /api/Vehicle?$filter=ID eq {id}&$orderby=LastUsed desc: JSON array (a DataTable) of vehicles, latest used first.
+        // GET /api/Vehicle?$filter=ID eq {id}&$orderby=LastUsed desc: JSON array (a DataTable) of vehicles, latest used first.
         app.MapGet("/api/Vehicle", (HttpContext ctx, ServerState s) =>
         {
             lock (s)
