@@ -277,8 +277,14 @@ namespace MobileTime_vNext
                     StartSyncTimer();
                     return;
                 }
+                // Runs here rather than on the timer, whose due check a sync still in flight could
+                // put off by moving SyncTime on.
                 StatusChecker.SyncTime = DateTime.Now;
-                t.Change(0, Timeout.Infinite);
+                if (CanSync())
+                {
+                    try { await StatusChecker.SyncCurrentStatus(); }
+                    catch (Exception) { StatusChecker.SyncTime = StatusChecker.SyncTime.AddMinutes(15); }
+                }
             }
         }
     }

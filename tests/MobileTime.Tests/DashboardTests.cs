@@ -67,12 +67,8 @@ public class DashboardTests
         finally { StatusChecker.PunchedInSinceChanged -= count; }
     }
 
-    /// <summary>Makes the next sync due and fires the app's sync timer now.</summary>
-    internal static void SyncNow()
-    {
-        StatusChecker.SyncTime = DateTime.Now;
-        App.t.Change(0, Timeout.Infinite);
-    }
+    /// <summary>Starts the app's sync now, as its pages do.</summary>
+    internal static void SyncNow() => Xamarin.Forms.Device.BeginInvokeOnMainThread(() => App.DataManager.StartSync(true));
 
     [Fact]
     public void TaskSearchWithoutLocationPermissionAlertsWithTheHiddenText()
