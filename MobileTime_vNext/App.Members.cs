@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using MobileTime_vNext.Classes;
 using MobileTime_vNext.Data;
